@@ -1,0 +1,12 @@
+public class Index {
+	public int i;
+	public int j;
+	
+	
+	public Index(){
+	}
+	
+	public string ToString(){
+		return "{i=" + i + ", j="  + j + "}";
+	}
+}
