@@ -192,8 +192,8 @@ public class GameRun: Game {
 
 		initProgress();
 
-		attachTapAction(gameObject, "button-up", onUp);
-		attachTapAction(gameObject, "button-down", onDown);
+		Menu.attachTapAction(gameObject, "button-up", onUp);
+		Menu.attachTapAction(gameObject, "button-down", onDown);
 
 		correctWalkerPlace();
 

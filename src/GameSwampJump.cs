@@ -99,8 +99,8 @@ public class GameSwampJump : Game
 		// distance of 500 and a row height of 150 it rounds to 3 rows.
 		finishSteps = Mathf.RoundToInt (finishObjectDist / itemsDist.y);
 
-		buttonLeft = AttachTouchAction (this.gameObject, "button-left", onJumpLeft) [0];
-		buttonRight = AttachTouchAction (this.gameObject, "button-right", onJumpRight) [0];
+		buttonLeft = Menu.AttachTouchAction (this.gameObject, "button-left", onJumpLeft) [0];
+		buttonRight = Menu.AttachTouchAction (this.gameObject, "button-right", onJumpRight) [0];
 		
 		initItemsField();
 		

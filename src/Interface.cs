@@ -83,6 +83,13 @@ public class Interface : ObjBase {
 		}
 	}
 
+	/// <summary>
+	/// Stars from mistakes on a circle of maxFailCount: gold holds with none, silver with one.
+	/// </summary>
+	public void InitStars(int maxFailCount){
+		InitStars(maxFailCount, 1, 0);
+	}
+
 	public void SetStars(int stars){
 		for (int i=0; i<3; i++) {
 			if (i+1 <= stars){

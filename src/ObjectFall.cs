@@ -120,7 +120,7 @@ public class ObjectFall : TouchObject {
 	
 	private void updateCollisionPoints() 
 	{
-		if (lastCollisionPoint != NULL_VECTOR2 && collisionNormals != null) {
+		if (lastCollisionPoint != (Vector3)NULL_VECTOR2 && collisionNormals != null) {
 			foreach(Vector3 spl in collisionNormals) {
 				Vector3 vec = (transform.localPosition - lastCollisionPoint);
 				// Moving more than 20 units along any stored contact normal clears the contact, so
@@ -155,7 +155,7 @@ public class ObjectFall : TouchObject {
 		if (mismath > 0) {
 			return true;
 		}
-		if (lastCollisionPoint == NULL_VECTOR2) {
+		if (lastCollisionPoint == (Vector3)NULL_VECTOR2) {
 			return true;
 		}
 			

@@ -156,6 +156,54 @@ public partial class ObjectText : ObjBase {
         return objLine;
     }
 
+    /// <summary>
+    /// Lays out one paragraph: words joined by createLine into lines no wider than width (a longer
+    /// word stands alone), stacked downward from the origin by the space height and aligned as the
+    /// text asks. The returned object holds the glyph sprites; abzacSize is its width and height.
+    /// </summary>
+    protected GameObject createAbzac(string text, float width, Vector2 spaceSize, out Vector2 abzacSize) {
+        GameObject objAbzac = new GameObject("text-abzac");
+        ArrayList words = new ArrayList();
+        float lineWidth = 0;
+        float maxWidth = 0;
+        int lineCount = 0;
+
+        foreach (string word in text.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)) {
+            GameObject objWord = getText(size, fontType, FONT.Align.CENTER, FONT.VAlign.MIDDLE, word);
+            float w = getObjSize(objWord).width;
+            if (words.Count > 0 && lineWidth + spaceSize.x + w > width) {
+                maxWidth = Mathf.Max(maxWidth, addAbzacLine(objAbzac, words, width, spaceSize, lineCount++));
+                words = new ArrayList();
+                lineWidth = 0;
+            }
+            lineWidth += (words.Count > 0 ? spaceSize.x : 0) + w;
+            words.Add(objWord);
+        }
+        if (words.Count > 0) {
+            maxWidth = Mathf.Max(maxWidth, addAbzacLine(objAbzac, words, width, spaceSize, lineCount++));
+        }
+
+        abzacSize = new Vector2(maxWidth, lineCount * spaceSize.y);
+        return objAbzac;
+    }
+
+    /// <summary>
+    /// Puts line n of a paragraph in place and moves its glyphs into the paragraph; returns its width.
+    /// </summary>
+    private float addAbzacLine(GameObject objAbzac, ArrayList words, float width, Vector2 spaceSize, int n) {
+        GameObject objLine = createLine(words, width, spaceSize.x, false);
+        Rect r = getObjSize(objLine);
+        float x = -(r.xMin + r.xMax) / 2;
+        if (align == FONT.Align.LEFT) {
+            x = -r.xMin;
+        } else if (align == FONT.Align.RIGHT) {
+            x = -r.xMax;
+        }
+        objLine.transform.position = objAbzac.transform.position + new Vector3(x, -n * spaceSize.y - spaceSize.y / 2, 0);
+        attachTo(objLine, objAbzac);
+        return r.width;
+    }
+
     protected virtual GameObject getText(int size, FONT.FontType fontType, FONT.Align align, FONT.VAlign valign, string text) {
         return FONT.getText(size, fontType, align, valign, text);
     }

@@ -48,6 +48,11 @@ public class ProgressBar : ObjBase
 		ready = true;
 	}
 
+	public void Init(int maxCount)
+	{
+		Init(maxCount, 0);
+	}
+
 	public void Init(int maxCount, float count)
 	{
 		if (maxCount > 0) 

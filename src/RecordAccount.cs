@@ -30,6 +30,7 @@ public class RecordAccount
 
 	public int[] puzzle_ixs;
 	public bool xk = false;
+	public int levels_unlocked;
 
 
     public RecordAccount()

@@ -428,7 +428,7 @@ namespace UnityEngine
 			{
 				op.steps++;
 				op.progress = Math.Min(0.9f, op.steps * 0.3f);
-				if (op.steps < 4) return;
+				if (op.steps < 5) return;
 				name = op.sceneName;
 			}
 			if (name == null) return;

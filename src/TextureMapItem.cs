@@ -1,0 +1,50 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// One frame of a plist atlas: where it lies in the texture, its size and its offset. Reads the
+/// TexturePacker keys textureRect, textureRotated, spriteSize and spriteOffset, or the older frame,
+/// rotated and offset.
+/// </summary>
+public class TextureMapItem
+{
+	public string name;
+	public Rect textureRect;
+	public bool textureRotated;
+	public Vector2 spriteSize;
+	public Vector2 spriteOffset;
+
+	public TextureMapItem(){ }
+
+	public void init(string frameName, Hashtable frameData)
+	{
+		name = frameName;
+		float[] rect = parseNumbers(frameData["textureRect"] ?? frameData["frame"]);
+		if (rect.Length == 4)
+			textureRect = new Rect(rect[0], rect[1], rect[2], rect[3]);
+		object rotated = frameData["textureRotated"] ?? frameData["rotated"];
+		textureRotated = rotated is bool && (bool)rotated;
+		float[] size = parseNumbers(frameData["spriteSize"]);
+		spriteSize = size.Length == 2 ? new Vector2(size[0], size[1]) : new Vector2(textureRect.width, textureRect.height);
+		float[] offset = parseNumbers(frameData["spriteOffset"] ?? frameData["offset"]);
+		if (offset.Length == 2)
+			spriteOffset = new Vector2(offset[0], offset[1]);
+	}
+
+	/// <summary>
+	/// The numbers of a plist value such as "{{2,4},{64,32}}" or "{-1,3}".
+	/// </summary>
+	private static float[] parseNumbers(object value)
+	{
+		string str = value as string;
+		if (str == null)
+			return new float[0];
+		string[] parts = str.Replace("{", "").Replace("}", "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+		float[] numbers = new float[parts.Length];
+		for (int i = 0; i < parts.Length; i++)
+			numbers[i] = float.Parse(parts[i].Trim(), CultureInfo.InvariantCulture);
+		return numbers;
+	}
+}
