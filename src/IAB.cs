@@ -44,6 +44,8 @@ public class IAB : ObjBase {
 
 	static void OnInitComplete(bool success) {
 		Debug.Log ("$$$$$$$$$$$$$$ IAB init Complete!");
+		if(!success)
+			return;
 		Product product = null;
 		foreach(Product p in processor.GetProdicts().all)
 		{
@@ -85,7 +87,7 @@ public class IAB : ObjBase {
 	
 	public static string GetProductPrice(string product_id) {
 
-		if(processor != null)
+		if(processor != null && processor.GetProdicts() != null)
 		{
 			foreach(Product p in processor.GetProdicts().all)
 			{

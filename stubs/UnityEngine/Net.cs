@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's WWW, WWWForm and JsonUtility. file:// reads a file; an http or https request
-// goes to the host that the setting WWW_HOST names (this machine by default), so nothing leaves it. The request
-// completes before the constructor returns, so a run is repeatable. Not Unity's code.
+// goes to the host that the setting WWW_HOST names (this machine by default), on WWW.port when a test sets it, so
+// nothing leaves it. The request completes before the constructor returns, so a run is repeatable. Not Unity's code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +21,8 @@ namespace UnityEngine
 	{
 		/// <summary>The host that every http and https request goes to.</summary>
 		public static string host = Environment.GetEnvironmentVariable("WWW_HOST") ?? "localhost";
+		/// <summary>The port that every http and https request goes to; -1 keeps the URL's own.</summary>
+		public static int port = -1;
 
 		public string text { get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); } }
 		public byte[] bytes { get; private set; }
@@ -41,6 +43,7 @@ namespace UnityEngine
 				{
 					UriBuilder target = new UriBuilder(url);
 					target.Host = host;
+					if (port > 0) target.Port = port;
 					Debug.Log("WWW: " + url + " -> " + target.Uri);
 					using (HttpClient client = new HttpClient())
 					{
