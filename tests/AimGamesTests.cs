@@ -9,12 +9,27 @@ public class AimGamesTests : GameScene
 {
 	const string Level = "scene-5";
 
+	/// <summary>Hears the messages that ROOT hands down to the scene, as the scene's other objects do.</summary>
+	public class Heard : ObjBase
+	{
+		public readonly System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
+		protected override void CatchMessage(string message) { messages.Add(message); }
+	}
+
 	static AnimationClip Clip(string name, float length = 0.2f)
 	{
 		AnimationClip clip = new AnimationClip();
 		clip.name = name;
 		clip.length = length;
 		return clip;
+	}
+
+	/// <summary>An Animation with its clip in its list, as the scene's inspector holds it.</summary>
+	static void Anim(GameObject go, string name, float length)
+	{
+		Animation anim = go.AddComponent<Animation>();
+		anim.AddClip(Clip(name, length), name);
+		anim.clip = anim.GetClip(name);
 	}
 
 	static void Collide(GameObject obj, GameObject other)
@@ -120,5 +135,145 @@ public class AimGamesTests : GameScene
 		Assert.Equal("START", flyer.transform.parent.name);
 		Launch();
 		AssertResult("MENU-FAIL", 0);
+	}
+
+	// ---- GameThrow ----
+
+	/// <summary>A catapult at the origin, three items to throw and a target on the arc of a full pull down-left.</summary>
+	Heard StartThrow()
+	{
+		GameObject scene = new GameObject("GAME");
+		Heard heard = Child(scene, "HEARD").AddComponent<Heard>();
+		Child(scene, "CATAPULT");
+		Anim(Child(scene, "CATAPULT-ANIM"), "pull", 1);
+		GameObject items = Child(scene, "ITEMS");
+		for (int i = 1; i <= 3; i++) Child(items, "item-" + i).AddComponent<Rigidbody>();
+		Child(scene, "ITEM-PLACE").transform.position = new Vector3(-50, 0, 0);
+		Child(scene, "TARGET").transform.position = new Vector3(500, 255, 0);
+		Bar<ProgressBar>(scene, "PROGRESS").maxCount = 3;
+		GameObject dot = Engine.NewPrefab("DOT");
+		StartLevel<GameThrow>(Level, scene, g =>
+		{
+			g.targetName = "TARGET";
+			g.catapultName = "CATAPULT";
+			g.catapultAnimatorName = "CATAPULT-ANIM";
+			g.itemPlaceName = "ITEM-PLACE";
+			g.itemProtoSetName = "ITEMS";
+			g.progressBarNames = new string[] { "PROGRESS" };
+			g.traceItem = dot;
+			g.floorY = -300;
+			g.maxFailCount = 1;
+			g.onStartMessage = g.messageToStart = "THROW_START";
+			g.onFinishMessage = g.messageToWin = "THROW_DONE";
+			g.onFailMessage = g.messageToFail = "THROW_FAIL";
+			g.onHitMessage = "HIT";
+			g.onMissMessage = "MISS";
+		});
+		return heard;
+	}
+
+	/// <summary>Pulls back from the catapult and waits until the item has landed.</summary>
+	static void Throw(Vector3 pull)
+	{
+		Drag(new Vector3(0, 0, 0), pull);
+		Engine.RunSeconds(2);
+	}
+
+	[Fact]
+	public void ThrowHitsTheTargetWithEveryItemAndWins()
+	{
+		Heard heard = StartThrow();
+		for (int i = 0; i < 3; i++) Throw(new Vector3(-150, -150, 0));
+		Assert.Equal(new string[] { "HIT", "HIT", "HIT" }, heard.messages.FindAll(m => m == "HIT" || m == "MISS"));
+		AssertResult("MENU-WIN", 1);
+	}
+
+	[Fact]
+	public void ThrowMissesPastTheLimitFailAndAShortPullThrowsNothing()
+	{
+		Heard heard = StartThrow();
+		Throw(new Vector3(-30, -30, 0));
+		Throw(new Vector3(150, -150, 0));
+		Throw(new Vector3(-150, -150, 0));
+		Throw(new Vector3(150, -150, 0));
+		Assert.Equal(new string[] { "MISS", "HIT", "MISS" }, heard.messages.FindAll(m => m == "HIT" || m == "MISS"));
+		AssertResult("MENU-FAIL", 0);
+	}
+
+	// ---- GameThrowAuto ----
+
+	GameObject autoTarget;
+	ProgressBar autoBar;
+
+	/// <summary>One launcher on the left that throws three items by itself; the player steers the target.</summary>
+	GameThrowAuto StartThrowAuto(bool goBack = false)
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject launcher = Child(scene, "LAUNCHER");
+		launcher.transform.position = new Vector3(-400, -200, 0);
+		Anim(launcher, "swing", 0.5f);
+		Child(launcher, "CATAPULT");
+		Child(launcher, "ITEM-PLACE");
+		launcher.AddComponent<ObjectAnimator>();
+		GameObject items = Child(scene, "ITEMS");
+		for (int i = 1; i <= 3; i++) Child(items, "item-" + i);
+		autoTarget = Child(scene, "TARGET");
+		autoBar = Bar<ProgressBar>(scene, "PROGRESS");
+		AudioClip[] audio = { AudioClip.Create("a", 100, 1, 44100, false) };
+		return StartLevel<GameThrowAuto>(Level, scene, g =>
+		{
+			g.targetName = "TARGET";
+			g.launcherNames = new string[] { "LAUNCHER" };
+			g.itemProtoSetName = "ITEMS";
+			g.progressBarNames = new string[] { "PROGRESS" };
+			g.floorY = -300;
+			g.goBack = goBack;
+			g.audioOnThrow = g.audioOnTarget = g.audioOnLost = audio;
+		});
+	}
+
+	/// <summary>Waits for the next throw; a catching player moves the target onto the item in flight.</summary>
+	ObjectBallistic AutoThrow(GameThrowAuto game, bool catchIt, bool wait = true)
+	{
+		ObjectBallistic item = null;
+		Assert.True(RunUntil(() => (item = game.GetComponentInChildren<ObjectBallistic>()) != null, 5));
+		Engine.RunSeconds(0.4f);
+		autoTarget.transform.position = catchIt ? item.transform.position : new Vector3(5000, 5000, 0);
+		Assert.True(!wait || RunUntil(() => !item, 5));
+		return item;
+	}
+
+	[Fact]
+	public void ThrowAutoHitsCaughtByTheTargetWin()
+	{
+		GameThrowAuto game = StartThrowAuto();
+		for (int i = 0; i < 3; i++) AutoThrow(game, true);
+		AssertResult("MENU-WIN", 3);
+	}
+
+	[Fact]
+	public void ThrowAutoMissesOnTheFloorToTheLimitFail()
+	{
+		GameThrowAuto game = StartThrowAuto();
+		AutoThrow(game, false);
+		AutoThrow(game, false);
+		Assert.Null(Find("MENU-FAIL"));
+		AutoThrow(game, false);
+		AssertResult("MENU-FAIL", 0);
+	}
+
+	[Fact]
+	public void ThrowAutoGoBackScoresAHitWhenTheItemIsBackAtTheLauncher()
+	{
+		GameThrowAuto game = StartThrowAuto(true);
+		ObjectBallistic item = AutoThrow(game, true, false);
+		Engine.Frames(3);
+		Assert.True(item);
+		Assert.Equal(0, autoBar.GetCount());
+		Assert.True(RunUntil(() => !item, 5));
+		Assert.Equal(1, autoBar.GetCount());
+		AutoThrow(game, true);
+		AutoThrow(game, true, false);
+		AssertResult("MENU-WIN", 3);
 	}
 }
