@@ -276,4 +276,81 @@ public class AimGamesTests : GameScene
 		AutoThrow(game, true, false);
 		AssertResult("MENU-WIN", 3);
 	}
+
+	// ---- GameHockey ----
+
+	GameObject gates;
+
+	/// <summary>My puck on the left, two enemy pucks in the middle and the gates on the right.</summary>
+	GameObject[] StartHockey()
+	{
+		GameObject scene = new GameObject("GAME");
+		Child(scene, "HEARD").AddComponent<Heard>();
+		GameObject my = Child(Child(scene, "ITEMS-MY"), "my-1");
+		GameObject enemies = Child(scene, "ITEMS-ENEMY");
+		GameObject[] pucks = { my, Child(enemies, "enemy-1"), Child(enemies, "enemy-2") };
+		for (int i = 0; i < 3; i++)
+		{
+			pucks[i].transform.position = new Vector3(i == 0 ? -300 : 0, i == 2 ? 100 : 0, 0);
+			pucks[i].AddComponent<SphereCollider>().radius = 30;
+			pucks[i].AddComponent<Rigidbody>().useGravity = false;
+		}
+		gates = Child(scene, "GATES");
+		gates.tag = "OBSTACLE";
+		gates.transform.position = new Vector3(400, 0, 0);
+		gates.AddComponent<BoxCollider>().size = new Vector3(20, 300, 10);
+		Bar<ProgressBar>(scene, "PROGRESS");
+		GameObject dot = Engine.NewPrefab("DOT");
+		StartLevel<GameHockey>(Level, scene, g =>
+		{
+			g.dotProto = dot;
+			g.onBumpAudios = new AudioClip[] { AudioClip.Create("bump", 100, 1, 44100, false) };
+			g.onEnemyOutMessage = "ENEMY_OUT";
+		});
+		return pucks;
+	}
+
+	/// <summary>The physics engine carries the enemy puck into the gates.</summary>
+	void KnockOut(GameObject my, GameObject enemy)
+	{
+		Collide(my, enemy);
+		enemy.transform.position = gates.transform.position;
+		Collide(enemy, gates);
+		Engine.Frames(2);
+	}
+
+	[Fact]
+	public void HockeyKnocksEveryEnemyIntoTheGatesAndWins()
+	{
+		GameObject[] pucks = StartHockey();
+		Drag(pucks[0].transform.position, pucks[0].transform.position - new Vector3(150, 0, 0));
+		KnockOut(pucks[0], pucks[1]);
+		KnockOut(pucks[0], pucks[2]);
+		pucks[0].GetComponent<Rigidbody>().velocity = Vector3.zero;
+		AssertResult("MENU-WIN", 1);
+	}
+
+	[Fact]
+	public void HockeyShortDragBumpTowardTheGatesAndMyPuckAtTheBorder()
+	{
+		GameObject[] pucks = StartHockey();
+		Rigidbody my = pucks[0].GetComponent<Rigidbody>();
+		Drag(pucks[0].transform.position, pucks[0].transform.position - new Vector3(30, 0, 0));
+		Assert.Equal(Vector3.zero, my.velocity);
+		Drag(pucks[0].transform.position, pucks[0].transform.position - new Vector3(150, 0, 0));
+		Assert.Equal(new Vector3(5, 0, 0), my.velocity);
+		Collide(pucks[0], pucks[2]);
+		Assert.Equal((gates.transform.position - pucks[2].transform.position).normalized * 5, pucks[2].GetComponent<Rigidbody>().velocity);
+		KnockOut(pucks[0], pucks[1]);
+		Collide(pucks[0], gates);
+		my.velocity = Vector3.zero;
+		Engine.RunSeconds(2);
+		Assert.False(pucks[1]);
+		Assert.True(pucks[0] && pucks[2]);
+		Assert.Equal(1, Find("PROGRESS").GetComponent<ProgressBar>().GetCount());
+		Assert.Contains("ENEMY_OUT", Find("HEARD").GetComponent<Heard>().messages);
+		Assert.Null(Find("MENU-WIN"));
+		Assert.Null(Find("MENU-FAIL"));
+		Assert.Empty(Engine.exceptions);
+	}
 }
