@@ -353,4 +353,76 @@ public class AimGamesTests : GameScene
 		Assert.Null(Find("MENU-FAIL"));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GameHockeyThrow ----
+
+	GameObject slider, shaiba;
+
+	/// <summary>The puck low in the middle with the slider beside it and the gates at the top.</summary>
+	void StartHockeyThrow()
+	{
+		GameObject scene = new GameObject("GAME");
+		slider = Button(scene, "slider", -300, -300, 60);
+		shaiba = Child(Child(scene, "PLACE"), "shaiba");
+		shaiba.transform.position = new Vector3(0, -300, 0);
+		shaiba.AddComponent<SphereCollider>().radius = 20;
+		shaiba.AddComponent<Rigidbody>().useGravity = false;
+		gates = Child(scene, "gates");
+		gates.transform.position = new Vector3(0, 300, 0);
+		gates.AddComponent<BoxCollider>().size = new Vector3(200, 40, 10);
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		GameObject dot = Engine.NewPrefab("DOT");
+		AudioClip[] audio = { AudioClip.Create("a", 100, 1, 44100, false) };
+		StartLevel<GameHockeyThrow>(Level, scene, g =>
+		{
+			g.traceDotProto = dot;
+			g.onGoalAudio = g.onBumpAudios = audio;
+			g.maxCount = 2;
+		});
+	}
+
+	/// <summary>Touches the slider and releases it; the physics engine carries the puck into the gates or stops it short.</summary>
+	void Shoot(bool goal)
+	{
+		Tap(slider);
+		Engine.Frames(2);
+		Rigidbody rigid = shaiba.GetComponent<Rigidbody>();
+		Assert.Equal(new Vector3(0, 100, 0), rigid.velocity);
+		if (goal)
+		{
+			shaiba.transform.position = gates.transform.position;
+			Collide(shaiba, gates);
+		}
+		else
+		{
+			shaiba.transform.position = new Vector3(200, 100, 0);
+			rigid.velocity = Vector3.zero;
+		}
+		Engine.RunSeconds(1);
+	}
+
+	[Fact]
+	public void HockeyThrowScoresGoalsAndWins()
+	{
+		StartHockeyThrow();
+		Shoot(true);
+		Shoot(true);
+		AssertResult("MENU-WIN", 3);
+	}
+
+	[Fact]
+	public void HockeyThrowPuckStoppedWithoutAGoalIsAMistakeUntilFail()
+	{
+		StartHockeyThrow();
+		Shoot(true);
+		Assert.Equal(new Vector3(0, -300, 0), shaiba.transform.position);
+		Shoot(false);
+		Shoot(false);
+		Assert.Equal(new Vector3(0, -300, 0), shaiba.transform.position);
+		Assert.Equal(1, Find("PROGRESS-FAIL").GetComponent<ProgressBar>().GetCount());
+		Shoot(false);
+		Assert.Equal(1, Find("PROGRESS").GetComponent<ProgressBar>().GetCount());
+		AssertResult("MENU-FAIL", 0);
+	}
 }
