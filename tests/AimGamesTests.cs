@@ -425,4 +425,68 @@ public class AimGamesTests : GameScene
 		Assert.Equal(1, Find("PROGRESS").GetComponent<ProgressBar>().GetCount());
 		AssertResult("MENU-FAIL", 0);
 	}
+
+	// ---- GameChapay ----
+
+	GameObject border;
+
+	/// <summary>Two own checkers on the left, one enemy checker on the right and the border beyond it.</summary>
+	GameObject[] StartChapay()
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject mine = Child(scene, "ITEMS-MY");
+		GameObject[] pieces = { Child(mine, "my-1"), Child(mine, "my-2"), Child(Child(scene, "ITEMS-ENEMY"), "enemy-1") };
+		for (int i = 0; i < 3; i++)
+		{
+			pieces[i].transform.position = new Vector3(i < 2 ? -300 : 100, i == 1 ? -200 : 0, 0);
+			pieces[i].AddComponent<SphereCollider>().radius = 30;
+			pieces[i].AddComponent<Rigidbody>().useGravity = false;
+		}
+		border = Child(scene, "BORDER");
+		border.tag = "OBSTACLE";
+		border.AddComponent<BoxCollider>();
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		GameObject dot = Engine.NewPrefab("DOT");
+		StartLevel<GameChapay>(Level, scene, g => g.dotProto = dot);
+		return pieces;
+	}
+
+	/// <summary>Flicks the checker to the right; the physics engine carries each of the others over the border, then stops it.</summary>
+	void Flick(GameObject piece, params GameObject[] outs)
+	{
+		Drag(piece.transform.position, piece.transform.position - new Vector3(300, 0, 0));
+		Assert.Equal(new Vector3(10, 0, 0), piece.GetComponent<Rigidbody>().velocity);
+		foreach (GameObject o in outs)
+		{
+			if (o != piece) Collide(piece, o);
+			o.transform.position = new Vector3(500, 0, 0);
+			Collide(o, border);
+			Engine.Frames(2);
+		}
+		if (piece) piece.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		Engine.RunSeconds(1);
+	}
+
+	[Fact]
+	public void ChapayKnocksTheEnemyOverTheBorderAndWins()
+	{
+		GameObject[] pieces = StartChapay();
+		Flick(pieces[0], pieces[2]);
+		AssertResult("MENU-WIN", 3);
+	}
+
+	[Theory]
+	[InlineData(false, "MENU-WIN", 2)]
+	[InlineData(true, "MENU-FAIL", 0)]
+	public void ChapayOwnCheckerOverTheBorderIsLost(bool loseBoth, string menu, int stars)
+	{
+		GameObject[] pieces = StartChapay();
+		Flick(pieces[0], pieces[0]);
+		Assert.False(pieces[0]);
+		Assert.Equal(1, Find("PROGRESS-FAIL").GetComponent<ProgressBar>().GetCount());
+		Assert.Null(Find("MENU-FAIL"));
+		Flick(pieces[1], loseBoth ? pieces[1] : pieces[2]);
+		AssertResult(menu, stars);
+	}
 }
