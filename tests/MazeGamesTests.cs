@@ -75,6 +75,33 @@ public class MazeGamesTests : GameScene
 		}
 	}
 
+	/// <summary>The arrows from a node (1-based) to node 2, the hub, and from the hub to a node.</summary>
+	GameObject[] ToHub(int node) { return new GameObject[][] { new[] { right }, new GameObject[0], new[] { down }, new[] { left }, new[] { down, left } }[node - 1]; }
+	GameObject[] FromHub(int node) { return new GameObject[][] { new[] { left }, new GameObject[0], new[] { up }, new[] { right }, new[] { right, up } }[node - 1]; }
+
+	void WalkTo(ref int at, int node)
+	{
+		Walk(ToHub(at));
+		Walk(FromHub(node));
+		at = node;
+	}
+
+	/// <summary>Objects with ObjectInfo (a text in Russian) at the given nodes, under a container.</summary>
+	GameObject[] Infos(string container, params int[] nodes)
+	{
+		GameObject parent = Child(scene, container);
+		GameObject[] infos = new GameObject[nodes.Length];
+		for (int i = 0; i < nodes.Length; i++)
+		{
+			infos[i] = Child(parent, container + "-" + (i + 1));
+			infos[i].transform.position = NodeAt[nodes[i] - 1];
+			infos[i].AddComponent<ObjectInfo>().txt_rus = "node " + nodes[i];
+		}
+		return infos;
+	}
+
+	static int NodeOf(string text) { return int.Parse(text.Substring(5)); }
+
 	static float Alpha(GameObject button) { return button.GetComponent<Renderer>().material.color.a; }
 
 	static void AssertResult(string menu, int stars)
@@ -111,5 +138,61 @@ public class MazeGamesTests : GameScene
 		Walk(down, left, up, down, right, up);
 		Assert.Equal(2, Find("PROGRESS").GetComponent<ProgressBar>().GetCount());
 		AssertResult("MENU-WIN", 1);
+	}
+
+	// ---- GameLabirinthCheckPoints ----
+
+	UnityEngine.UI.Text cloudText;
+	Animator dictor;
+
+	GameLabirinthCheckPoints StartCheckPoints()
+	{
+		NewMaze();
+		GameObject[] points = Infos("POINT", 1, 3);
+		GameObject cloud = Child(scene, "CLOUD");
+		cloudText = Child(cloud, "txt").AddComponent<UnityEngine.UI.Text>();
+		Animator cloudAnimator = cloud.AddComponent<Animator>();
+		dictor = Child(scene, "DICTOR").AddComponent<Animator>();
+		ProgressBar progress = Find("PROGRESS").GetComponent<ProgressBar>();
+		GameLabirinthCheckPoints game = StartMaze<GameLabirinthCheckPoints>(g =>
+		{
+			g.points = new System.Collections.Generic.List<ObjectInfo> { points[0].GetComponent<ObjectInfo>(), points[1].GetComponent<ObjectInfo>() };
+			g.textCloud = cloudAnimator;
+			g.dictor = dictor;
+			g.progress = progress;
+			g.audioSuccess = new System.Collections.Generic.List<AudioClip> { AudioClip.Create("yes", 44100, 1, 44100, false) };
+		});
+		Engine.RunSeconds(1.1f);
+		return game;
+	}
+
+	[Fact]
+	public void CheckPointsReachesEachNamedPointAndWins()
+	{
+		StartCheckPoints();
+		int at = 1;
+		WalkTo(ref at, NodeOf(cloudText.text));
+		Engine.RunSeconds(1.1f);
+		WalkTo(ref at, NodeOf(cloudText.text));
+		AssertResult("MENU-WIN", 1);
+	}
+
+	[Fact]
+	public void CheckPointsOtherPointAndTheLastNodeDoNotCount()
+	{
+		StartCheckPoints();
+		int named = NodeOf(cloudText.text), other = 4 - named, at = 1;
+		WalkTo(ref at, 5);
+		WalkTo(ref at, other);
+		ProgressBar progress = Find("PROGRESS").GetComponent<ProgressBar>();
+		Assert.Equal(0, progress.GetCount());
+		Assert.Null(Find("MENU-WIN"));
+		WalkTo(ref at, named);
+		Assert.Equal(1, progress.GetCount());
+		Assert.Null(Find("POINT-" + (named + 1) / 2));
+		Assert.Contains("success", dictor.triggers);
+		Engine.RunSeconds(1.1f);
+		Assert.Equal("node " + other, cloudText.text);
+		Assert.Empty(Engine.exceptions);
 	}
 }
