@@ -133,6 +133,13 @@ public class GameLabirinthDelivery : GameLabirinth {
 
 
 	/// <summary>
+	/// Items are taken only by onTake; the base maze's pick-up on the way would count an item
+	/// as delivered and leave it unrequestable.
+	/// </summary>
+	override protected void Update_This() {
+	}
+
+	/// <summary>
 	/// A negative currItemIndex means the requested item is already carried, so arriving at a node
 	/// tries a delivery; otherwise it tries a pickup.
 	/// </summary>

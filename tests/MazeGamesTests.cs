@@ -24,8 +24,7 @@ public class MazeGamesTests : GameScene
 		GameObject[] buttons = { left = Button(scene, "button-left", -460, -340), right = Button(scene, "button-right", -400, -340),
 			up = Button(scene, "button-up", -340, -340), down = Button(scene, "button-down", -280, -340) };
 		foreach (GameObject b in buttons) b.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-		GameObject items = Child(scene, "ITEMS");
-		for (int i = 0; i < itemNodes.Length; i++) Child(items, "item-" + (i + 1)).transform.position = NodeAt[itemNodes[i] - 1];
+		if (itemNodes.Length > 0) Infos("ITEMS", itemNodes);
 		Bar<ProgressBar>(scene, "PROGRESS");
 	}
 
@@ -193,6 +192,67 @@ public class MazeGamesTests : GameScene
 		Assert.Contains("success", dictor.triggers);
 		Engine.RunSeconds(1.1f);
 		Assert.Equal("node " + other, cloudText.text);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	// ---- GameLabirinthDelivery ----
+
+	GameObject[] targets;
+
+	/// <summary>Items at nodes 3 and 4, the two characters who ask for them at nodes 1 and 5, and the take button.</summary>
+	void StartDelivery()
+	{
+		NewMaze();
+		Infos("ITEMS", 3, 4);
+		targets = Infos("TARGETS", 1, 5);
+		foreach (GameObject t in targets) Text(Child(t, "cloud-text"), "txt");
+		Button(scene, "button-take", 460, -340);
+		GameObject dot = Engine.NewPrefab("DOT");
+		StartMaze<GameLabirinthDelivery>(g =>
+		{
+			g.onGiveItemAudio = AudioClip.Create("thanks", 22050, 1, 44100, false);
+			g.tracePointProto = dot;
+		});
+	}
+
+	/// <summary>The node of the character whose cloud is shown, and the node of the item it names.</summary>
+	int Asker(out int itemNode)
+	{
+		GameObject t = Array.Find(targets, o => ObjBase.findWithNameDeep(o, "cloud-text").activeSelf);
+		itemNode = NodeOf(ObjBase.findWithNameDeep(t, "txt").GetComponent<ObjectText>().Text);
+		return NodeOf(t.GetComponent<ObjectInfo>().txt_rus);
+	}
+
+	[Fact]
+	public void DeliveryBringsEachAskedItemToItsAskerAndWins()
+	{
+		StartDelivery();
+		int at = 1, item;
+		for (int i = 0; i < 2; i++)
+		{
+			int asker = Asker(out item);
+			WalkTo(ref at, item);
+			WalkTo(ref at, asker);
+			Engine.RunSeconds(1.6f);
+		}
+		AssertResult("MENU-WIN", 1);
+	}
+
+	[Fact]
+	public void DeliveryHelpPathWrongItemAndWrongAskerDoNotCount()
+	{
+		StartDelivery();
+		int at = 1, item, asker = Asker(out item);
+		Assert.NotNull(Find("trace-point-11"));
+		Assert.Null(Find("trace-point-12"));
+		WalkTo(ref at, 7 - item);
+		Assert.Equal(NodeAt[6 - item], Find("ITEMS-" + (5 - item)).transform.position);
+		WalkTo(ref at, item);
+		WalkTo(ref at, 6 - asker);
+		ProgressBar progress = Find("PROGRESS").GetComponent<ProgressBar>();
+		Assert.Equal(0, progress.GetCount());
+		WalkTo(ref at, asker);
+		Assert.Equal(1, progress.GetCount());
 		Assert.Empty(Engine.exceptions);
 	}
 }
