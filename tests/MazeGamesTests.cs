@@ -255,4 +255,43 @@ public class MazeGamesTests : GameScene
 		Assert.Equal(1, progress.GetCount());
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GameLabirinthHunters ----
+
+	void StartHunters(int hunters, params int[] itemNodes)
+	{
+		NewMaze(itemNodes);
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		GameObject[] protos = new GameObject[hunters];
+		for (int i = 0; i < hunters; i++) protos[i] = Engine.NewPrefab("HUNTER");
+		StartMaze<GameLabirinthHunters>(g =>
+		{
+			g.hunterProtos = protos;
+			g.hunterSpeed = new Vector2(200, 200);
+		});
+	}
+
+	[Fact]
+	public void HuntersCollectsTheItemAndWinsAtTheLastNode()
+	{
+		StartHunters(0, 3);
+		Walk(right, right, up);
+		Assert.Contains("INCOMPLETE", heard.messages);
+		Assert.Null(Find("MENU-WIN"));
+		Walk(down, left, up, down, right, up);
+		AssertResult("MENU-WIN", 3);
+	}
+
+	[Fact]
+	public void HuntersCatchTheWalkerAsAMistakeUntilFail()
+	{
+		StartHunters(1);
+		Walk(right);
+		ProgressBar lives = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		Assert.True(RunUntil(() => lives.GetCount() < 3, 60));
+		Assert.Equal(2, lives.GetCount());
+		Assert.Null(Find("MENU-FAIL"));
+		Assert.True(RunUntil(() => lives.GetCount() == 0, 120));
+		AssertResult("MENU-FAIL", 0);
+	}
 }
