@@ -28,12 +28,12 @@ public class MazeGamesTests : GameScene
 		Bar<ProgressBar>(scene, "PROGRESS");
 	}
 
-	/// <summary>A walker skin: idle and walk clips, and no start messages (an empty list, as the inspector holds it).</summary>
-	static GameObject Skin(string name)
+	/// <summary>A walker skin: idle and walk clips (or more), and no start messages (an empty list, as the inspector holds it).</summary>
+	static GameObject Skin(string name, GameObject skin = null, int count = 2)
 	{
-		GameObject skin = Engine.NewPrefab(name);
-		AnimationClip[] clips = new AnimationClip[2];
-		for (int i = 0; i < 2; i++)
+		if (skin == null) skin = Engine.NewPrefab(name);
+		AnimationClip[] clips = new AnimationClip[count];
+		for (int i = 0; i < count; i++)
 		{
 			clips[i] = new AnimationClip();
 			clips[i].name = name + i;
@@ -292,6 +292,68 @@ public class MazeGamesTests : GameScene
 		Assert.Equal(2, lives.GetCount());
 		Assert.Null(Find("MENU-FAIL"));
 		Assert.True(RunUntil(() => lives.GetCount() == 0, 120));
+		AssertResult("MENU-FAIL", 0);
+	}
+
+	// ---- GameLabirinthCrane ----
+
+	GameObject take;
+
+	/// <summary>The crane at node 1, items 1 and 2 at nodes 3 and 4, and the place to deliver them (PROGRESS) above node 1.</summary>
+	void StartCrane()
+	{
+		NewMaze(3, 4);
+		Find("PROGRESS").transform.position = new Vector3(-200, 0, 0);
+		GameObject walker = Child(scene, "WALKER");
+		walker.transform.position = NodeAt[0];
+		Child(walker, "CONTAINER");
+		Skin("WALKER", walker, 5);
+		take = Button(scene, "button-take", 460, -340);
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		Bar<ProgressBar>(scene, "SCHEME");
+		GameObject dot = Engine.NewPrefab("DOT");
+		StartLevel<GameLabirinthCrane>(Level, scene, g =>
+		{
+			g.linesNames = Lines;
+			g.walkerSpeed = new Vector2(400, 400);
+			g.tracePointProto = dot;
+			g.onWrongMessage = "WRONG";
+		});
+	}
+
+	void Take()
+	{
+		Tap(take);
+		Engine.RunSeconds(4);
+	}
+
+	[Fact]
+	public void CraneDeliversTheItemsInSchemeOrderAndWins()
+	{
+		StartCrane();
+		Walk(right, up);
+		Take();
+		Assert.Equal(1, Find("PROGRESS").GetComponent<ProgressBar>().GetCount());
+		Walk(down, right);
+		Take();
+		AssertResult("MENU-WIN", 3);
+	}
+
+	[Fact]
+	public void CraneHelpPathAndTakesOutOfOrderOrOfNothingAreMistakesUntilFail()
+	{
+		StartCrane();
+		Assert.NotNull(Find("trace-point-11"));
+		Assert.Null(Find("trace-point-12"));
+		Walk(right, right);
+		Take();
+		Assert.Contains("WRONG", heard.messages);
+		Assert.Equal(NodeAt[3], Find("ITEMS-2").transform.position);
+		Walk(left, left);
+		Take();
+		Assert.Equal(1, Find("PROGRESS-FAIL").GetComponent<ProgressBar>().GetCount());
+		Assert.Null(Find("MENU-FAIL"));
+		Take();
 		AssertResult("MENU-FAIL", 0);
 	}
 }
