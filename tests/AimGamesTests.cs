@@ -75,12 +75,13 @@ public class AimGamesTests : GameScene
 		{
 			targets[i] = Child(loc, "TARGET-" + (i + 1));
 			targets[i].tag = "TARGET";
-			targets[i].transform.position = new Vector3(200 + 200 * i, 0, 0);
+			targets[i].transform.position = new Vector3(200, 160, 0) * (i + 1);
 			targets[i].AddComponent<BoxCollider>().size = new Vector3(60, 60, 10);
 		}
 		obstacle = Child(loc, "WALL");
 		obstacle.tag = "OBSTACLE";
-		obstacle.AddComponent<BoxCollider>();
+		obstacle.transform.position = new Vector3(100, 90, 0);
+		obstacle.AddComponent<BoxCollider>().size = new Vector3(20, 100, 10);
 		Bar<ProgressBar>(scene, "PROGRESS");
 		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
 		GameObject dot = Engine.NewPrefab("DOT");
@@ -99,12 +100,18 @@ public class AimGamesTests : GameScene
 		});
 	}
 
-	/// <summary>Pulls the flyer back down-left so that it flies up-right, and lets it fly a little.</summary>
-	void Launch()
+	/// <summary>
+	/// Pulls the flyer back down-left at full strength, so that it flies up-right on an arc through
+	/// the next target (each 200 right and 160 up from the last); when it meets the object, the
+	/// physics engine reports the contact.
+	/// </summary>
+	void Launch(GameObject meets = null)
 	{
 		Vector3 p = flyer.transform.position;
 		Drag(p, p - new Vector3(150, 150, 0));
-		Engine.Frames(5);
+		if (meets == null) return;
+		Assert.True(RunUntil(() => (flyer.transform.position - meets.transform.position).magnitude < 30, 2));
+		Collide(flyer, meets);
 	}
 
 	[Fact]
@@ -113,8 +120,7 @@ public class AimGamesTests : GameScene
 		StartFly();
 		foreach (GameObject target in targets)
 		{
-			Launch();
-			Collide(flyer, target);
+			Launch(target);
 			Assert.True(RunUntil(() => flyer.transform.parent == target.transform, 5));
 			Engine.RunSeconds(1);
 		}
@@ -124,12 +130,11 @@ public class AimGamesTests : GameScene
 	[Fact]
 	public void FlyCrashesOnFloorAndObstacleUntilFail()
 	{
-		GameFly game = StartFly();
+		StartFly();
 		Launch();
 		Assert.True(RunUntil(() => !flyer.activeSelf, 5));
 		Assert.True(RunUntil(() => flyer.activeSelf, 5));
-		Launch();
-		Collide(flyer, obstacle);
+		Launch(obstacle);
 		Assert.True(RunUntil(() => !flyer.activeSelf, 0.6f));
 		Assert.True(RunUntil(() => flyer.activeSelf, 5));
 		Assert.Equal("START", flyer.transform.parent.name);
@@ -150,7 +155,7 @@ public class AimGamesTests : GameScene
 		for (int i = 1; i <= 3; i++) Child(items, "item-" + i).AddComponent<Rigidbody>();
 		Child(scene, "ITEM-PLACE").transform.position = new Vector3(-50, 0, 0);
 		Child(scene, "TARGET").transform.position = new Vector3(500, 255, 0);
-		Bar<ProgressBar>(scene, "PROGRESS").maxCount = 3;
+		Bar<ProgressBar>(scene, "PROGRESS").maxCount = 3; // GameThrow does not size its bars: the scene does
 		GameObject dot = Engine.NewPrefab("DOT");
 		StartLevel<GameThrow>(Level, scene, g =>
 		{
