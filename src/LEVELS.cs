@@ -626,9 +626,8 @@ public class LEVELS
 
 	/// <summary>
 	/// The order here fixes each set's position, and GetN and GetGameType(int) must map game types
-	/// to these same positions: main 0, tetris 1, puzzle 2, memory 3. The list keeps the arrays it
-	/// held when the type was initialised, so later assignments to levels in CutLevels or
-	/// RestoreLevels do not change what GetLevels, GetLevel or the lookups by id see.
+	/// to these same positions: main 0, tetris 1, puzzle 2, memory 3. CutLevels and RestoreLevels
+	/// put the main array they assign to levels in slot 0, so every lookup sees the cut.
 	/// </summary>
 	private static List<RecordLevel[]>		levels_set					= new List<RecordLevel[]>(){ levels, levels_tetris, levels_puzzle, levels_memory };
 
@@ -746,12 +745,11 @@ public class LEVELS
 	}
 
 	/// <summary>
-	/// Compares ids with string equality. It assumes every entry is non-null, unlike the visual and
-	/// index lookups that skip null entries.
+	/// Compares ids with string equality. Null entries, left by a cut, are skipped.
 	/// </summary>
 	public static RecordLevel GetLevel(string level_id, RecordLevel[] levels) {
 		foreach(RecordLevel level in levels) {
-			if(level.id == level_id) {
+			if(level != null && level.id == level_id) {
 				return level;
 			}
 		}
@@ -781,7 +779,7 @@ public class LEVELS
 	/// </summary>
 	public static RecordLevel GetNextLevel(string level_id, RecordLevel[] levels) {
 		for(int i = 0; i < levels.Length-1; i++) {
-			if(levels[i].id == level_id) {
+			if(levels[i] != null && levels[i].id == level_id) {
 				return levels[i+1];
 			}
 		}
@@ -910,14 +908,14 @@ public class LEVELS
 				levelsBuff 		= levels;
 			}
 
-			// Keeps the full length and leaves the slots from n onward null. This is why the index
-			// and visual lookups, and GetLastLevelIndex, skip null entries. A negative n leaves
-			// every slot null.
+			// Keeps the full length and leaves the slots from n onward null. This is why the
+			// lookups and GetLastLevelIndex skip null entries. A negative n leaves every slot null.
 			levels				= new RecordLevel[levelsBuff.Length];
 
 			for(int i = 0; i < n; i++) {
 				levels[i]		= levelsBuff[i];
 			}
+			levels_set[0]		= levels;
 		}
 	}
 
@@ -928,6 +926,7 @@ public class LEVELS
 	public static void RestoreLevels() {
 		if(levelsBuff != null) {
 			levels				= levelsBuff;
+			levels_set[0]		= levels;
 		}
 	}
 

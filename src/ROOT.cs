@@ -46,9 +46,9 @@ public class ROOT : MonoBehaviour
 	public void MessageManager(string message)
 	{
 		string id = null;
-		// A URL is opened but does not stop the routing, so the switch below still sees the
-		// message.
-		if (message.Contains ("http://") || message.Contains ("https://")) 
+		// An https URL is opened here and an http one by the switch's default below; the routing
+		// goes on, so the switch still sees the message.
+		if (message.Contains ("https://")) 
 		{
 			goToURL (message);
 		}
