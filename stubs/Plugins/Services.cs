@@ -8,7 +8,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>Ads: Has* and Required* answer false, Show* call their callback at once, the banner's visible flag is kept.</summary>
+/// <summary>Ads: Has* and Required* are logged and answer false, Show* call their callback at once, the banner's visible flag is kept.</summary>
 public static class BANNER
 {
 	static bool bannerVisible;
@@ -17,10 +17,17 @@ public static class BANNER
 	public static void RequestRewardedVideo() { Debug.Log("BANNER: rewarded video requested, none loaded"); }
 	public static void CreateAdMob() { Debug.Log("BANNER: AdMob created"); }
 	public static void RequestInterstitial() { Debug.Log("BANNER: interstitial requested, none loaded"); }
-	public static bool HasInterstitial() { return false; }
-	public static bool RequiredInterstitial() { return false; }
-	public static bool HasRewardedVideo() { return false; }
-	public static bool RequiredRewardedVideo() { return false; }
+	public static bool HasInterstitial() { return Asked("HasInterstitial"); }
+	public static bool RequiredInterstitial() { return Asked("RequiredInterstitial"); }
+	public static bool HasRewardedVideo() { return Asked("HasRewardedVideo"); }
+	public static bool RequiredRewardedVideo() { return Asked("RequiredRewardedVideo"); }
+
+	/// <summary>Each question is logged, so a run shows what the game asked; the answer is always no.</summary>
+	static bool Asked(string question)
+	{
+		Debug.Log("BANNER: asked " + question);
+		return false;
+	}
 
 	public static void ShowInterstitial(Action onClosed)
 	{

@@ -77,7 +77,8 @@ namespace UnityEngine
 		}
 
 		public Color color { get; set; }
-		public Texture mainTexture { get; set; }
+		/// <summary>The "_MainTex" property, as in Unity.</summary>
+		public Texture mainTexture { get { object t; properties.TryGetValue("_MainTex", out t); return t as Texture; } set { properties["_MainTex"] = value; } }
 		public void SetFloat(string name, float value) { properties[name] = value; }
 		public void SetTexture(string name, Texture value) { properties[name] = value; }
 	}
