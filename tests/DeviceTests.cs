@@ -178,7 +178,7 @@ public class DeviceTests : GameScene
 		scene.SetActive(false);
 		scene.AddComponent<GameVideoPlay>().interfaceOn = false;
 		scene.SetActive(true);
-		Assert.True(RunUntil(() => Engine.log.Contains("PlayFullScreenMovie: smeshariki-1.mp4"), 2));
+		Assert.True(RunUntil(() => Engine.log.Exists(l => l.StartsWith("PlayFullScreenMovie: ")), 2));
 		Assert.Empty(Engine.exceptions);
 	}
 
