@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
+// Reads the input before the objects that query it in their own Update.
+[DefaultExecutionOrder(-100)]
 public class TouchObjectController : MonoBehaviour {
 	const string TOUCH_MOUSE = "TOUCH_MOUSE";
 	const string TOUCH_FINGER = "TOUCH_FINGER";

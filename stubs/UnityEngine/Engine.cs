@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -88,7 +89,7 @@ namespace UnityEngine
 			Time.deltaTime = frameTime;
 			Time.time = (float)(Time.time + (double)frameTime);
 			RunStarts();
-			foreach (Component c in live.ToArray())
+			foreach (Component c in live.OrderBy(ExecutionOrder).ToArray())
 			{
 				if (c.started && !c.destroyed && ((Behaviour)c).enabledValue && c.owner.activeInHierarchy) Call(c, "Update", null, false);
 			}
@@ -97,6 +98,13 @@ namespace UnityEngine
 			ProcessSceneLoad();
 			Input.EndFrame();
 			live.RemoveAll(c => c.destroyed);
+		}
+
+		/// <summary>Scripts run in their execution order, then in the order they were added.</summary>
+		static int ExecutionOrder(Component c)
+		{
+			DefaultExecutionOrder a = (DefaultExecutionOrder)Attribute.GetCustomAttribute(c.GetType(), typeof(DefaultExecutionOrder));
+			return a == null ? 0 : a.order;
 		}
 
 		/// <summary>Delivers OnApplicationPause to every active object, as a device does when the app goes to the background.</summary>

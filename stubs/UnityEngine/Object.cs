@@ -94,6 +94,14 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 
+	/// <summary>A script's place in the frame's Update order (Unity's Script Execution Order): lower first, 0 by default.</summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute
+	{
+		public DefaultExecutionOrder(int order) { this.order = order; }
+		public int order { get; private set; }
+	}
+
 	/// <summary>
 	/// Instantiate: copies a GameObject tree (or the tree of a component) with its components. Project
 	/// components get the fields Unity serializes (public or [SerializeField], not static, const, readonly or
