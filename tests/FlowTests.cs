@@ -14,8 +14,9 @@ public class FlowTests : GameScene
 		ObjBase.SendMessageUp("DONE");
 		GameObject win = OpenedMenu("MENU-WIN");
 		Assert.Equal(3, ACCOUNT.GetStars("scene-0A"));
-		Tap(ObjBase.findWithNameDeep(win, "button-next"));
+		Tap(In(win, "button-next"));
 		Assert.True(RunUntil(() => Application.loadedLevelName == "scene-1", 10));
+		Assert.Contains("PlayFullScreenMovie: video-0.mp4", Engine.log);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -42,6 +43,7 @@ public class FlowTests : GameScene
 		Tap(In(fail, "button-replay"));
 		Assert.True(RunUntil(() => loaded.Count > 0, 10));
 		Assert.Equal(new[] { "scene-0A" }, loaded);
+		Assert.DoesNotContain("PlayFullScreenMovie: video-0.mp4", Engine.log);
 		Assert.Empty(Engine.exceptions);
 	}
 

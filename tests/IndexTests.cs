@@ -12,7 +12,7 @@ public class IndexTests : GameScene
 	/// pages 1363 apart), the arrows, the other-apps and buy buttons; the item prefab with its
 	/// picture, texts, stars and collider.
 	/// </summary>
-	GameIndex StartIndex(GameType type, int count)
+	void StartIndex(GameType type, int count)
 	{
 		GameObject scene = new GameObject("INDEX");
 		scene.SetActive(false);
@@ -41,7 +41,6 @@ public class IndexTests : GameScene
 		index.gameType = type;
 		scene.SetActive(true);
 		Engine.RunSeconds(1.5f);
-		return index;
 	}
 
 	GameObject Item(int i) { return items.transform.GetChild(i).gameObject; }
@@ -74,22 +73,23 @@ public class IndexTests : GameScene
 	}
 
 	[Fact]
-	public void ALevelOpensOnceThePreviousHasAStarAndShowsItsStars()
+	public void ALevelOpensOnceThePreviousHasAStarAndASlotPastTheSetShowsLocked()
 	{
-		ACCOUNT.AddResults("scene-0A", 2);
-		ACCOUNT.AddResults("scene-1", 0);
-		StartIndex(GameType.MAIN, 24);
+		ACCOUNT.AddResults("scene-puzzle-1", 2);
+		ACCOUNT.AddResults("scene-puzzle-2", 0);
+		StartIndex(GameType.PUZZLE, 8);
 		Assert.Equal("3", In(Item(2), "txt-number").GetComponent<ObjectText>().TextRus);
 		Assert.Equal(new[] { true, true, false }, new[] { 1, 2, 3 }.Select(i => In(Item(0), "star-" + i).activeSelf));
 		Assert.True(Item(1).GetComponent<Collider>().enabled);
 		Assert.False(Item(2).GetComponent<Collider>().enabled);
 		Assert.NotNull(Item(1).GetComponent<ObjectScale>());
+		Assert.Equal(new[] { false, true }, new[] { In(Item(5), "pic").activeSelf, In(Item(5), "txt-locked").activeSelf });
 
 		Tap(Item(2));
 		Engine.RunSeconds(2);
 		Assert.Equal("", Application.loadedLevelName);
 		Tap(Item(1));
-		Assert.True(RunUntil(() => Application.loadedLevelName == "scene-1", 5));
+		Assert.True(RunUntil(() => Application.loadedLevelName == "scene-puzzle-2", 5));
 		Assert.Empty(Engine.exceptions);
 	}
 
