@@ -65,7 +65,7 @@ public class ObjectFall : TouchObject {
 			}
 			
 			if (killOutside) {
-				Vector2 pos = Camera.main.WorldToScreenPoint(transform.position);
+				Vector2 pos = Camera.main.WorldToScreenPoint(transform.position) - new Vector3(Screen.width/2, Screen.height/2, 0);
 				// Removal needs both coordinates past half the screen size.
 				if (Mathf.Abs(pos.x) > Screen.width/2 && Mathf.Abs(pos.y) > Screen.height/2) {
 					Delete();

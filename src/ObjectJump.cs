@@ -163,7 +163,7 @@ public class ObjectJump : TouchObject
         }
         if (message == messageToStop)
         {
-            StopJump();
+            stopJump = true;
         }
 	}
 	
