@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class HelpersTests : ComponentScene
+public class HelpersTests : MotionScene
 {
 	[Fact]
 	public void RandomizerDrawsEveryValueOnceBeforeRefilling()

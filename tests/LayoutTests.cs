@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class LayoutTests : ComponentScene
+public class LayoutTests : MotionScene
 {
 	[Fact]
 	public void FitToScreenStretchesSpritesAndObjectsToTheScreen()

@@ -4,15 +4,15 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A level's scene without its game: Root (which routes the designer messages), a camera of one
+/// A level's scene without its game (for the motion, layout and helper tests): Root (which routes the designer messages), a camera of one
 /// world unit a pixel, a button (the scene's TouchObjects start the touch controller) and a log of
 /// the messages that reach the scene's objects.
 /// </summary>
-public abstract class ComponentScene : GameScene, IDisposable
+public abstract class MotionScene : GameScene, IDisposable
 {
 	protected readonly List<string> messages = new List<string>();
 
-	protected ComponentScene()
+	protected MotionScene()
 	{
 		ObjBase.initROOT();
 		ObjBase.Root.AddComponent<MessageLog>().log = messages;
@@ -71,25 +71,32 @@ public abstract class ComponentScene : GameScene, IDisposable
 		Assert.True(Mathf.Abs(expected - actual) <= tolerance, "expected " + expected + ", was " + actual);
 	}
 
+	/// <summary>The angle of the object's rotation from none at all, in degrees.</summary>
+	protected static float Turned(GameObject go)
+	{
+		return Quaternion.Angle(Quaternion.AngleAxis(0, Vector3.forward), go.transform.rotation);
+	}
+
 	protected static float AngleZ(GameObject go)
 	{
 		float z = go.transform.eulerAngles.z;
 		return z > 180 ? z - 360 : z;
 	}
-}
 
-/// <summary>Stands for the scene's other objects: records every designer message broadcast down.</summary>
-public class MessageLog : ObjBase
-{
-	public List<string> log;
-
-	protected override void CatchMessage(string message)
+	/// <summary>Stands for the scene's other objects: records every designer message broadcast down.</summary>
+	public class MessageLog : ObjBase
 	{
-		log.Add(message);
+		public List<string> log;
+
+		protected override void CatchMessage(string message)
+		{
+			log.Add(message);
+		}
 	}
 }
 
-public class MotionTests : ComponentScene
+
+public class MotionTests : MotionScene
 {
 	[Fact]
 	public void AcceleratedMovesByTiltAndReportsLeavingTheScreenOnce()
@@ -150,9 +157,10 @@ public class MotionTests : ComponentScene
 	public void TravelerWandersWithinItsAreaAndSpeedsUpItsAnimation()
 	{
 		GameObject go = Obj("bug", 50, 50);
-		Animation anim = go.AddComponent<Animation>();
-		anim.clip = new AnimationClip { name = "walk", length = 1 };
+		Animation anim = Add<Animation>(go, a => a.clip = new AnimationClip { name = "walk", length = 1 });
 		Add<ObjectTraveler>(go, t => { t.travelSize = new Vector2(200, 100); t.startOnAwake = true; t.travelPause = 0.2f; t.goAnimationRate = 2; t.rotateToGo = false; });
+		Engine.Frame();
+		Assert.Equal(2, anim["walk"].speed);
 		HashSet<Vector3> seen = new HashSet<Vector3>();
 		for (int i = 0; i < 300; i++)
 		{
@@ -310,7 +318,7 @@ public class MotionTests : ComponentScene
 			Engine.RunSeconds(0.6f);
 		}
 		Assert.Contains("ROUND", messages);
-		Near(0, Quaternion.Angle(Quaternion.AngleAxis(0, Vector3.forward), go.transform.rotation), 0.1f);
+		Near(0, Turned(go), 0.1f);
 		Assert.False(go.GetComponent<Collider>().enabled);
 	}
 
@@ -322,9 +330,9 @@ public class MotionTests : ComponentScene
 		Engine.Frame();
 		ObjBase.SendMessageUp("SPIN");
 		Engine.RunSeconds(0.5f);
-		Near(180, Quaternion.Angle(Quaternion.AngleAxis(0, Vector3.forward), go.transform.rotation), 10);
+		Near(180, Turned(go), 10);
 		Engine.RunSeconds(0.6f);
-		Near(0, Quaternion.Angle(Quaternion.AngleAxis(0, Vector3.forward), go.transform.rotation), 0.1f);
+		Near(0, Turned(go), 0.1f);
 	}
 
 	[Fact]
@@ -542,7 +550,7 @@ public class MotionTests : ComponentScene
 	public void TravelerOnlyGoesOnTapWithoutPauseAndFacesItsWay()
 	{
 		GameObject go = Obj("fish", 0, 0, 1000);
-		go.AddComponent<Animation>().clip = new AnimationClip { name = "swim", length = 1 };
+		Add<Animation>(go, a => a.clip = new AnimationClip { name = "swim", length = 1 });
 		Add<ObjectTraveler>(go, t => { t.travelSize = new Vector2(400, 400); t.travelPause = -1; });
 		Engine.Frame();
 		Vector3 from = go.transform.localPosition;
