@@ -66,4 +66,101 @@ public class CatchGamesTests : GameScene
 		}
 		AssertResult(stars, menu);
 	}
+
+	// GameItemsCatch: items fly down past the CATCHER, which the Jumper moves with button-left/right.
+
+	GameObject catcher;
+
+	void ItemsCatch()
+	{
+		Bars("PROGRESS", "PROGRESS-FAIL");
+		Child(Child(scene, "ITEMS"), "apple").AddComponent<BoxCollider>().transform.localPosition = new Vector3(0, 300, 0);
+		catcher = Child(scene, "CATCHER");
+		catcher.transform.localPosition = new Vector3(-100, -200, 0);
+		catcher.AddComponent<GameItemsCatch_Jumper>();
+		Button(scene, "button-left", -400, -300);
+		Button(scene, "button-right", 400, -300);
+		scene.AddComponent<Heard>();
+		StartLevel<GameItemsCatch>("scene-1", scene, g =>
+		{
+			g.flyAxis = new Vector2(0, -1);
+			g.countMax = 2;
+			g.onCatchAudios = g.onLostAudios = new AudioClip[1];
+			g.onCatchMessage = "Caught";
+			g.onLostMessage = "Lost";
+		});
+	}
+
+	/// <summary>The physics engine's part: the falling item touches the catcher where they meet.</summary>
+	void CatchItem()
+	{
+		GameObject item = null;
+		Assert.True(RunUntil(() => (item = Find("apple(Clone)")) != null && (item.transform.position - catcher.transform.position).magnitude < 30));
+		catcher.SendMessage("OnCollisionEnter", new Collision(item.GetComponent<Collider>(), null));
+		Engine.Frame();
+	}
+
+	void MissItem()
+	{
+		ProgressBar bar = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		float left = bar.GetCount();
+		Assert.True(RunUntil(() => bar.GetCount() < left || Find("MENU-FAIL") != null));
+	}
+
+	[Fact]
+	public void ItemsCatchWinsWhenTheJumperCatchesCountMax()
+	{
+		ItemsCatch();
+		Tap(Find("button-right"));
+		Engine.RunSeconds(1.1f);
+		Assert.Equal(0, catcher.transform.position.x, 3);
+		CatchItem();
+		CatchItem();
+		AssertResult(3, "MENU-WIN");
+		Assert.Single(scene.GetComponent<Heard>().got, "Caught");
+	}
+
+	/// <summary>A level never won allows one miss more (failCountMax 3 + 1).</summary>
+	[Theory]
+	[InlineData(0, 1, 2, "MENU-WIN")]
+	[InlineData(0, 3, 1, "MENU-WIN")]
+	[InlineData(0, 4, 0, "MENU-FAIL")]
+	[InlineData(1, 3, 1, "MENU-FAIL")]
+	public void ItemsCatchMissesCostStarsUpToTheLimit(int savedStars, int misses, int stars, string menu)
+	{
+		if (savedStars > 0) ACCOUNT.AddResults("scene-1", savedStars);
+		ItemsCatch();
+		for (int i = 0; i < misses; i++) MissItem();
+		if (menu == "MENU-WIN")
+		{
+			Tap(Find("button-right"));
+			CatchItem();
+			CatchItem();
+		}
+		AssertResult(stars, menu);
+		Assert.Contains("Lost", scene.GetComponent<Heard>().got);
+	}
+
+	/// <summary>Three fails in a row slow the items down: the second item takes longer to reach the catcher.</summary>
+	[Theory]
+	[InlineData(0, 1.2f, 1.75f)]
+	[InlineData(3, 1.75f, 2.1f)]
+	public void ItemsCatchFailsInARowSlowTheItems(int fails, float min, float max)
+	{
+		for (int i = 0; i < fails; i++) ACCOUNT.AddResults("scene-1", 0);
+		ItemsCatch();
+		Tap(Find("button-right"));
+		CatchItem();
+		Assert.True(RunUntil(() => Find("apple(Clone)") != null));
+		float launched = Time.time;
+		CatchItem();
+		Assert.InRange(Time.time - launched, min, max);
+	}
+}
+
+/// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
+public class Heard : MonoBehaviour
+{
+	public readonly List<string> got = new List<string>();
+	void CatchMessage(string message) { got.Add(message); }
 }
