@@ -156,6 +156,79 @@ public class CatchGamesTests : GameScene
 		CatchItem();
 		Assert.InRange(Time.time - launched, min, max);
 	}
+
+	// GameCatchMulti: a row of three catchers shifts right and wraps; each toy lands on a point and must
+	// meet the catcher of its own index. The hint marks that catcher, the pointer the point.
+
+	static AudioClip Clip(string name) { return AudioClip.Create(name, 100, 1, 1000, false); }
+
+	static int Crosses()
+	{
+		int n = 0;
+		foreach (Transform t in Object.FindObjectsOfType(typeof(Transform))) if (t.name.StartsWith("SPR-icon-close")) n++;
+		return n;
+	}
+
+	void CatchMulti()
+	{
+		string[] catchers = new string[3], bars = new string[3];
+		GameObject points = Child(scene, "POINTS"), toys = Child(scene, "TOYS");
+		for (int i = 0; i < 3; i++)
+		{
+			Child(points, "point-" + i).transform.localPosition = new Vector3(-200 + 200 * i, -200, 0);
+			Child(toys, "toy-" + i).transform.localPosition = new Vector3(-300, 300, 0);
+			ObjectAnimationPlayer catcher = Child(scene, catchers[i] = "catcher-" + i).AddComponent<ObjectAnimationPlayer>();
+			catcher.clips = new AnimationClip[0];
+			catcher.messagesToStart = new string[0];
+			GameObject bar = Child(scene, bars[i] = "bar-" + i);
+			bar.transform.localPosition = new Vector3(-200 + 200 * i, 350, 0);
+			for (int j = 0; j < 2; j++) Child(bar, "slot-" + j);
+			bar.AddComponent<ProgressBarAssembled>();
+		}
+		Bars("PROGRESS");
+		Button(scene, "button-right", 400, -300);
+		StartLevel<GameCatchMulti>("scene-1", scene, g =>
+		{
+			g.catchersNames = catchers;
+			g.catchersProgress = bars;
+			g.pointerProto = Engine.NewPrefab("pointer");
+			g.catcherPointerProto = Engine.NewPrefab("hint");
+			g.onCatchAudio = Clip("catch");
+			g.onLostAudio = Clip("lost");
+		});
+	}
+
+	/// <summary>Lets the first toys fall where they will, then keeps the hinted catcher under the pointer.</summary>
+	void PlayCatchMulti(int misses)
+	{
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 200)
+		{
+			Engine.Frame();
+			GameObject pointer = Find("pointer(Clone)"), hint = Find("hint(Clone)");
+			if (Crosses() >= misses && pointer != null && Mathf.Abs(hint.transform.position.x - pointer.transform.position.x) > 1) Tap(Find("button-right"));
+		}
+	}
+
+	[Fact]
+	public void CatchMultiWinsWhenEveryToyMeetsItsCatcher()
+	{
+		CatchMulti();
+		PlayCatchMulti(0);
+		AssertResult(3, "MENU-WIN");
+	}
+
+	/// <summary>A miss is crossed out on PROGRESS and still uses up its round; the fifth fails.</summary>
+	[Theory]
+	[InlineData(1, 2, "MENU-WIN")]
+	[InlineData(4, 1, "MENU-WIN")]
+	[InlineData(5, 0, "MENU-FAIL")]
+	public void CatchMultiMissesCostStarsAndFiveFail(int misses, int stars, string menu)
+	{
+		CatchMulti();
+		PlayCatchMulti(misses);
+		Assert.Equal(misses, Crosses());
+		AssertResult(stars, menu);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
