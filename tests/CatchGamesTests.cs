@@ -229,6 +229,88 @@ public class CatchGamesTests : GameScene
 		Assert.Equal(misses, Crosses());
 		AssertResult(stars, menu);
 	}
+
+	// GameCatchSishki: SOVA walks its BAG between the two stops under the ITEM-tagged cones; the
+	// test plays each item's clip, which drops its child from y 300 to -400 in 2 s.
+
+	readonly Dictionary<GameObject, float> falls = new Dictionary<GameObject, float>();
+
+	static Animation Clip2s(GameObject go)
+	{
+		Animation anim = go.AddComponent<Animation>();
+		anim.clip = new AnimationClip { name = "fall", length = 2 };
+		anim.AddClip(anim.clip, "fall");
+		return anim;
+	}
+
+	void Sishki()
+	{
+		GameObject items = Child(scene, "SHISHKI");
+		foreach (float x in new float[] { -200, 200, 0 })
+		{
+			GameObject item = Child(items, "item-" + (x + 200));
+			item.transform.localPosition = new Vector3(x, 0, 0);
+			Child(item, "cone").tag = x == 0 ? "Untagged" : "ITEM";
+			Clip2s(item);
+		}
+		GameObject sova = Child(scene, "SOVA");
+		sova.transform.localPosition = new Vector3(0, -200, 0);
+		Child(sova, "BAG");
+		Clip2s(sova);
+		sova.AddComponent<ObjectAnimator>();
+		Child(scene, "arrow");
+		Child(scene, "cross");
+		Bars("PROGRESS", "PROGRESS-FAIL");
+		Button(scene, "button-left", -400, -300);
+		Button(scene, "button-right", 400, -300);
+		StartLevel<GameCatchSishki>("scene-1", scene, g => g.maxCount = 3);
+	}
+
+	/// <summary>
+	/// Plays the cones' clips and walks the bag to the lowest falling ITEM cone until the misses
+	/// shown on PROGRESS-FAIL reach the given number, and away from it before.
+	/// </summary>
+	void PlaySishki(int misses)
+	{
+		ProgressBar fails = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		GameObject sova = Find("SOVA");
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 200)
+		{
+			Engine.Frame();
+			GameObject lowest = null;
+			foreach (GameObject item in ObjBase.GetChilds(scene, "SHISHKI"))
+			{
+				Transform cone = item.transform.GetChild(0);
+				if (!item.activeSelf || !item.GetComponent<Animation>().isPlaying) { falls.Remove(item); continue; }
+				if (!falls.ContainsKey(item)) falls[item] = Time.time;
+				cone.localPosition = new Vector3(0, 300 - 350 * (Time.time - falls[item]), 0);
+				if (cone.tag == "ITEM" && cone.position.y > -300 && (lowest == null || cone.position.y < lowest.transform.position.y)) lowest = cone.gameObject;
+			}
+			if (lowest == null || sova.GetComponent<iTween>() != null) continue;
+			bool under = Mathf.Abs(lowest.transform.position.x - sova.transform.position.x) < 1;
+			if (under != (5 - fails.GetCount() >= misses)) Tap(Find(sova.transform.position.x < 0 ? "button-right" : "button-left"));
+		}
+	}
+
+	[Fact]
+	public void SishkiWinsWhenTheBagCatchesMaxCountCones()
+	{
+		Sishki();
+		PlaySishki(0);
+		AssertResult(3, "MENU-WIN");
+	}
+
+	/// <summary>A missed ITEM cone is a mistake; an untagged one is not; the fifth mistake fails.</summary>
+	[Theory]
+	[InlineData(1, 2, "MENU-WIN")]
+	[InlineData(5, 0, "MENU-FAIL")]
+	public void SishkiMissedConesCostStarsAndFiveFail(int misses, int stars, string menu)
+	{
+		Sishki();
+		PlaySishki(misses);
+		Assert.Equal(5 - misses, Find("PROGRESS-FAIL").GetComponent<ProgressBar>().GetCount());
+		AssertResult(stars, menu);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
