@@ -311,6 +311,58 @@ public class CatchGamesTests : GameScene
 		Assert.Equal(5 - misses, Find("PROGRESS-FAIL").GetComponent<ProgressBar>().GetCount());
 		AssertResult(stars, menu);
 	}
+
+	// GameItemsCollect: five ITEMS sleep, light up (yellow to red), then fall; a tap collects a lit one.
+
+	void ItemsCollect()
+	{
+		GameObject items = Child(scene, "ITEMS");
+		for (int i = 0; i < 5; i++)
+		{
+			GameObject item = Child(items, "item-" + i);
+			item.transform.localPosition = new Vector3(-300 + 150 * i, 0, 0);
+			item.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		}
+		Bars("PROGRESS", "PROGRESS-FAIL");
+		StartLevel<GameItemsCollect>("scene-1", scene, g => g.onTakeSound = new AudioClip[1]);
+	}
+
+	/// <summary>Lets the first items that light up fall, and taps every later one as it lights up.</summary>
+	void PlayItemsCollect(int misses)
+	{
+		List<GameObject> seen = new List<GameObject>();
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 100)
+		{
+			Engine.Frame();
+			foreach (GameObject item in ObjBase.GetChilds(scene, "ITEMS") ?? new GameObject[0])
+			{
+				if (seen.Contains(item) || item.GetComponent<Renderer>().material.color.g == Color.yellow.g) continue;
+				seen.Add(item);
+				if (seen.Count > misses) Tap(item);
+			}
+		}
+	}
+
+	[Fact]
+	public void ItemsCollectWinsWhenEveryItemIsTappedOnceLit()
+	{
+		ItemsCollect();
+		PlayItemsCollect(0);
+		AssertResult(3, "MENU-WIN");
+	}
+
+	/// <summary>A fallen item is crossed out and costs a star; all five fallen fail.</summary>
+	[Theory]
+	[InlineData(1, 2, "MENU-WIN")]
+	[InlineData(4, 1, "MENU-WIN")]
+	[InlineData(5, 0, "MENU-FAIL")]
+	public void ItemsCollectFallenItemsCostStarsAndFiveFail(int misses, int stars, string menu)
+	{
+		ItemsCollect();
+		PlayItemsCollect(misses);
+		Assert.Equal(misses, Crosses());
+		AssertResult(stars, menu);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
