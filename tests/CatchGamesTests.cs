@@ -363,6 +363,67 @@ public class CatchGamesTests : GameScene
 		Assert.Equal(misses, Crosses());
 		AssertResult(stars, menu);
 	}
+
+	// GameStonefall: stones fall straight down onto three places; the WALKER steps between them.
+
+	void Stonefall()
+	{
+		GameObject stones = Child(scene, "ITEMS"), explosions = Child(scene, "EXPLOSIONS");
+		for (int i = 0; i < 2; i++)
+		{
+			Child(stones, "stone-" + i).SetActive(false);
+			Child(explosions, "explosion-" + i).AddComponent<ObjectExplosion>();
+		}
+		Clip2s(Child(scene, "WALKER"));
+		Bars("PROGRESS", "PROGRESS-FAIL");
+		Button(scene, "button-left", -400, -300);
+		Button(scene, "button-right", 400, -300);
+		scene.AddComponent<Heard>();
+		StartLevel<GameStonefall>("scene-1", scene, g =>
+		{
+			g.sourcePoints = new[] { new Vector2(-200, 300), new Vector2(0, 300), new Vector2(200, 300) };
+			g.placePoints = new[] { new Vector2(-200, -200), new Vector2(0, -200), new Vector2(200, -200) };
+			g.countMax = 6;
+			g.onWrongMessage = "Wrong";
+		});
+	}
+
+	/// <summary>Steps under the first stones until PROGRESS-FAIL shows the given hits, and away from the later ones.</summary>
+	void PlayStonefall(int hits)
+	{
+		ProgressBar fails = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		GameObject walker = Find("WALKER");
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 100)
+		{
+			Engine.Frame();
+			GameObject stone = Find("stone-0") ?? Find("stone-1");
+			if (stone == null || walker.GetComponent<iTween>() != null) continue;
+			float x = walker.transform.position.x, dx = stone.transform.position.x - x;
+			bool hit = 5 - fails.GetCount() < hits;
+			if (hit != (Mathf.Abs(dx) < 1)) Tap(Find((hit ? dx > 0 : x <= 0) ? "button-right" : "button-left"));
+		}
+	}
+
+	[Fact]
+	public void StonefallWinsWhenTheWalkerDodgesCountMaxStones()
+	{
+		Stonefall();
+		PlayStonefall(0);
+		AssertResult(3, "MENU-WIN");
+		Assert.DoesNotContain("Wrong", scene.GetComponent<Heard>().got);
+	}
+
+	/// <summary>A stone that lands on the walker is a mistake and sends onWrongMessage; the fifth fails.</summary>
+	[Theory]
+	[InlineData(1, 2, "MENU-WIN")]
+	[InlineData(5, 0, "MENU-FAIL")]
+	public void StonefallHitsCostStarsAndFiveFail(int hits, int stars, string menu)
+	{
+		Stonefall();
+		PlayStonefall(hits);
+		AssertResult(stars, menu);
+		Assert.Equal(hits, scene.GetComponent<Heard>().got.FindAll(m => m == "Wrong").Count);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
