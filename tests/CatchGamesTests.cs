@@ -424,6 +424,73 @@ public class CatchGamesTests : GameScene
 		AssertResult(stars, menu);
 		Assert.Equal(hits, scene.GetComponent<Heard>().got.FindAll(m => m == "Wrong").Count);
 	}
+
+	// GameDefence: aliens come from two places and walk to the person; a tap flings one away.
+
+	void Defence()
+	{
+		GameObject places = Child(scene, "PLACES");
+		Child(places, "place-0").transform.localPosition = new Vector3(-400, 200, 0);
+		Child(places, "place-1").transform.localPosition = new Vector3(400, 200, 0);
+		Animator person = Child(scene, "person").AddComponent<Animator>();
+		person.transform.localPosition = new Vector3(0, -200, 0);
+		GameObject alien = Engine.NewPrefab("alien");
+		alien.AddComponent<BoxCollider>().size = new Vector3(80, 80, 1);
+		ProgressBar progress = Bar<ProgressBar>(scene, "PROGRESS");
+		StartLevel<GameDefence>("scene-1", scene, g =>
+		{
+			g.progress = progress;
+			g.persons = new List<Animator> { person };
+			g.alienProto = alien;
+			g.aliensPlaces = places;
+			g.gameTime = 20;
+			g.alienOutSounds = new List<AudioClip> { Clip("out") };
+			g.personsDamageSounds = new List<AudioClip> { Clip("ouch") };
+		});
+	}
+
+	/// <summary>
+	/// Lets the aliens attack until the life on the interface circle drops to defendAt, then taps
+	/// each one, again if it is still there after its 0.5 s flight out (another one was on top).
+	/// </summary>
+	void PlayDefence(float defendAt)
+	{
+		ProgressBar life = Find("PROGRESS-CIRCLE").GetComponent<ProgressBar>();
+		Dictionary<GameObject, float> tapped = new Dictionary<GameObject, float>();
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 100)
+		{
+			Engine.Frame();
+			if (life.GetCount() > defendAt) continue;
+			foreach (GameObject alien in ObjBase.GetChilds(scene))
+			{
+				if (alien.name != "alien(Clone)" || !alien.activeInHierarchy || tapped.ContainsKey(alien) && Time.time - tapped[alien] < 0.6f) continue;
+				tapped[alien] = Time.time;
+				Tap(alien);
+			}
+		}
+	}
+
+	[Fact]
+	public void DefenceWinsWhenThePersonSurvivesGameTime()
+	{
+		Defence();
+		PlayDefence(100);
+		AssertResult(3, "MENU-WIN");
+		Assert.Empty(Find("person").GetComponent<Animator>().triggers.FindAll(t => t == "alarm"));
+	}
+
+	/// <summary>Attacking aliens drain life: half or more left gives 2 stars, any left 1, none fails.</summary>
+	[Theory]
+	[InlineData(80, 2, "MENU-WIN")]
+	[InlineData(40, 1, "MENU-WIN")]
+	[InlineData(0, 0, "MENU-FAIL")]
+	public void DefenceAttacksDrainLifeToStarsOrFail(float defendAt, int stars, string menu)
+	{
+		Defence();
+		PlayDefence(defendAt);
+		AssertResult(stars, menu);
+		Assert.Contains("alarm", Find("person").GetComponent<Animator>().triggers);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
