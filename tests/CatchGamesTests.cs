@@ -491,6 +491,69 @@ public class CatchGamesTests : GameScene
 		AssertResult(stars, menu);
 		Assert.Contains("alarm", Find("person").GetComponent<Animator>().triggers);
 	}
+
+	// GameArcPlants: plants travel from left to right; some carry a growing OBSTACLE weed to tap.
+
+	void ArcPlants()
+	{
+		GameObject plant = Child(Child(scene, "ARC"), "plant");
+		GameObject weed = Child(plant, "weed");
+		weed.tag = "OBSTACLE";
+		weed.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+		Animator person = Child(scene, "person").AddComponent<Animator>();
+		person.transform.localPosition = new Vector3(0, -200, 0);
+		ProgressBar progress = Bar<ProgressBar>(scene, "PROGRESS"), fails = Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		StartLevel<GameArcPlants>("scene-1", scene, g =>
+		{
+			g.gameTime = 20;
+			g.persons = new List<Animator> { person };
+			g.progress = progress;
+			g.progressFail = fails;
+			g.protos = new List<GameObject> { plant };
+			g.posFrom = new Vector3(-400, 0, 0);
+			g.posTo = new Vector3(400, 0, 0);
+			g.scaleFrom = g.scaleTo = Vector3.one;
+			g.catchAudio = new List<AudioClip> { Clip("catch") };
+			g.failAudio = new List<AudioClip> { Clip("fail") };
+		});
+	}
+
+	/// <summary>Lets the first weeds grow past their catch time, and taps each later one once it is half grown.</summary>
+	void PlayArcPlants(int misses)
+	{
+		List<GameObject> seen = new List<GameObject>();
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 100)
+		{
+			Engine.Frame();
+			foreach (GameObject weed in GameObject.FindGameObjectsWithTag("OBSTACLE"))
+			{
+				if (seen.Contains(weed) || weed.GetComponent<TouchObject>() == null || weed.transform.localScale.x < 0.5f) continue;
+				seen.Add(weed);
+				if (seen.Count > misses) Tap(weed);
+			}
+		}
+	}
+
+	[Fact]
+	public void ArcPlantsWinsWhenEveryWeedIsTappedInTime()
+	{
+		ArcPlants();
+		PlayArcPlants(0);
+		AssertResult(3, "MENU-WIN");
+		Assert.Contains("up-left", Find("person").GetComponent<Animator>().triggers);
+	}
+
+	/// <summary>A weed left past obstacleCatchTime is a mistake; the fifth fails before the game time ends.</summary>
+	[Theory]
+	[InlineData(1, 2, "MENU-WIN")]
+	[InlineData(5, 0, "MENU-FAIL")]
+	public void ArcPlantsMissedWeedsCostStarsAndFiveFail(int misses, int stars, string menu)
+	{
+		ArcPlants();
+		PlayArcPlants(misses);
+		AssertResult(stars, menu);
+		Assert.Equal(misses, Find("person").GetComponent<Animator>().triggers.FindAll(t => t == "fail").Count);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
