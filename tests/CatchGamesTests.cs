@@ -554,6 +554,85 @@ public class CatchGamesTests : GameScene
 		AssertResult(stars, menu);
 		Assert.Equal(misses, Find("person").GetComponent<Animator>().triggers.FindAll(t => t == "fail").Count);
 	}
+
+	// GameCraftDive: plants grow in three PLANTS slots one at a time; PLAYER steps to the growing
+	// one and takes it (button-take) before it withers; the fish (OBSTACLE) bumps the body.
+
+	void CraftDive()
+	{
+		GameObject plants = Child(scene, "PLANTS");
+		for (int i = 0; i < 3; i++) Child(plants, "plant-" + i).transform.localPosition = new Vector3(-200 + 200 * i, -100, 0);
+		GameObject player = Child(scene, "PLAYER");
+		player.transform.localPosition = new Vector3(0, -200, 0);
+		Child(player, "body");
+		Child(scene, "fish").tag = "OBSTACLE";
+		Find("fish").transform.localPosition = new Vector3(0, 300, 0);
+		Bars("PROGRESS", "PROGRESS-FAIL");
+		foreach (string name in new[] { "button-left", "button-right", "button-take" }) Button(scene, name, name == "button-left" ? -400 : name == "button-take" ? 0 : 400, -330);
+		GameObject splash = Engine.NewPrefab("splash");
+		splash.AddComponent<ObjectExplosion>();
+		StartLevel<GameCraftDive>("scene-1", scene, g =>
+		{
+			g.maxCount = 6;
+			g.clipTake = new AnimationClip { name = "take", length = 0.4f };
+			g.waterSplashProto = splash;
+		});
+	}
+
+	/// <summary>
+	/// Lets the first plants wither and brings the fish onto the body the given number of times,
+	/// a second apart; takes every later plant as it grows.
+	/// </summary>
+	void PlayCraftDive(int lost, int bumps)
+	{
+		GameObject player = Find("PLAYER"), fish = Find("fish");
+		List<GameObject> grown = new List<GameObject>();
+		int appeared = 0;
+		float lastBump = 0;
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 100)
+		{
+			Engine.Frame();
+			if (bumps > 0 && Time.time - lastBump > 1.1f)
+			{
+				fish.transform.position = Find("body").transform.position;
+				Engine.Frame();
+				fish.transform.position = new Vector3(0, 300, 0);
+				bumps--;
+				lastBump = Time.time;
+			}
+			foreach (GameObject plant in ObjBase.GetChilds(scene, "PLANTS"))
+			{
+				if (plant.transform.localScale.x == 0) grown.Remove(plant);
+				else if (!grown.Contains(plant)) { grown.Add(plant); appeared++; }
+			}
+			if (grown.Count == 0 || appeared <= lost || player.GetComponent<iTween>() != null) continue;
+			float dx = grown[grown.Count - 1].transform.position.x - player.transform.position.x;
+			Tap(Find(Mathf.Abs(dx) < 1 ? "button-take" : dx > 0 ? "button-right" : "button-left"));
+		}
+	}
+
+	[Fact]
+	public void CraftDiveWinsWhenThePlayerTakesMaxCountPlants()
+	{
+		CraftDive();
+		PlayCraftDive(0, 0);
+		AssertResult(3, "MENU-WIN");
+		Assert.Equal(0, Crosses());
+	}
+
+	/// <summary>A withered plant (crossed out) and a bump each cost a star; five mistakes fail.</summary>
+	[Theory]
+	[InlineData(1, 0, 2, "MENU-WIN")]
+	[InlineData(0, 2, 1, "MENU-WIN")]
+	[InlineData(5, 0, 0, "MENU-FAIL")]
+	[InlineData(0, 5, 0, "MENU-FAIL")]
+	public void CraftDiveWitheredPlantsAndBumpsCostStarsAndFiveFail(int lost, int bumps, int stars, string menu)
+	{
+		CraftDive();
+		PlayCraftDive(lost, bumps);
+		Assert.Equal(lost, Crosses());
+		AssertResult(stars, menu);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
