@@ -633,6 +633,78 @@ public class CatchGamesTests : GameScene
 		Assert.Equal(lost, Crosses());
 		AssertResult(stars, menu);
 	}
+
+	// GameHarvestHoney: MOUNTAIN holds three HONEY cells 200 apart with eight pieces each and a bee
+	// at each cell's height; button-down/up scroll it so PERS (fixed) faces the next or previous cell.
+
+	void HarvestHoney()
+	{
+		GameObject mountain = Child(scene, "MOUNTAIN"), honey = Child(mountain, "HONEY"), bees = Child(mountain, "BEES");
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject cell = Child(honey, "cell-" + i);
+			cell.transform.localPosition = new Vector3(0, 200 * i, 0);
+			for (int j = 0; j < 8; j++) Child(cell, "piece-" + j);
+			Child(bees, "bee-" + i).transform.localPosition = new Vector3(-600, 200 * i, 0);
+		}
+		Child(scene, "PERS");
+		Bars("PROGRESS", "PROGRESS-FAIL");
+		foreach (string name in new[] { "button-up", "button-down", "button-take" }) Button(scene, name, name == "button-up" ? 400 : name == "button-take" ? 0 : -400, -330);
+		StartLevel<GameHarvestHoney>("scene-1", scene, g =>
+		{
+			g.clipPersGoUp = new AnimationClip { name = "go", length = 0.3f };
+			g.clipPersHarvest = new AnimationClip { name = "harvest", length = 0.2f };
+			g.clipPersUnderAttack = new AnimationClip { name = "sting", length = 0.5f };
+		});
+	}
+
+	/// <summary>
+	/// Stands still until PROGRESS-FAIL shows the given stings; then moves off the level of a
+	/// flying bee, harvests the facing cell, or scrolls to a cell with honey when no bee flies.
+	/// </summary>
+	void PlayHarvestHoney(int stings)
+	{
+		ProgressBar fails = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		GameObject mountain = Find("MOUNTAIN");
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 100)
+		{
+			Engine.Frame();
+			if (5 - fails.GetCount() < stings || mountain.GetComponent<iTween>() != null) continue;
+			int cell = Mathf.RoundToInt(-mountain.transform.position.y / 200);
+			bool flying = false, danger = false;
+			foreach (GameObject bee in ObjBase.GetChilds(scene, "BEES"))
+			{
+				if (bee.transform.localPosition.x < -599) continue;
+				flying = true;
+				danger |= Mathf.Abs(bee.transform.position.y) < 150;
+			}
+			int richest = 0;
+			for (int i = 0; i < 3; i++) if (Find("cell-" + i).transform.childCount > 0) richest = i;
+			if (danger) Tap(Find(cell < 2 ? "button-down" : "button-up"));
+			else if (Find("cell-" + cell).transform.childCount > 0) Tap(Find("button-take"));
+			else if (!flying) Tap(Find(richest > cell ? "button-down" : "button-up"));
+		}
+	}
+
+	[Fact]
+	public void HarvestHoneyWinsWhenAllHoneyIsTakenDodgingTheBees()
+	{
+		HarvestHoney();
+		PlayHarvestHoney(0);
+		AssertResult(3, "MENU-WIN");
+		Assert.Contains(ObjBase.GetChilds(scene, "BEES"), bee => bee.GetComponent<ObjectJump2D>() != null);
+	}
+
+	/// <summary>A bee that reaches PERS stings: a mistake; the fifth fails once the sting clip has played.</summary>
+	[Theory]
+	[InlineData(1, 2, "MENU-WIN")]
+	[InlineData(5, 0, "MENU-FAIL")]
+	public void HarvestHoneyStingsCostStarsAndFiveFail(int stings, int stars, string menu)
+	{
+		HarvestHoney();
+		PlayHarvestHoney(stings);
+		AssertResult(stars, menu);
+	}
 }
 
 /// <summary>Hears the messages that ROOT broadcasts down, as the scene's other objects do.</summary>
