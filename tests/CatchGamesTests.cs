@@ -21,6 +21,11 @@ public class CatchGamesTests : GameScene
 		foreach (string name in names) Bar<ProgressBar>(scene, name);
 	}
 
+	void Buttons(params string[] names)
+	{
+		for (int i = 0; i < names.Length; i++) Button(scene, names[i], -450 + 300 * i, -350);
+	}
+
 	// GameBall: every bounce counts; a ball off screen is lost.
 
 	GameObject Ball()
@@ -32,6 +37,7 @@ public class CatchGamesTests : GameScene
 		return ball;
 	}
 
+	/// <summary>The physics engine's part: the ball hits the paddle or a wall and leaves it.</summary>
 	static void Bounce(GameObject ball)
 	{
 		ball.SendMessage("OnCollisionEnter", new Collision(null, null));
@@ -78,8 +84,7 @@ public class CatchGamesTests : GameScene
 		catcher = Child(scene, "CATCHER");
 		catcher.transform.localPosition = new Vector3(-100, -200, 0);
 		catcher.AddComponent<GameItemsCatch_Jumper>();
-		Button(scene, "button-left", -400, -300);
-		Button(scene, "button-right", 400, -300);
+		Buttons("button-left", "button-right");
 		scene.AddComponent<Heard>();
 		StartLevel<GameItemsCatch>("scene-1", scene, g =>
 		{
@@ -186,7 +191,7 @@ public class CatchGamesTests : GameScene
 			bar.AddComponent<ProgressBarAssembled>();
 		}
 		Bars("PROGRESS");
-		Button(scene, "button-right", 400, -300);
+		Buttons("button-right");
 		StartLevel<GameCatchMulti>("scene-1", scene, g =>
 		{
 			g.catchersNames = catchers;
@@ -261,8 +266,7 @@ public class CatchGamesTests : GameScene
 		Child(scene, "arrow");
 		Child(scene, "cross");
 		Bars("PROGRESS", "PROGRESS-FAIL");
-		Button(scene, "button-left", -400, -300);
-		Button(scene, "button-right", 400, -300);
+		Buttons("button-left", "button-right");
 		StartLevel<GameCatchSishki>("scene-1", scene, g => g.maxCount = 3);
 	}
 
@@ -376,8 +380,7 @@ public class CatchGamesTests : GameScene
 		}
 		Clip2s(Child(scene, "WALKER"));
 		Bars("PROGRESS", "PROGRESS-FAIL");
-		Button(scene, "button-left", -400, -300);
-		Button(scene, "button-right", 400, -300);
+		Buttons("button-left", "button-right");
 		scene.AddComponent<Heard>();
 		StartLevel<GameStonefall>("scene-1", scene, g =>
 		{
@@ -568,7 +571,7 @@ public class CatchGamesTests : GameScene
 		Child(scene, "fish").tag = "OBSTACLE";
 		Find("fish").transform.localPosition = new Vector3(0, 300, 0);
 		Bars("PROGRESS", "PROGRESS-FAIL");
-		foreach (string name in new[] { "button-left", "button-right", "button-take" }) Button(scene, name, name == "button-left" ? -400 : name == "button-take" ? 0 : 400, -330);
+		Buttons("button-left", "button-right", "button-take");
 		GameObject splash = Engine.NewPrefab("splash");
 		splash.AddComponent<ObjectExplosion>();
 		StartLevel<GameCraftDive>("scene-1", scene, g =>
@@ -649,7 +652,7 @@ public class CatchGamesTests : GameScene
 		}
 		Child(scene, "PERS");
 		Bars("PROGRESS", "PROGRESS-FAIL");
-		foreach (string name in new[] { "button-up", "button-down", "button-take" }) Button(scene, name, name == "button-up" ? 400 : name == "button-take" ? 0 : -400, -330);
+		Buttons("button-up", "button-down", "button-take");
 		StartLevel<GameHarvestHoney>("scene-1", scene, g =>
 		{
 			g.clipPersGoUp = new AnimationClip { name = "go", length = 0.3f };
