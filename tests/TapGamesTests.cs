@@ -63,4 +63,67 @@ public class TapGamesTests : GameScene
 		if (stars > 0) foreach (GameActionsButton b in buttons) Tap(b.gameObject);
 		AssertResult(stars);
 	}
+
+	// ---- GameEatNoeat ----
+
+	static AudioClip Clip(string name) { return AudioClip.Create(name, 441, 1, 44100, false); }
+
+	static Sprite NewSprite() { return Sprite.Create(null, new Rect(0, 0, 8, 8), Vector2.zero, 1); }
+
+	List<Sprite> eat = new List<Sprite> { NewSprite(), NewSprite() };
+	Animator person;
+
+	GameObject[] StartEatNoeat(int rounds)
+	{
+		Animator container = Child(scene, "ITEMS").AddComponent<Animator>();
+		GameObject[] items = new GameObject[5];
+		for (int i = 0; i < 5; i++) items[i] = Tappable<SpriteRenderer>(container.gameObject, "item-" + i, -200 + 100 * i, 0).gameObject;
+		person = Child(scene, "person").AddComponent<Animator>();
+		Child(person.gameObject, "mouth").tag = "ITEM";
+		person.transform.GetChild(0).gameObject.AddComponent<SpriteRenderer>();
+		ProgressBar progress = Bar<ProgressBar>(scene, "PROGRESS"), fails = Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		StartLevel<GameEatNoeat>("scene-9", scene, g =>
+		{
+			g.progress = progress; g.progressFail = fails; g.itemsContainer = container; g.rounds = rounds;
+			g.spritesEat = eat; g.spritesNoEat = new List<Sprite> { NewSprite(), NewSprite(), NewSprite(), NewSprite() };
+			g.eatAudio = new List<AudioClip> { Clip("yum") }; g.noEatAudio = new List<AudioClip> { Clip("bad") };
+			g.persons = new List<Animator> { person };
+		});
+		return items;
+	}
+
+	GameObject Shown(GameObject[] items, bool edible)
+	{
+		return System.Array.Find(items, i => i.activeSelf && eat.Contains(i.GetComponent<SpriteRenderer>().sprite) == edible);
+	}
+
+	[Fact]
+	public void EatNoeatEdibleTapsFeedThePersonAndWinAfterTheRounds()
+	{
+		GameObject[] items = StartEatNoeat(2);
+		for (int round = 0; round < 2; round++)
+		{
+			Tap(Shown(items, true));
+			Engine.RunSeconds(3);
+		}
+		AssertResult(3);
+		Assert.Equal(new[] { "eat", "eat" }, person.triggers.ToArray());
+		Assert.Contains(person.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite, eat);
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(2, 1)]
+	[InlineData(3, 0)]
+	public void EatNoeatInedibleTapsCostStarsAndTheThirdFails(int wrong, int stars)
+	{
+		GameObject[] items = StartEatNoeat(1);
+		for (int i = 0; i < wrong; i++)
+		{
+			Tap(Shown(items, false));
+			Engine.RunSeconds(1.5f);
+		}
+		if (stars > 0) Tap(Shown(items, true));
+		AssertResult(stars);
+	}
 }
