@@ -126,4 +126,63 @@ public class TapGamesTests : GameScene
 		if (stars > 0) Tap(Shown(items, true));
 		AssertResult(stars);
 	}
+
+	// ---- GameMathSumm ----
+
+	static readonly System.Reflection.FieldInfo pictureName = typeof(SpriteTextureMap2D).GetField("pictureName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+	/// <summary>The pictures that the groups in these places show, sorted: what the player counts.</summary>
+	static string Pics(params GameObject[] places)
+	{
+		List<string> pics = new List<string>();
+		foreach (GameObject place in places)
+			foreach (GameObject pic in ObjBase.GetChilds(place.transform.GetChild(0).gameObject))
+				pics.Add((string)pictureName.GetValue(pic.GetComponent<SpriteTextureMap2D>()));
+		pics.Sort();
+		return string.Join(",", pics);
+	}
+
+	/// <summary>Answers the rounds, the first ones wrong, as a player who counts the groups.</summary>
+	void PlayMathSumm(int wrong)
+	{
+		GameObject places = Child(scene, "PLACES");
+		for (int i = 0; i < 3; i++) Child(places, "place-" + i);
+		GameObject yes = Button(scene, "button-yes", -100, -300), no = Button(scene, "button-no", 100, -300);
+		Bar<ProgressBar>(scene, "PROGRESS");
+		GameObject[] protos = new GameObject[5];
+		for (int n = 0; n < 5; n++)
+		{
+			protos[n] = Engine.NewPrefab("set-" + n);
+			for (int i = 0; i <= n; i++) Child(protos[n], "pic-" + i).AddComponent<SpriteTextureMap2D>();
+		}
+		StartLevel<GameMathSumm>("scene-4", scene, g =>
+		{
+			g.setProtos = protos; g.itemPicNames = new[] { "apple", "pear", "plum" };
+			g.onCorrectAudio = Clip("right"); g.onWrongAudio = Clip("wrong");
+		});
+		for (int round = 0; round < 15; round++)
+		{
+			Transform p = places.transform;
+			bool sum = Pics(p.GetChild(2).gameObject) == Pics(p.GetChild(0).gameObject, p.GetChild(1).gameObject);
+			Tap(sum == (round >= wrong) ? yes : no);
+			Engine.RunSeconds(0.1f);
+		}
+	}
+
+	[Fact]
+	public void MathSummRightAnswersWinAfterTheRounds()
+	{
+		PlayMathSumm(0);
+		AssertResult(3);
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(4, 1)]
+	[InlineData(5, 0)]
+	public void MathSummWrongAnswersUseUpRoundsCostStarsAndTheFifthFails(int wrong, int stars)
+	{
+		PlayMathSumm(wrong);
+		AssertResult(stars);
+	}
 }
