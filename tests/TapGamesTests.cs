@@ -9,12 +9,14 @@ public class TapGamesTests : GameScene
 
 	public TapGamesTests() { scene = new GameObject("GAME"); }
 
-	static T Tappable<T>(GameObject parent, string name, float x, float y) where T : Component
+	/// <summary>An object that a tap can hit: a box collider around its position.</summary>
+	static GameObject Item(GameObject parent, string name, float x, float y, string tag = "Untagged")
 	{
 		GameObject go = Child(parent, name);
 		go.transform.localPosition = new Vector3(x, y, 0);
 		go.AddComponent<BoxCollider>().size = new Vector3(40, 40, 1);
-		return go.AddComponent<T>();
+		go.tag = tag;
+		return go;
 	}
 
 	static void AssertResult(int stars)
@@ -33,7 +35,7 @@ public class TapGamesTests : GameScene
 		List<GameActionsButton> buttons = new List<GameActionsButton>();
 		for (int i = 0; i < 3; i++)
 		{
-			GameActionsButton b = Tappable<GameActionsButton>(scene, "action-" + i, -200 + 200 * i, 0);
+			GameActionsButton b = Item(scene, "action-" + i, -200 + 200 * i, 0).AddComponent<GameActionsButton>();
 			b.animator = b.gameObject.AddComponent<Animator>();
 			b.actionTrigger = "act";
 			buttons.Add(b);
@@ -77,7 +79,7 @@ public class TapGamesTests : GameScene
 	{
 		Animator container = Child(scene, "ITEMS").AddComponent<Animator>();
 		GameObject[] items = new GameObject[5];
-		for (int i = 0; i < 5; i++) items[i] = Tappable<SpriteRenderer>(container.gameObject, "item-" + i, -200 + 100 * i, 0).gameObject;
+		for (int i = 0; i < 5; i++) (items[i] = Item(container.gameObject, "item-" + i, -200 + 100 * i, 0)).AddComponent<SpriteRenderer>();
 		person = Child(scene, "person").AddComponent<Animator>();
 		Child(person.gameObject, "mouth").tag = "ITEM";
 		person.transform.GetChild(0).gameObject.AddComponent<SpriteRenderer>();
@@ -184,5 +186,55 @@ public class TapGamesTests : GameScene
 	{
 		PlayMathSumm(wrong);
 		AssertResult(stars);
+	}
+
+	// ---- GameHiddenObject ----
+
+	/// <summary>Two items to find and three obstacles among the ITEMS, on a level timed 10/30/60 s.</summary>
+	GameObject[] StartHiddenObject()
+	{
+		GameObject items = Child(scene, "ITEMS");
+		GameObject[] found = new GameObject[5];
+		for (int i = 0; i < 5; i++) found[i] = Item(items, "item-" + i, -200 + 100 * i, 0, i < 2 ? "Untagged" : "OBSTACLE");
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		StartLevel<GameHiddenObject>("scene-0A", scene, g => g.onFoundAudios = new[] { Clip("found") });
+		return found;
+	}
+
+	[Fact]
+	public void HiddenObjectEachItemFoundOnceWinsOnTime()
+	{
+		GameObject[] items = StartHiddenObject();
+		Tap(items[2]);
+		Tap(items[0]);
+		Tap(items[0]);
+		Engine.RunSeconds(2);
+		Assert.Null(Find("MENU-WIN"));
+		Tap(items[1]);
+		AssertResult(3);
+	}
+
+	[Fact]
+	public void HiddenObjectThirdObstacleFails()
+	{
+		GameObject[] items = StartHiddenObject();
+		for (int i = 2; i < 5; i++) Tap(items[i]);
+		AssertResult(0);
+	}
+
+	[Fact]
+	public void HiddenObjectAfterTwoFailsInARowAnItemLeftPulsesPastTheGoldTime()
+	{
+		ACCOUNT.AddResults("scene-0A", 0);
+		ACCOUNT.AddResults("scene-0A", 0);
+		GameObject[] items = StartHiddenObject();
+		Tap(items[0]);
+		Engine.RunSeconds(9);
+		Assert.Null(items[1].GetComponent<ObjectScale>());
+		Engine.RunSeconds(2);
+		Assert.NotNull(items[1].GetComponent<ObjectScale>());
+		Assert.Null(items[0].GetComponent<ObjectScale>());
+		Assert.Empty(Engine.exceptions);
 	}
 }
