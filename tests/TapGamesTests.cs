@@ -237,4 +237,63 @@ public class TapGamesTests : GameScene
 		Assert.Null(items[0].GetComponent<ObjectScale>());
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GameHiddenObjects ----
+
+	static AnimationClip Anim(string name, float length)
+	{
+		AnimationClip clip = new AnimationClip();
+		clip.name = name;
+		clip.length = length;
+		return clip;
+	}
+
+	static GameObject Faded(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		return go;
+	}
+
+	GameObject[] dots = new GameObject[2];
+
+	GameObject[] StartHiddenObjects(bool walker)
+	{
+		GameObject items = Child(scene, "ITEMS"), progress = Child(scene, "PROGRESS");
+		GameObject[] found = new GameObject[2];
+		for (int i = 0; i < 2; i++)
+		{
+			found[i] = Item(items, "item-" + i, -200 + 300 * i, -100);
+			if (walker) found[i].AddComponent<GameHiddenObjects_Item>().takeAnimationClip = Anim("take", 0.5f);
+			dots[i] = Faded(progress, "dot-" + i);
+		}
+		if (walker) Child(scene, "WALKER");
+		StartLevel<GameHiddenObjects>("scene-0A", scene, g => { g.walkerIdleClip = Anim("idle", 1); g.walkerGoClip = Anim("go", 1); });
+		return found;
+	}
+
+	[Fact]
+	public void HiddenObjectsWalkerTakesEachTappedItemAndItsDotFades()
+	{
+		GameObject[] items = StartHiddenObjects(true);
+		Tap(items[1]);
+		Engine.RunSeconds(3);
+		Assert.Equal(0, ObjBase.GetAlpha(dots[1]));
+		Assert.Equal(1, ObjBase.GetAlpha(dots[0]));
+		Assert.Equal(items[1].transform.position.x, Find("WALKER").transform.position.x, 1);
+		Tap(items[0]);
+		AssertResult(3);
+	}
+
+	[Fact]
+	public void HiddenObjectsWithoutWalkerItemsFlyOffAndWin()
+	{
+		GameObject[] items = StartHiddenObjects(false);
+		Tap(items[0]);
+		Engine.RunSeconds(1);
+		Assert.Null(Find("MENU-WIN"));
+		Tap(items[1]);
+		AssertResult(3);
+		Assert.Equal(0, ObjBase.GetAlpha(dots[0]));
+	}
 }
