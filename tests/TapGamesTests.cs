@@ -19,6 +19,16 @@ public class TapGamesTests : GameScene
 		return go;
 	}
 
+	/// <summary>Adds a component with its fields set before Awake, as a scene holds it.</summary>
+	static T Configured<T>(GameObject go, System.Action<T> set) where T : Component
+	{
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		set(c);
+		go.SetActive(true);
+		return c;
+	}
+
 	static void AssertResult(int stars)
 	{
 		Assert.NotNull(OpenedMenu(stars > 0 ? "MENU-WIN" : "MENU-FAIL"));
@@ -295,5 +305,48 @@ public class TapGamesTests : GameScene
 		Tap(items[1]);
 		AssertResult(3);
 		Assert.Equal(0, ObjBase.GetAlpha(dots[0]));
+	}
+
+	// ---- GameQuest ----
+
+	[Fact]
+	public void QuestItemsDoneInTheirOrderWin()
+	{
+		GameObject routeObj = Child(scene, "ROUTE");
+		float[,] nodes = { { 0, -200 }, { -250, 0 }, { 250, 100 } };
+		for (int i = 0; i < 3; i++) Child(routeObj, "node-" + i).transform.localPosition = new Vector3(nodes[i, 0], nodes[i, 1], 0);
+		Route route = Configured<Route>(routeObj, r => r.linesNames = new[] { "0-1", "0-2" });
+		GameObject personObj = Child(scene, "person");
+		personObj.AddComponent<Animator>();
+		GameQuest_Person person = personObj.AddComponent<GameQuest_Person>();
+		person.speed = 500;
+		GameQuest_Item[] items = new GameQuest_Item[2];
+		for (int i = 0; i < 2; i++)
+		{
+			items[i] = Item(scene, "item-" + i, nodes[i + 1, 0], nodes[i + 1, 1] - 60).AddComponent<GameQuest_Item>();
+			items[i].point = Item(scene, "point-" + i, nodes[i + 1, 0], nodes[i + 1, 1]);
+			items[i].person = person;
+			items[i].person_trigger = "take-" + i;
+			items[i].action = Child(scene, "action-" + i).AddComponent<Animator>();
+		}
+		items[0].person_item = Child(person.gameObject, "stick");
+		items[0].person_item.SetActive(false);
+		items[1].itemsRequired = new List<GameQuest_Item> { items[0] };
+		items[1].message_notready_key = "scene3-stone-notready";
+		PanelMessage panel = Child(scene, "PANEL").AddComponent<PanelMessage>();
+		Text(panel.gameObject, "txt");
+		ProgressBar progress = Bar<ProgressBar>(scene, "PROGRESS");
+		StartLevel<GameQuest>("scene-3", scene, g => { g.route = route; g.items = new List<GameQuest_Item>(items); g.panelMessage = panel; g.progress = progress; });
+
+		Tap(items[1].gameObject);
+		Assert.True(RunUntil(() => person.animator.triggers.Contains("notready"), 5));
+		Assert.Equal("Чтобы поддеть камень нужна крепкая палка!", ObjBase.findWithNameDeep(panel.gameObject, "txt").GetComponent<ObjectText>().Text);
+		Assert.False(items[1].IsDone);
+		Tap(items[0].gameObject);
+		Assert.True(RunUntil(() => items[0].person_item.activeSelf, 5));
+		Assert.Equal(new[] { "action" }, items[0].action.triggers.ToArray());
+		Tap(items[1].gameObject);
+		AssertResult(3);
+		Assert.Equal(new[] { "idle", "walk", "idle", "notready", "walk", "idle", "take-0", "walk", "idle", "take-1" }, person.animator.triggers.ToArray());
 	}
 }
