@@ -2,15 +2,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The tap and choose mini-games, each played from its level's start through taps and messages.</summary>
-public class TapGamesTests : GameScene
+/// <summary>What the mini-game tests share: a GAME object for the level's scene, its parts and the result.</summary>
+public abstract class MiniGameScene : GameScene
 {
-	readonly GameObject scene;
+	protected readonly GameObject scene;
 
-	public TapGamesTests() { scene = new GameObject("GAME"); }
+	protected MiniGameScene() { scene = new GameObject("GAME"); }
 
 	/// <summary>An object that a tap can hit: a box collider around its position.</summary>
-	static GameObject Item(GameObject parent, string name, float x, float y, string tag = "Untagged")
+	protected static GameObject Item(GameObject parent, string name, float x, float y, string tag = "Untagged")
 	{
 		GameObject go = Child(parent, name);
 		go.transform.localPosition = new Vector3(x, y, 0);
@@ -20,7 +20,7 @@ public class TapGamesTests : GameScene
 	}
 
 	/// <summary>Adds a component with its fields set before Awake, as a scene holds it.</summary>
-	static T Configured<T>(GameObject go, System.Action<T> set) where T : Component
+	protected static T Configured<T>(GameObject go, System.Action<T> set) where T : Component
 	{
 		go.SetActive(false);
 		T c = go.AddComponent<T>();
@@ -29,7 +29,7 @@ public class TapGamesTests : GameScene
 		return c;
 	}
 
-	static void AssertResult(int stars)
+	protected static void AssertResult(int stars)
 	{
 		Assert.NotNull(OpenedMenu(stars > 0 ? "MENU-WIN" : "MENU-FAIL"));
 		string id = Game.GetCurrLevel().id;
@@ -38,6 +38,47 @@ public class TapGamesTests : GameScene
 		Assert.Empty(Engine.exceptions);
 	}
 
+	protected static AudioClip Clip(string name) { return AudioClip.Create(name, 441, 1, 44100, false); }
+
+	protected static Sprite NewSprite() { return Sprite.Create(null, new Rect(0, 0, 8, 8), Vector2.zero, 1); }
+
+	protected static AnimationClip Anim(string name, float length)
+	{
+		AnimationClip clip = new AnimationClip();
+		clip.name = name;
+		clip.length = length;
+		return clip;
+	}
+
+	protected static GameObject Faded(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		return go;
+	}
+
+	/// <summary>Holds the mouse down on the object, moves it over frames to the world point and releases it there.</summary>
+	protected static void Drag(GameObject obj, Vector3 to)
+	{
+		Vector3 from = Camera.main.WorldToScreenPoint(obj.transform.position), end = Camera.main.WorldToScreenPoint(to);
+		Engine.Frame();
+		Input.mousePosition = from;
+		Input.SetMouseButton(0, true);
+		Engine.Frames(2);
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.mousePosition = from + (end - from) * (i / 10f);
+			Engine.Frame();
+		}
+		Engine.Frames(2);
+		Input.SetMouseButton(0, false);
+		Engine.Frames(3);
+	}
+}
+
+/// <summary>The tap and choose mini-games, each played from its level's start through taps and messages.</summary>
+public class TapGamesTests : MiniGameScene
+{
 	// ---- GameActions ----
 
 	List<GameActionsButton> StartActions()
@@ -77,10 +118,6 @@ public class TapGamesTests : GameScene
 	}
 
 	// ---- GameEatNoeat ----
-
-	static AudioClip Clip(string name) { return AudioClip.Create(name, 441, 1, 44100, false); }
-
-	static Sprite NewSprite() { return Sprite.Create(null, new Rect(0, 0, 8, 8), Vector2.zero, 1); }
 
 	List<Sprite> eat = new List<Sprite> { NewSprite(), NewSprite() };
 	Animator person;
@@ -250,21 +287,6 @@ public class TapGamesTests : GameScene
 
 	// ---- GameHiddenObjects ----
 
-	static AnimationClip Anim(string name, float length)
-	{
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = length;
-		return clip;
-	}
-
-	static GameObject Faded(GameObject parent, string name)
-	{
-		GameObject go = Child(parent, name);
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-		return go;
-	}
-
 	GameObject[] dots = new GameObject[2];
 
 	GameObject[] StartHiddenObjects(bool walker)
@@ -348,5 +370,38 @@ public class TapGamesTests : GameScene
 		Tap(items[1].gameObject);
 		AssertResult(3);
 		Assert.Equal(new[] { "idle", "walk", "idle", "notready", "walk", "idle", "take-0", "walk", "idle", "take-1" }, person.animator.triggers.ToArray());
+	}
+
+	// ---- GameSpotSearch ----
+
+	[Fact]
+	public void SpotSearchSpotsDraggedTogetherOverTheRequestedBookCatchIt()
+	{
+		GameObject spotsObj = Child(scene, "SPOTS"), booksObj = Child(scene, "BOOKS");
+		GameObject[] spots = new GameObject[2], books = new GameObject[3];
+		for (int i = 0; i < 2; i++) spots[i] = Item(spotsObj, "spot-" + i, -300 + 60 * i, -250);
+		foreach (GameObject spot in spots) spot.AddComponent<ObjectDrag>().backForceOn = false;
+		for (int i = 0; i < 3; i++) (books[i] = Item(booksObj, "book-" + i, -250 + 250 * i, 100)).AddComponent<ObjectInfo>().txt_rus = "книга " + i;
+		Child(scene, "cloud-task");
+		ObjectText task = Text(scene, "txt-task").GetComponent<ObjectText>();
+		Bar<ProgressBar>(scene, "PROGRESS");
+		StartLevel<GameSpotSearch>("scene-0A", scene);
+
+		GameObject asked = System.Array.Find(books, b => b.GetComponent<ObjectInfo>().txt_rus == task.Text);
+		GameObject other = System.Array.Find(books, b => b != asked);
+		Drag(spots[0], other.transform.position);
+		Drag(spots[1], other.transform.position + new Vector3(30, 0, 0));
+		Assert.Equal(asked.GetComponent<ObjectInfo>().txt_rus, task.Text);
+		Assert.Equal(100, other.transform.position.y);
+		for (int round = 0; round < 3; round++)
+		{
+			asked = System.Array.Find(books, b => b.GetComponent<ObjectInfo>().txt_rus == task.Text);
+			Drag(spots[0], asked.transform.position);
+			Assert.Equal(100, asked.transform.position.y);
+			Drag(spots[1], asked.transform.position + new Vector3(30, 0, 0));
+			Engine.RunSeconds(1.5f);
+			Assert.Equal(384, asked.transform.position.y);
+		}
+		AssertResult(3);
 	}
 }
