@@ -46,4 +46,55 @@ public class DragGamesTests : MiniGameScene
 		}
 		AssertResult(3);
 	}
+
+	// ---- GameDragTo ----
+
+	GameDragTo_Target[] dragTargets = new GameDragTo_Target[3];
+
+	GameObject[] StartDragTo()
+	{
+		List<GameObject> cells = new List<GameObject>();
+		GameObject[] items = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			cells.Add(Child(scene, "cell-" + i));
+			cells[i].transform.localPosition = new Vector3(-200 + 200 * i, -250, 0);
+			items[i] = Item(cells[i], "item-" + i, 0, 0);
+			dragTargets[i] = Item(scene, "target-" + i, -300 + 300 * i, 150).AddComponent<GameDragTo_Target>();
+			dragTargets[i].item = items[i];
+			dragTargets[i].gameObject.AddComponent<Animator>();
+		}
+		ProgressBar progress = Bar<ProgressBar>(scene, "PROGRESS"), fails = Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		StartLevel<GameDragTo>("scene-6", scene, g =>
+		{
+			g.progress = progress; g.progressFail = fails; g.itemsCells = cells; g.targets = new List<GameDragTo_Target>(dragTargets);
+		});
+		return items;
+	}
+
+	[Fact]
+	public void DragToEachItemDroppedOnItsTargetWins()
+	{
+		GameObject[] items = StartDragTo();
+		for (int i = 0; i < 3; i++) Drag(items[i], dragTargets[i].transform.position);
+		AssertResult(3);
+		Assert.All(dragTargets, t => Assert.Equal(new[] { "action" }, t.GetComponent<Animator>().triggers));
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(4, 1)]
+	[InlineData(5, 0)]
+	public void DragToDropsOnAnotherTargetOrNoneCostStarsAndTheFifthFails(int wrong, int stars)
+	{
+		GameObject[] items = StartDragTo();
+		for (int i = 0; i < wrong; i++)
+		{
+			Drag(items[0], i % 2 == 0 ? dragTargets[1].transform.position : new Vector3(0, 0, 0));
+			Engine.RunSeconds(0.5f);
+		}
+		Assert.Empty(dragTargets[1].GetComponent<Animator>().triggers);
+		if (stars > 0) for (int i = 0; i < 3; i++) Drag(items[i], dragTargets[i].transform.position);
+		AssertResult(stars);
+	}
 }
