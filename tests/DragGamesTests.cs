@@ -97,4 +97,55 @@ public class DragGamesTests : MiniGameScene
 		if (stars > 0) for (int i = 0; i < 3; i++) Drag(items[i], dragTargets[i].transform.position);
 		AssertResult(stars);
 	}
+
+	// ---- GameAssemble ----
+
+	GameObject[] slots = new GameObject[4];
+
+	/// <summary>Four pieces in ITEMS and their four slots in ASSEMBLED; the game mixes the pieces.</summary>
+	GameObject[] StartAssemble(string level)
+	{
+		GameObject itemsObj = Child(scene, "ITEMS"), slotsObj = Child(scene, "ASSEMBLED");
+		GameObject[] pieces = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			pieces[i] = Item(Child(itemsObj, "item-" + i), "piece", -300 + 200 * i, -250);
+			slots[i] = Item(slotsObj, "slot-" + i, -300 + 200 * i, 150);
+			Faded(slots[i], "picture");
+		}
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		StartLevel<GameAssemble>(level, scene, g => { g.onOkAudios = new[] { Clip("ok") }; g.onNoAudios = new[] { Clip("no") }; });
+		return pieces;
+	}
+
+	void Assemble(GameObject piece, GameObject slot)
+	{
+		Drag(piece, slot.transform.position);
+		Engine.RunSeconds(0.5f);
+	}
+
+	[Fact]
+	public void AssemblePiecesDroppedOnTheirSlotsShowThemAndWin()
+	{
+		GameObject[] pieces = StartAssemble("scene-8");
+		Assert.All(slots, s => Assert.False(s.transform.GetChild(0).gameObject.activeSelf));
+		for (int i = 0; i < 4; i++) Assemble(pieces[i], slots[i]);
+		Assert.All(slots, s => Assert.Equal(1, ObjBase.GetAlpha(s.transform.GetChild(0).gameObject)));
+		AssertResult(3);
+	}
+
+	[Theory]
+	[InlineData("scene-8", 1, 2)]
+	[InlineData("scene-8", 4, 1)]
+	[InlineData("scene-8", 5, 0)]
+	[InlineData("scene-8A", 1, 3)]
+	public void AssembleMissesCostStarsOnUntimedLevelsAndTheFifthFails(string level, int wrong, int stars)
+	{
+		GameObject[] pieces = StartAssemble(level);
+		for (int i = 0; i < wrong; i++) Assemble(pieces[0], slots[1]);
+		Assert.True(pieces[0].activeSelf);
+		Assert.False(slots[1].transform.GetChild(0).gameObject.activeSelf);
+		if (stars > 0) for (int i = 0; i < 4; i++) Assemble(pieces[i], slots[i]);
+		AssertResult(stars);
+	}
 }

@@ -64,7 +64,7 @@ public abstract class MiniGameScene : GameScene
 		Engine.Frame();
 		Input.mousePosition = from;
 		Input.SetMouseButton(0, true);
-		Engine.Frames(2);
+		Engine.Frames(3);
 		for (int i = 1; i <= 10; i++)
 		{
 			Input.mousePosition = from + (end - from) * (i / 10f);
