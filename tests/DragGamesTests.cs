@@ -148,4 +148,93 @@ public class DragGamesTests : MiniGameScene
 		if (stars > 0) for (int i = 0; i < 4; i++) Assemble(pieces[i], slots[i]);
 		AssertResult(stars);
 	}
+
+	// ---- GameBallanceLoad ----
+
+	GameObject[] pans = new GameObject[2];
+
+	/// <summary>Items of 2, 1 and 1 parts, and the two pans with three slots each.</summary>
+	GameObject[] StartBallanceLoad(string level)
+	{
+		GameObject itemsObj = Child(scene, "ITEMS");
+		GameObject[] items = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			items[i] = Item(itemsObj, "item-" + i, -200 + 200 * i, -250);
+			for (int part = 0; part < (i == 0 ? 2 : 1); part++) Child(items[i], "part-" + part);
+		}
+		for (int p = 0; p < 2; p++)
+		{
+			pans[p] = Child(scene, p == 0 ? "LEFT" : "RIGHT");
+			pans[p].transform.localPosition = new Vector3(-250 + 500 * p, 150, 0);
+			for (int i = 0; i < 3; i++) Child(Item(pans[p], "slot-" + i, -60 + 60 * i, 0), "placeholder");
+			pans[p].AddComponent<GameBallanceLoad_Target>();
+			Bar<ProgressBar>(scene, "PROGRESS-" + p);
+		}
+		Child(scene, "SCALE");
+		StartLevel<GameBallanceLoad>(level, scene, g =>
+		{
+			g.targetsNames = new[] { "LEFT", "RIGHT" }; g.indicatorName = "SCALE"; g.progressBarNames = new[] { "PROGRESS-0", "PROGRESS-1" };
+			g.onOkAudios = new[] { Clip("ok") }; g.onNoAudios = new[] { Clip("no") };
+		});
+		return items;
+	}
+
+	void Load(GameObject item, int pan)
+	{
+		Drag(item, pans[pan].transform.position);
+		Engine.RunSeconds(0.5f);
+	}
+
+	/// <summary>The filled slot on the pan that holds an item of one part.</summary>
+	GameObject Single(int pan)
+	{
+		return System.Array.Find(ObjBase.GetChilds(pans[pan]), s => s.activeSelf && ObjBase.GetChildCount(s) == 1);
+	}
+
+	[Fact]
+	public void BallanceLoadItemsPlacedWithEqualWeightWin()
+	{
+		GameObject[] items = StartBallanceLoad("scene-7A");
+		Load(items[0], 0);
+		Load(items[1], 1);
+		Assert.Equal(2, pans[0].GetComponent<GameBallanceLoad_Target>().GetCount());
+		Assert.Equal(11.25f, Find("SCALE").transform.eulerAngles.z, 3);
+		Assert.Null(Find("MENU-WIN"));
+		Load(items[2], 1);
+		AssertResult(3);
+		Assert.Equal(2, pans[1].GetComponent<GameBallanceLoad_Target>().GetCount());
+		Assert.Equal(2, Find("PROGRESS-1").GetComponent<ProgressBar>().GetCount());
+	}
+
+	[Theory]
+	[InlineData(0, 2)]
+	[InlineData(1, 1)]
+	public void BallanceLoadEveryMoveBetweenPansIsAStepThatCostsStars(int roundTrips, int stars)
+	{
+		GameObject[] items = StartBallanceLoad("scene-7A");
+		Load(items[0], 0);
+		Load(items[1], 0);
+		Load(items[2], 1);
+		Engine.RunSeconds(1);
+		Assert.Null(Find("MENU-WIN"));
+		for (int i = 0; i < roundTrips; i++)
+		{
+			Load(Single(1), 0);
+			Load(Single(0), 1);
+		}
+		Load(Single(0), 1);
+		AssertResult(stars);
+	}
+
+	[Fact]
+	public void BallanceLoadFailsAtTheCopperTime()
+	{
+		GameObject[] items = StartBallanceLoad("scene-0A");
+		Load(items[0], 0);
+		Engine.RunSeconds(59);
+		Assert.Null(Find("MENU-FAIL"));
+		Engine.RunSeconds(1.5f);
+		AssertResult(0);
+	}
 }
