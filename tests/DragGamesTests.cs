@@ -237,4 +237,38 @@ public class DragGamesTests : MiniGameScene
 		Engine.RunSeconds(1.5f);
 		AssertResult(0);
 	}
+
+	// ---- GameWordAssemble ----
+
+	[Fact]
+	public void WordAssemblePatchesDraggedIntoPlaceSpellEachWordAndWin()
+	{
+		GameObject word = Child(scene, "WORD");
+		word.transform.localPosition = new Vector3(0, 100, 0);
+		ProgressBar progress = Bar<ProgressBar>(scene, "PROGRESS");
+		GameObject patch = Engine.NewPrefab("patch");
+		patch.AddComponent<BoxCollider>().size = new Vector3(40, 40, 1);
+		Material font = new Material();
+		font.name = "font";
+		font.mainTexture = new Texture2D(8, 8);
+		string[] words = { "ВИНОГРАД", "КАРТОФЕЛЬ" };
+		StartLevel<GameWordAssemble>("scene-1A", scene, g => { g.words = words; g.patchProto = patch; g.fontMaterial = font; });
+		for (int w = 0; w < words.Length; w++)
+		{
+			Engine.RunSeconds(1.2f);
+			Assert.Equal(w + 1, progress.GetCount());
+			List<ObjectInfo> patches = new List<ObjectInfo>();
+			foreach (GameObject go in ObjBase.GetChilds(word)) if (go.GetComponent<ObjectInfo>() != null) patches.Add(go.GetComponent<ObjectInfo>());
+			for (int k = 0; k < patches.Count; k++)
+			{
+				patches.Sort((a, b) => a.transform.localPosition.x.CompareTo(b.transform.localPosition.x));
+				int index = Mathf.RoundToInt(patches[k].transform.localPosition.x / 50 + (words[w].Length - 1) / 2f);
+				ObjectInfo right = patches.Find(p => p.txt_rus == words[w][index].ToString());
+				if (right == patches[k]) continue;
+				Drag(right.gameObject, patches[k].transform.position);
+				Engine.RunSeconds(0.5f);
+			}
+		}
+		AssertResult(3);
+	}
 }
