@@ -271,4 +271,71 @@ public class DragGamesTests : MiniGameScene
 		}
 		AssertResult(3);
 	}
+
+	// ---- GameIceFigures ----
+
+	GameObject walker, figures;
+
+	void StartIceFigures()
+	{
+		string[] names = new string[3];
+		for (int i = 0; i < 3; i++)
+		{
+			names[i] = "place-" + i;
+			Faded(Item(scene, names[i], -300 + 300 * i, 100), "fig-" + i);
+		}
+		walker = Child(scene, "WALKER");
+		walker.transform.localPosition = new Vector3(300, -100, 0);
+		walker.AddComponent<Animation>();
+		figures = Child(walker, "ITEM");
+		for (int i = 0; i < 3; i++) Faded(figures, "fig-" + i);
+		foreach (string b in new[] { "button-left", "button-right", "button-ok" }) Button(scene, b, b == "button-ok" ? 0 : b == "button-left" ? -450 : 450, -320);
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		StartLevel<GameIceFigures>("scene-10", scene, g => g.targetNames = names);
+	}
+
+	/// <summary>The figure that the walker carries now.</summary>
+	int Figure() { return PUBLIC.getIndex(System.Array.Find(ObjBase.GetChilds(figures), f => f.activeSelf).name); }
+
+	void Place(int target)
+	{
+		while (Mathf.Abs(walker.transform.position.x - (-300 + 300 * target)) > 1)
+		{
+			Tap(Find(walker.transform.position.x < -300 + 300 * target ? "button-right" : "button-left"));
+			Engine.RunSeconds(1.1f);
+		}
+		Tap(Find("button-ok"));
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void IceFiguresEachFigurePlacedOnItsTargetWins()
+	{
+		StartIceFigures();
+		for (int round = 0; round < 3; round++)
+		{
+			int figure = Figure();
+			Place(figure);
+			Assert.True(Find("place-" + figure).transform.GetChild(0).gameObject.activeSelf);
+			Engine.RunSeconds(2.1f);
+		}
+		AssertResult(3);
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(2, 1)]
+	[InlineData(3, 0)]
+	public void IceFiguresPlacesWithoutTheFigureCostStarsAndTheThirdFails(int wrong, int stars)
+	{
+		StartIceFigures();
+		for (int i = 0; i < wrong; i++) Place(Figure() == 2 ? 1 : 2);
+		for (int round = 0; round < 3 && stars > 0; round++)
+		{
+			Place(Figure());
+			Engine.RunSeconds(2.1f);
+		}
+		AssertResult(stars);
+	}
 }
