@@ -59,7 +59,7 @@ public class GameFallSorting : Game
         itemsBasePoses = new Vector3[items.Length];
         rndItemIndex = new Randomizer(items.Length);
 
-        Vector2 tmpPos = getTopPos();
+        this.topPos = getTopPos();
 
         book = this.findWithNameDeep(bookName);
         if (book != null)

@@ -338,4 +338,54 @@ public class DragGamesTests : MiniGameScene
 		}
 		AssertResult(stars);
 	}
+
+	// ---- GameFallSorting ----
+
+	/// <summary>Plays the rounds of falling items, the first ones left to land where they start (never their own slot).</summary>
+	void PlayFallSorting(int rounds, int wrong)
+	{
+		GameObject itemsObj = Child(scene, "ITEMS");
+		GameObject[] items = new GameObject[3];
+		for (int i = 0; i < 3; i++) items[i] = Item(itemsObj, "item-" + i, -200 + 200 * i, -250);
+		Child(scene, "BOOK");
+		Child(scene, "READER");
+		Button(scene, "button-left", -450, -320);
+		Button(scene, "button-right", 450, -320);
+		Bar<ProgressBar>(scene, "PROGRESS");
+		StartLevel<GameFallSorting>("scene-12", scene, g => { g.itemsContainer = "ITEMS"; g.countMax = rounds; });
+		for (int round = 0; round < rounds; round++)
+		{
+			GameObject item = null;
+			Assert.True(RunUntil(() => (item = System.Array.Find(items, it => it.transform.position.y < 480)) != null, 3));
+			Assert.Single(items, it => it.transform.position.y < 480);
+			float own = -200 + 200 * System.Array.IndexOf(items, item);
+			while (round >= wrong && item.transform.position.x != own)
+			{
+				Tap(Find(item.transform.position.x < own ? "button-right" : "button-left"));
+				Engine.Frames(2);
+			}
+			Assert.True(RunUntil(() => item.transform.position.y > 480, 6));
+			if (ACCOUNT.GetFailsInRow("scene-12") > 0) break;
+			Engine.RunSeconds(0.6f);
+			if (round >= wrong) Assert.Equal(own, Find("READER").transform.position.x, 1);
+		}
+	}
+
+	[Fact]
+	public void FallSortingItemsSteeredToTheirOwnSlotsWin()
+	{
+		PlayFallSorting(3, 0);
+		Assert.True(Find("BOOK").activeSelf);
+		AssertResult(3);
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(4, 1)]
+	[InlineData(5, 0)]
+	public void FallSortingMissesCostStarsAndTheFifthFails(int wrong, int stars)
+	{
+		PlayFallSorting(6, wrong);
+		AssertResult(stars);
+	}
 }
