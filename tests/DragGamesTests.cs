@@ -388,4 +388,68 @@ public class DragGamesTests : MiniGameScene
 		PlayFallSorting(6, wrong);
 		AssertResult(stars);
 	}
+
+	// ---- GameToySorting ----
+
+	GameObject toyWalker;
+
+	/// <summary>Two blocks of four toys on a shelf, one of each block tagged ITEM; three takes to win.</summary>
+	GameObject[] StartToySorting()
+	{
+		GameObject itemsObj = Child(scene, "ITEMS");
+		GameObject[] blocks = new GameObject[2];
+		for (int b = 0; b < 2; b++)
+		{
+			blocks[b] = Child(itemsObj, "block-" + b);
+			for (int i = 0; i < 4; i++) Faded(blocks[b], "toy-" + i).transform.localPosition = new Vector3(-300 + 200 * i, -100, 0);
+			blocks[b].transform.GetChild(b + 1).tag = "ITEM";
+		}
+		toyWalker = Child(scene, "WALKER");
+		toyWalker.transform.localPosition = new Vector3(0, -100, 0);
+		ObjectAnimationPlayer player = toyWalker.AddComponent<ObjectAnimationPlayer>();
+		player.clips = new[] { Anim("idle", 1), Anim("go", 1), Anim("take", 1) };
+		player.messagesToStart = new string[0];
+		foreach (string b in new[] { "button-left", "button-right", "button-take" }) Button(scene, b, b == "button-take" ? 0 : b == "button-left" ? -450 : 450, -320);
+		foreach (string bar in new[] { "PROGRESS", "PROGRESS-FAIL", "PROGRESS-TIME" }) Bar<ProgressBar>(scene, bar);
+		StartLevel<GameToySorting>("scene-11", scene, g =>
+		{
+			g.maxCount = 3; g.correctAudio = Clip("yes"); g.incorrectAudio = Clip("no"); g.failAudio = Clip("fail");
+		});
+		return blocks;
+	}
+
+	void TakeToy(GameObject[] blocks)
+	{
+		GameObject toy = System.Array.Find(ObjBase.GetChilds(System.Array.Find(blocks, b => b.activeSelf)), t => t.tag == "ITEM");
+		while (toyWalker.transform.position.x != toy.transform.position.x)
+		{
+			Tap(Find(toyWalker.transform.position.x < toy.transform.position.x ? "button-right" : "button-left"));
+			Engine.RunSeconds(0.5f);
+		}
+		Tap(Find("button-take"));
+		Engine.RunSeconds(1.2f);
+		Assert.Equal(0, ObjBase.GetAlpha(toy));
+	}
+
+	[Fact]
+	public void ToySortingTakesOfTheTaggedToyWinAndAWrongTakeIsNoMistake()
+	{
+		GameObject[] blocks = StartToySorting();
+		Tap(Find("button-take"));
+		Engine.RunSeconds(1.2f);
+		for (int round = 0; round < 3; round++) TakeToy(blocks);
+		AssertResult(3);
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(2, 1)]
+	[InlineData(3, 0)]
+	public void ToySortingRoundsRunOutWithoutATakeCostStarsAndTheThirdFails(int missed, int stars)
+	{
+		GameObject[] blocks = StartToySorting();
+		Engine.RunSeconds(11.1f * missed);
+		for (int round = 0; round < 3 && stars > 0; round++) TakeToy(blocks);
+		AssertResult(stars);
+	}
 }
