@@ -191,12 +191,14 @@ public class TapGamesTests : MiniGameScene
 		return string.Join(",", pics);
 	}
 
-	/// <summary>Answers the rounds, the first ones wrong, as a player who counts the groups.</summary>
-	void PlayMathSumm(int wrong)
+	GameObject places;
+
+	void StartMathSumm(string startRoundMessage = null)
 	{
-		GameObject places = Child(scene, "PLACES");
+		places = Child(scene, "PLACES");
 		for (int i = 0; i < 3; i++) Child(places, "place-" + i);
-		GameObject yes = Button(scene, "button-yes", -100, -300), no = Button(scene, "button-no", 100, -300);
+		Button(scene, "button-yes", -100, -300);
+		Button(scene, "button-no", 100, -300);
 		Bar<ProgressBar>(scene, "PROGRESS");
 		GameObject[] protos = new GameObject[5];
 		for (int n = 0; n < 5; n++)
@@ -206,16 +208,25 @@ public class TapGamesTests : MiniGameScene
 		}
 		StartLevel<GameMathSumm>("scene-4", scene, g =>
 		{
-			g.setProtos = protos; g.itemPicNames = new[] { "apple", "pear", "plum" };
+			g.setProtos = protos; g.itemPicNames = new[] { "apple", "pear", "plum" }; g.messageToStartRound = startRoundMessage;
 			g.onCorrectAudio = Clip("right"); g.onWrongAudio = Clip("wrong");
 		});
-		for (int round = 0; round < 15; round++)
-		{
-			Transform p = places.transform;
-			bool sum = Pics(p.GetChild(2).gameObject) == Pics(p.GetChild(0).gameObject, p.GetChild(1).gameObject);
-			Tap(sum == (round >= wrong) ? yes : no);
-			Engine.RunSeconds(0.1f);
-		}
+	}
+
+	/// <summary>Answers as a player who counts the groups, rightly or wrongly.</summary>
+	void Answer(bool right)
+	{
+		Transform p = places.transform;
+		bool sum = Pics(p.GetChild(2).gameObject) == Pics(p.GetChild(0).gameObject, p.GetChild(1).gameObject);
+		Tap(Find(sum == right ? "button-yes" : "button-no"));
+		Engine.RunSeconds(0.1f);
+	}
+
+	/// <summary>Answers the rounds, the first ones wrong.</summary>
+	void PlayMathSumm(int wrong)
+	{
+		StartMathSumm();
+		for (int round = 0; round < 15; round++) Answer(round >= wrong);
 	}
 
 	[Fact]
@@ -233,6 +244,20 @@ public class TapGamesTests : MiniGameScene
 	{
 		PlayMathSumm(wrong);
 		AssertResult(stars);
+	}
+
+	[Fact]
+	public void MathSummLaterRoundsOpenOnTheStartRoundMessage()
+	{
+		StartMathSumm("ROUND-GO");
+		ProgressBar progress = Find("PROGRESS").GetComponent<ProgressBar>();
+		Answer(true);
+		Answer(true);
+		Assert.Equal(1, progress.GetCount());
+		ObjBase.SendMessageUp("ROUND-GO");
+		Answer(true);
+		Assert.Equal(2, progress.GetCount());
+		Assert.Empty(Engine.exceptions);
 	}
 
 	// ---- GameHiddenObject ----
