@@ -72,7 +72,6 @@ public class ObjectAnimator : TouchObject {
 			// gives speed -2.
 			setSpeed(baseSpeed*speedRate*dir);
 			GetComponent<Animation>().Play();
-			playCount = 0;
 			lastStartTime = Time.time;
 		}
 	}
@@ -82,6 +81,7 @@ public class ObjectAnimator : TouchObject {
 	/// </summary>
 	public void stopPlay() {
 		dir = 0;
+		playCount = 0;
 		anime.Stop();
 		activated = false;
 		if (onFinishAction!=null) {

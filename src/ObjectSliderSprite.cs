@@ -140,8 +140,8 @@ public class ObjectSliderSprite : TouchObject {
 		
 		GameObject go = new GameObject();
 		// The picture name decides the texture shown by SpriteTextureMap2D.
-		go.GetComponent<Renderer>().sharedMaterial = mat;
 		go.AddComponent<SpriteTextureMap2D>();
+		go.GetComponent<Renderer>().sharedMaterial = mat;
 		SpriteTextureMap2D stm2D = go.GetComponent<SpriteTextureMap2D>();
 		stm2D.setPictureName(name);
 		if (go.GetComponent<MeshFilter>().mesh!=null) {

@@ -53,9 +53,7 @@ public class ObjectSnowFallGenerator : TouchObject {
         obj.transform.localScale *= Random.Range(scaleMin, scaleMax);
 
         float mt = Random.Range(moveTimeMin, moveTimeMax);
-        // The target is computed from the world position but applied with islocal, so moveVector
-        // is really a local offset only when the parent is untransformed.
-        iTween.MoveTo(obj, iTween.Hash("position", obj.transform.position + moveVector, "time" , mt, "easetype", "linear", "islocal", true, 
+        iTween.MoveTo(obj, iTween.Hash("position", obj.transform.localPosition + moveVector, "time" , mt, "easetype", "linear", "islocal", true, 
                                        "oncomplete", "onMoveComplete", "oncompletetarget", this.gameObject, "oncompleteparams", obj));
         p.SetActive(false);
     }

@@ -65,7 +65,10 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c)) found.Add(c);
 				}
 			}
-			return found.ToArray();
+			// An array of the asked type, as Unity's, so that "as T[]" works.
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
