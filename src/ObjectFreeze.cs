@@ -23,6 +23,8 @@ public class ObjectFreeze : ObjBase
         if (messageToStart != null && messageToStart.Length > 0 && messageToStart == message)
         {
             freeze();
+            posFrozen = transform.position;
+            isFrozen = true;
         }
     }
 }

@@ -196,9 +196,8 @@ public class TouchObject : ObjBase {
 	
 	protected void playAudioClip(AudioClip clip){
 		if(!mute){
-			// An existing clip on the AudioSource is kept, so the passed clip is only installed
-			// when none is set.
-			if(GetComponent<AudioSource>()==null || GetComponent<AudioSource>().clip==null){
+			// The passed clip is installed on the AudioSource, which is added when missing.
+			if(GetComponent<AudioSource>()==null || GetComponent<AudioSource>().clip!=clip){
 				if(GetComponent<AudioSource>()==null){
 					gameObject.AddComponent<AudioSource>();
 				}
