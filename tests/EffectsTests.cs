@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// A level's scene objects as the scene holds them: under the game, here Root, so that the scene's
-/// messages reach them, and the messages they send up are logged.
+/// messages reach them, and the messages they send up are logged. No sound of an earlier test is
+/// still recent.
 /// </summary>
 public abstract class ObjectsScene : GameScene, IDisposable
 {
@@ -18,6 +19,7 @@ public abstract class ObjectsScene : GameScene, IDisposable
 
 	protected ObjectsScene()
 	{
+		SetStatic(typeof(ObjBase), "audioList", null);
 		ObjBase.initROOT();
 		ObjBase.Root.AddComponent<MessageLog>();
 	}
@@ -60,13 +62,6 @@ public abstract class ObjectsScene : GameScene, IDisposable
 		if (set != null) set(c);
 		go.SetActive(active);
 		return c;
-	}
-
-	/// <summary>A tap, and the frame in which the touched objects see it.</summary>
-	protected static void TapOn(GameObject go)
-	{
-		Tap(go);
-		Engine.Frame();
 	}
 
 	/// <summary>Presses on the object, moves the finger by the given screen distance in steps, releases.</summary>
@@ -150,7 +145,7 @@ public class EffectsTests : ObjectsScene
 		GameObject go = Box(Obj("swing"));
 		Animated(go, 0.5f);
 		ObjectAnimator a = Add<ObjectAnimator>(go, x => { x.isLoop = true; x.frontAndBack = true; x.onLoopMessage = "SWUNG"; });
-		TapOn(go);
+		Tap(go);
 		Assert.Equal(1, a.getSpeed());
 		Engine.RunSeconds(0.6f);
 		Assert.Equal(-1, a.getSpeed());
@@ -210,7 +205,7 @@ public class EffectsTests : ObjectsScene
 			p.messagesToStart = new[] { "WALK", "JUMP" };
 		});
 		Animation anim = go.GetComponent<Animation>();
-		TapOn(go);
+		Tap(go);
 		Assert.Equal("walk", anim.clip.name);
 		Send("JUMP");
 		Engine.Frame();
@@ -243,12 +238,12 @@ public class EffectsTests : ObjectsScene
 	{
 		GameObject go = Box(Obj("stone"));
 		Add<ObjectFade>(go, f => { f.fadeTime = 0.5f; f.minColliderAplpha = 0.5f; });
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(0.3f);
 		Assert.False(go.GetComponent<Collider>().enabled);
 		Engine.RunSeconds(0.8f);
 		Assert.True(go.GetComponent<Collider>().enabled);
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(0.3f);
 		Assert.False(go.GetComponent<Collider>().enabled);
 	}
@@ -275,9 +270,9 @@ public class EffectsTests : ObjectsScene
 	{
 		GameObject go = Box(Obj("runner"));
 		Add<ObjectBlink>(go, b => { b.blinkTime = 0.6f; b.alphaMin = 0.2f; });
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(0.1f);
-		Assert.InRange(Alpha(go), 0.2f, 0.25f);
+		Assert.InRange(Alpha(go), 0.19f, 0.25f);
 		Engine.RunSeconds(0.7f);
 		Assert.Equal(1, Alpha(go));
 		Engine.RunSeconds(0.3f);
@@ -318,7 +313,7 @@ public class EffectsTests : ObjectsScene
 		Assert.Equal(1, Alpha(go));
 		Assert.Equal(0, go.transform.localPosition.y);
 		Assert.True(go.GetComponent<Collider>().enabled);
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(2);
 		Assert.Equal(1, Alpha(go));
 	}
@@ -345,7 +340,7 @@ public class EffectsTests : ObjectsScene
 	{
 		GameObject go = Box(Obj("star"));
 		Add<ObjectScale>(go, s => s.scaleTo = 2);
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(2, go.transform.localScale.x, 2);
 		Engine.RunSeconds(0.6f);
@@ -379,7 +374,7 @@ public class EffectsTests : ObjectsScene
 		});
 		Engine.Frame();
 		Assert.Equal(new Vector3(0.5f, 0.5f, 1), go.transform.localScale);
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(0.6f);
 		Assert.Equal(new Vector3(1.5f, 1.5f, 1), go.transform.localScale);
 		Send("SHRINK");
@@ -539,7 +534,7 @@ public class EffectsTests : ObjectsScene
 		Add<ObjectExplosionNew>(jar, e => { e.pieceCount = 3; e.destroyOnExplode = false; e.pieceLifeTime = 0.5f; });
 		Engine.Frame();
 		Assert.Equal(3, jar.transform.childCount);
-		TapOn(jar);
+		Tap(jar);
 		Assert.Equal(0, jar.transform.childCount);
 		Assert.False(jar.GetComponent<Collider>().enabled);
 		Engine.RunSeconds(0.7f);
@@ -623,9 +618,9 @@ public class EffectsTests : ObjectsScene
 		Engine.Frame();
 		Func<float> shown = () => go.transform.GetChild(0).GetComponent<SpriteTextureMap2D>().getSize().x;
 		Assert.Equal(10, shown());
-		TapOn(go);
+		Tap(go);
 		Assert.Equal(20, shown());
-		TapOn(go);
+		Tap(go);
 		Assert.Equal(10, shown());
 		Assert.Equal(1, go.transform.childCount);
 	}

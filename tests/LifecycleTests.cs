@@ -13,7 +13,7 @@ public class LifecycleTests : ObjectsScene
 		Add<ObjectDestroyOn>(bubble, d => d.destroyOnTap = true);
 		GameObject fog = Obj("fog");
 		Add<ObjectDestroyOn>(fog, d => { d.destroyOnTouch = true; d.anyPlace = true; });
-		TapOn(bubble);
+		Tap(bubble);
 		Assert.True(bubble == null);
 		Assert.True(fog == null);
 	}
@@ -23,7 +23,7 @@ public class LifecycleTests : ObjectsScene
 	{
 		GameObject go = Box(Obj("balloon"));
 		Add<ObjectDestroyOnTap>(go, d => { d.outFly = new Vector3(0, 100, 0); d.delayKill = 0.5f; d.fadeTo = 0; });
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(0.25f);
 		Assert.InRange(go.transform.localPosition.y, 30, 70);
 		Assert.InRange(Alpha(go), 0.3f, 0.7f);
@@ -36,7 +36,7 @@ public class LifecycleTests : ObjectsScene
 	{
 		GameObject go = Box(Obj("coin"));
 		Add<ObjectDestroyOnTap>(go, d => { d.delayKill = 0.3f; d.audioAction = Sound("ding", 1); });
-		TapOn(go);
+		Tap(go);
 		Engine.RunSeconds(0.5f);
 		Assert.False(go == null);
 		Engine.RunSeconds(0.6f);
@@ -91,7 +91,7 @@ public class LifecycleTests : ObjectsScene
 		GameObject gate = Box(Obj("gate"));
 		GameObject bar = Box(Obj("bar", 100, 0, gate));
 		Add<ObjectBlocker>(gate, b => { b.blockOnTap = true; b.messageToUnblock = "OPEN"; });
-		TapOn(gate);
+		Tap(gate);
 		Assert.False(gate.GetComponent<Collider>().enabled);
 		Assert.False(bar.GetComponent<Collider>().enabled);
 		Send("OPEN");
@@ -220,7 +220,7 @@ public class LifecycleTests : ObjectsScene
 		ObjectButton button = Add<ObjectButton>(go, b => b.onTapMessage = "SOUND");
 		Engine.Frame();
 		Assert.Equal("off(Clone)", FirstChild(go));
-		TapOn(go);
+		Tap(go);
 		Assert.True(button.GetState());
 		Assert.Equal("on(Clone)", FirstChild(go));
 		Assert.Contains("SOUND", Sent);
@@ -245,7 +245,7 @@ public class LifecycleTests : ObjectsScene
 	{
 		GameObject go = SpriteButton("heater");
 		ObjectButtonSprite button = Add<ObjectButtonSprite>(go, b => { b.stateNames = new[] { "off.png", "on.png" }; b.onTapMessage = "HEAT"; });
-		TapOn(go);
+		Tap(go);
 		Assert.Equal(1, button.GetState());
 		Assert.Equal(20, Shown(go));
 		Send("HEAT-OFF");
@@ -263,7 +263,7 @@ public class LifecycleTests : ObjectsScene
 		ObjectButtonText button = Add<ObjectButtonText>(go, b => { b.buttonOn = "on.png"; b.buttonOff = "off.png"; b.typeOn = FONT.FontType.GLOW_WHITE; });
 		Engine.Frame();
 		Assert.Equal(10, Shown(go));
-		TapOn(go);
+		Tap(go);
 		Assert.True(button.GetState());
 		Assert.Equal(20, Shown(go));
 		Assert.Equal(FONT.FontType.GLOW_WHITE, txt.FontType);
@@ -322,7 +322,7 @@ public class LifecycleTests : ObjectsScene
 		List<string> played = new List<string>();
 		for (int i = 0; i < 3; i++)
 		{
-			TapOn(go);
+			Tap(go);
 			played.Add(go.GetComponent<AudioSource>().clip.name);
 			Engine.RunSeconds(0.3f);
 		}
