@@ -65,7 +65,10 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c)) found.Add(c);
 				}
 			}
-			return found.ToArray();
+			// An array of the asked type, as Unity's, so that "as T[]" works.
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
@@ -92,6 +95,14 @@ namespace UnityEngine
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+	}
+
+	/// <summary>A script's place in the frame's Update order (Unity's Script Execution Order): lower first, 0 by default.</summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute
+	{
+		public DefaultExecutionOrder(int order) { this.order = order; }
+		public int order { get; private set; }
 	}
 
 	/// <summary>
