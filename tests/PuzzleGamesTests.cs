@@ -1,0 +1,149 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The picture puzzles: GamePuzzle, GamePyatnashki, GamePuzzleFind, GamePuzzleLine, GamePuzzleTetris.</summary>
+public class PuzzleGamesTests : GameScene
+{
+	/// <summary>Presses the mouse on the object, moves it to a world point and releases it.</summary>
+	static void Drag(GameObject obj, Vector3 to)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(obj.transform.position);
+		Input.SetMouseButton(0, true);
+		Engine.Frames(3);
+		Input.mousePosition = Camera.main.WorldToScreenPoint(to);
+		Engine.Frames(3);
+		Input.SetMouseButton(0, false);
+		Engine.Frames(3);
+		Engine.RunSeconds(0.4f);
+	}
+
+	static int[] SavedPuzzle()
+	{
+		ACCOUNT.GetStars("");
+		return ((RecordAccount)GetStatic(typeof(ACCOUNT), "record")).puzzle_ixs;
+	}
+
+	// ---- GamePuzzle: 2x2 tiles cut by GamePuzzle_Generator; tile item-x-y belongs at (100x-50, 100y-50)
+
+	/// <summary>The tiles cut by the generator, or laid by hand with their txt-number labels.</summary>
+	static GameObject PuzzleScene(bool generated = true)
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject puzzle = Child(scene, "PUZZLE");
+		Texture2D texture = new Texture2D(200, 200);
+		if (generated)
+		{
+			GamePuzzle_Generator gen = puzzle.AddComponent<GamePuzzle_Generator>();
+			gen.source = Sprite.Create(texture, new Rect(0, 0, 200, 200), Vector2.one / 2, 1);
+			gen.size = new Vector2(100, 100);
+			gen.x_count = gen.y_count = 2;
+		}
+		else for (int i = 0; i < 4; i++)
+		{
+			GameObject tile = Child(puzzle, "item-" + i % 2 + "-" + i / 2);
+			tile.transform.localPosition = Home(tile);
+			tile.AddComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0, 0, 100, 100), Vector2.one / 2, 1);
+			Child(tile, "txt-number");
+		}
+		GameObject help = Engine.NewPrefab("HELP-PUZZLE");
+		Child(help, "finger-pic");
+		help.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 1);
+		help.AddComponent<Animation>();
+		help.AddComponent<GamePuzzle_Helper>();
+		Resources.Register("HELP-PUZZLE", help);
+		return scene;
+	}
+
+	static Vector3 Home(GameObject tile)
+	{
+		string[] xy = tile.name.Split('-');
+		return new Vector3(int.Parse(xy[1]) * 100 - 50, int.Parse(xy[2]) * 100 - 50, 0);
+	}
+
+	static ObjectDrag[] Tiles() { return ObjBase.GetChilds(Find("PUZZLE")).Select(g => g.GetComponent<ObjectDrag>()).ToArray(); }
+
+	static bool Near(GameObject obj, Vector3 pos) { return ((Vector2)(obj.transform.position - pos)).magnitude < 10; }
+
+	/// <summary>Drags each misplaced piece onto the piece that lies on its home place.</summary>
+	static void Solve(GameObject container, System.Func<GameObject, Vector3> home)
+	{
+		for (int n = 0; n < 10; n++)
+		{
+			GameObject[] pieces = ObjBase.GetChilds(container);
+			GameObject p = pieces.FirstOrDefault(g => !Near(g, home(g)));
+			if (p == null) return;
+			Drag(p, pieces.First(g => Near(g, home(p))).transform.position);
+		}
+	}
+
+	[Fact]
+	public void PuzzleSolvedBySwapsWinsAndSavesTheSolvedOrder()
+	{
+		StartLevel<GamePuzzle>("scene-puzzle-1", PuzzleScene());
+		Tap(Find("HELP-PUZZLE(Clone)"));
+		Engine.Frames(2);
+		Assert.Null(Find("HELP-PUZZLE(Clone)"));
+		Assert.Equal(4, Tiles().Length);
+		Assert.NotEqual(new[] { 0, 1, 2, 3 }, SavedPuzzle());
+		Solve(Find("PUZZLE"), Home);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-puzzle-1"));
+		ReloadAccount();
+		Assert.Equal(new[] { 0, 1, 2, 3 }, SavedPuzzle());
+		Assert.Empty(Engine.exceptions);
+	}
+
+	static bool NumbersShown() { return Tiles().All(t => ObjBase.findWithNameDeep(t.gameObject, "txt-number").activeSelf); }
+
+	[Fact]
+	public void PuzzleWithFinishButtonKeepsTheStarsOfTheSolveTime()
+	{
+		GameObject scene = PuzzleScene(false);
+		GameObject finish = Button(scene, "button-finish", 300, -300);
+		StartLevel<GamePuzzle>("scene-puzzle-1", scene, g => g.buttonFinish = finish);
+		Tap(Find("HELP-PUZZLE(Clone)"));
+		Assert.False(NumbersShown());
+		Assert.False(finish.activeSelf);
+		Solve(Find("PUZZLE"), Home);
+		Engine.RunSeconds(20);
+		Assert.Null(Find("MENU-WIN"));
+		Tap(finish);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-puzzle-1"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void PuzzleShowsTileNumbersAfterAFailAndFailsOnTimeout()
+	{
+		ACCOUNT.AddResults("scene-puzzle-1", 0);
+		StartLevel<GamePuzzle>("scene-puzzle-1", PuzzleScene(false));
+		Tap(Find("HELP-PUZZLE(Clone)"));
+		Assert.True(NumbersShown());
+		Engine.RunSeconds(60);
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Equal(2, ACCOUNT.GetFailsInRow("scene-puzzle-1"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void ObjectPuzzleAssembledBySwapsSendsTheMessageThatWins()
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject pieces = Child(scene, "PIECES");
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject seg = Child(pieces, "seg-" + i);
+			seg.transform.localPosition = new Vector3(i * 100, 0, 0);
+			seg.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+		}
+		pieces.AddComponent<ObjectPuzzle>().onCompleteMessage = "ASSEMBLED";
+		StartLevel<Game>("scene-0A", scene, g => g.messageToWin = "ASSEMBLED");
+		Assert.Contains(ObjBase.GetChilds(pieces), g => !Near(g, new Vector3(PUBLIC.getIndex(g.name) * 100, 0, 0)));
+		Solve(pieces, g => new Vector3(PUBLIC.getIndex(g.name) * 100, 0, 0));
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-0A"));
+		Assert.Empty(Engine.exceptions);
+	}
+}
