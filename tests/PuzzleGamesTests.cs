@@ -27,7 +27,7 @@ public class PuzzleGamesTests : GameScene
 	// ---- GamePuzzle: 2x2 tiles cut by GamePuzzle_Generator; tile item-x-y belongs at (100x-50, 100y-50)
 
 	/// <summary>The tiles cut by the generator, or laid by hand with their txt-number labels.</summary>
-	static GameObject PuzzleScene(bool generated = true)
+	static GameObject PuzzleScene(bool generated = true, bool rows = false)
 	{
 		GameObject scene = new GameObject("GAME");
 		GameObject puzzle = Child(scene, "PUZZLE");
@@ -41,8 +41,8 @@ public class PuzzleGamesTests : GameScene
 		}
 		else for (int i = 0; i < 4; i++)
 		{
-			GameObject tile = Child(puzzle, "item-" + i % 2 + "-" + i / 2);
-			tile.transform.localPosition = Home(tile);
+			GameObject tile = Child(puzzle, rows ? "item-" + i : "item-" + i % 2 + "-" + i / 2);
+			tile.transform.localPosition = rows ? Cell(tile) : Home(tile);
 			tile.AddComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0, 0, 100, 100), Vector2.one / 2, 1);
 			Child(tile, "txt-number");
 		}
@@ -144,6 +144,63 @@ public class PuzzleGamesTests : GameScene
 		Solve(pieces, g => new Vector3(PUBLIC.getIndex(g.name) * 100, 0, 0));
 		Assert.NotNull(OpenedMenu("MENU-WIN"));
 		Assert.Equal(3, ACCOUNT.GetStars("scene-0A"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	// ---- GamePyatnashki: 2x2 tiles, item-i at row-major places from the top left; item-3 makes the gap
+
+	static Vector3 Cell(GameObject tile)
+	{
+		int i = PUBLIC.getIndex(tile.name);
+		return new Vector3(i % 2 * 100 - 50, 50 - i / 2 * 100, 0);
+	}
+
+	static GameObject[] Movable() { return ObjBase.GetChilds(Find("PUZZLE")).Where(g => g.GetComponent<ObjectDragAxis>().dragTo != Vector3.zero).ToArray(); }
+
+	static void Slide(GameObject tile, float part = 1)
+	{
+		Drag(tile, tile.transform.position + tile.GetComponent<ObjectDragAxis>().dragTo * part);
+	}
+
+	[Fact]
+	public void PyatnashkiSlidAroundTheGapWinsThroughTheFinishButton()
+	{
+		GameObject scene = PuzzleScene(false, true);
+		GameObject finish = Button(scene, "button-finish", 300, -300);
+		StartLevel<GamePyatnashki>("scene-puzzle-2", scene, g => g.buttonFinishName = "button-finish");
+		Tap(Find("HELP-PUZZLE(Clone)"));
+		GameObject[] tiles = ObjBase.GetChilds(Find("PUZZLE"));
+		Assert.Equal(3, tiles.Length);
+		GameObject last = null;
+		for (int n = 0; n < 12 && !tiles.All(t => Near(t, Cell(t))); n++)
+		{
+			last = Movable().First(t => t != last);
+			Slide(last);
+		}
+		Assert.True(finish.activeSelf);
+		Tap(finish);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-puzzle-2"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void PyatnashkiMovesOnlyTheGapsNeighboursAndAShortDragSpringsBack()
+	{
+		StartLevel<GamePyatnashki>("scene-puzzle-2", PuzzleScene(false, true));
+		Tap(Find("HELP-PUZZLE(Clone)"));
+		GameObject[] movable = Movable();
+		Assert.Equal(2, movable.Length);
+		Vector3 at = movable[0].transform.position, step = movable[0].GetComponent<ObjectDragAxis>().dragTo;
+		Slide(movable[0], 0.4f);
+		Assert.Equal(at, movable[0].transform.position);
+		Assert.Equal(movable, Movable());
+		Slide(movable[0]);
+		Assert.True(Near(movable[0], at + step));
+		Assert.Equal(-step, movable[0].GetComponent<ObjectDragAxis>().dragTo);
+		Assert.DoesNotContain(movable[1], Movable());
+		Engine.RunSeconds(120);
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
 		Assert.Empty(Engine.exceptions);
 	}
 }
