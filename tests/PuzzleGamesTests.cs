@@ -203,4 +203,60 @@ public class PuzzleGamesTests : GameScene
 		Assert.NotNull(OpenedMenu("MENU-FAIL"));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GamePuzzleFind: six cards, three to find a round
+
+	static GameObject FindScene()
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject puzzle = Child(scene, "PUZZLE");
+		for (int i = 0; i < 6; i++) Button(puzzle, "card-" + i, i * 100 - 250, 0, 80);
+		return scene;
+	}
+
+	static GamePuzzleFind_Item[] Cards() { return ObjBase.GetChilds(Find("PUZZLE")).Select(g => g.GetComponent<GamePuzzleFind_Item>()).ToArray(); }
+
+	/// <summary>Each round: after the shown cards turn down, taps first the wrong cards, then the shown ones.</summary>
+	static void PlayFind(int mistakes)
+	{
+		System.Func<bool> ready = () => Cards().Any(c => c.IsActive() && !c.IsOpen() && c.GetComponent<Collider>().enabled);
+		for (int n = 0; n < 10 && RunUntil(ready, 10); n++)
+		{
+			if (mistakes-- > 0)
+			{
+				Tap(Cards().First(c => !c.IsActive() && c.GetComponent<Collider>().enabled).gameObject);
+				Engine.RunSeconds(1.5f);
+			}
+			else foreach (GamePuzzleFind_Item card in Cards().Where(c => c.IsActive())) Tap(card.gameObject);
+		}
+	}
+
+	static void StartFind()
+	{
+		StartLevel<GamePuzzleFind>("scene-memory-1", FindScene(), g => g.puzzleBack = Engine.NewPrefab("back"));
+	}
+
+	[Fact]
+	public void PuzzleFindWinsWhenEveryShownCardIsFound()
+	{
+		StartFind();
+		PlayFind(0);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-memory-1"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Theory]
+	[InlineData(1, 2)]
+	[InlineData(2, 1)]
+	[InlineData(3, 0)]
+	public void PuzzleFindStarsFallWithMistakesAndTheThirdFails(int mistakes, int stars)
+	{
+		StartFind();
+		PlayFind(mistakes);
+		Assert.NotNull(OpenedMenu(stars > 0 ? "MENU-WIN" : "MENU-FAIL"));
+		Assert.Equal(stars, ACCOUNT.GetStars("scene-memory-1"));
+		Assert.Equal(stars > 0 ? 0 : 1, ACCOUNT.GetFailsInRow("scene-memory-1"));
+		Assert.Empty(Engine.exceptions);
+	}
 }
