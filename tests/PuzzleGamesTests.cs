@@ -259,4 +259,77 @@ public class PuzzleGamesTests : GameScene
 		Assert.Equal(stars > 0 ? 0 : 1, ACCOUNT.GetFailsInRow("scene-memory-1"));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GamePuzzleLine: four segments over four up buttons, shifted a quarter of their height a step
+
+	SpriteRenderer[] segs = new SpriteRenderer[4];
+	TouchObject[] lineButtons = new TouchObject[4];
+
+	GameObject StartLine()
+	{
+		GameObject scene = new GameObject("GAME");
+		Texture2D texture = new Texture2D(400, 100);
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject seg = Child(scene, "seg-" + i);
+			seg.transform.localPosition = new Vector3(i * 100 - 150, 0, 0);
+			segs[i] = seg.AddComponent<SpriteRenderer>();
+			segs[i].sprite = Sprite.Create(texture, new Rect(i * 100, 0, 100, 100), Vector2.one / 2, 1);
+			lineButtons[i] = Button(scene, "button-" + i, i * 100 - 150, -200).GetComponent<TouchObject>();
+			Child(lineButtons[i].gameObject, "finger");
+		}
+		TouchObject left = Button(scene, "button-left", -300, -300).GetComponent<TouchObject>();
+		TouchObject ok = Button(scene, "button-ok", 0, -300).GetComponent<TouchObject>();
+		StartLevel<GamePuzzleLine>("scene-1A", scene, g =>
+		{
+			g.segs = segs;
+			g.buttons = lineButtons;
+			g.buttonsDir = new[] { 1, 1, 1, 1 };
+			g.buttonLeft = left;
+			g.buttonOk = ok;
+		});
+		return scene;
+	}
+
+	/// <summary>Turns the row back to its order, then steps segment i up to its place.</summary>
+	void LineInPlace(int i)
+	{
+		for (int n = 0; n < 4 && segs[0].transform.localPosition.x != -150; n++) TapAndWait(Find("button-left"));
+		Assert.Equal(i * 100 - 150, segs[i].transform.localPosition.x);
+		for (int n = 0; n < 4 && segs[i].transform.localPosition.y != 0; n++) TapAndWait(lineButtons[i].gameObject);
+	}
+
+	bool[] Fingers() { return lineButtons.Select(b => ObjBase.findWithNameDeep(b.gameObject, "finger").activeSelf).ToArray(); }
+
+	static void TapAndWait(GameObject button)
+	{
+		Tap(button);
+		Engine.RunSeconds(0.4f);
+	}
+
+	[Fact]
+	public void PuzzleLineBackInPlaceWinsThroughOkWithoutCountingTheWaitForOk()
+	{
+		GameObject scene = StartLine();
+		for (int i = 0; i < 4; i++) LineInPlace(i);
+		Assert.False(lineButtons[0].gameObject.activeSelf);
+		Engine.RunSeconds(100);
+		TapAndWait(ObjBase.findWithNameDeep(scene, "button-ok"));
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-1A"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void PuzzleLineFingerShowsTheFirstSegmentOutOfPlaceAndTimeoutFails()
+	{
+		StartLine();
+		Assert.NotEqual(new Vector3(-150, 0, 0), segs[0].transform.localPosition);
+		Assert.Equal(new[] { true, false, false, false }, Fingers());
+		LineInPlace(0);
+		Assert.Equal(new[] { false, true, false, false }, Fingers());
+		Engine.RunSeconds(120);
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Empty(Engine.exceptions);
+	}
 }
