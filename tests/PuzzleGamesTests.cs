@@ -332,4 +332,95 @@ public class PuzzleGamesTests : GameScene
 		Assert.NotNull(OpenedMenu("MENU-FAIL"));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GamePuzzleTetris: two dominoes, piece-i with its cells at (0, 100i) and (100, 100i)
+
+	GameObject puzzle;
+
+	void StartTetris(bool ok)
+	{
+		GameObject scene = new GameObject("GAME");
+		puzzle = Child(scene, "PUZZLE");
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject piece = Child(puzzle, "piece-" + i);
+			piece.transform.localPosition = new Vector3(0, 100 * i, 0);
+			Child(piece, "cell-0");
+			Child(piece, "cell-1").transform.localPosition = new Vector3(100, 0, 0);
+		}
+		string[] buttons = { "left", "right", "up", "down", "rotate", ok ? "ok" : "none" };
+		for (int i = 0; i < buttons.Length; i++) Button(scene, "button-" + buttons[i], i * 100 - 300, -300);
+		AudioClip clip = AudioClip.Create("click", 4410, 1, 44100, false);
+		StartLevel<GamePuzzleTetris>("scene-tetris-1", scene, g =>
+		{
+			g.itemBg = Engine.NewPrefab("bg");
+			g.moveAudio = g.rotateAudio = g.placeAudio = clip;
+		});
+	}
+
+	GamePuzzleTetris_Item Piece()
+	{
+		return ObjBase.GetChilds(puzzle).Select(g => g.GetComponent<GamePuzzleTetris_Item>()).FirstOrDefault(p => p.gameObject.activeSelf && !p.OnPlace());
+	}
+
+	/// <summary>Turns each piece upright and moves it home, one press at a time.</summary>
+	void SolveTetris(System.Action<string> press)
+	{
+		GamePuzzleTetris_Item p = null;
+		while (RunUntil(() => (p = Piece()) != null, 5))
+		{
+			Vector3 home = new Vector3(0, 100 * PUBLIC.getIndex(p.name), 0);
+			for (int n = 0; n < 4 && Quaternion.Angle(p.transform.rotation, new Quaternion(0, 0, 0, 1)) > 1; n++) press("rotate");
+			for (int n = 0; n < 4 && !p.OnPlace(); n++)
+			{
+				Vector3 d = home - p.transform.position;
+				press(d.x < 0 ? "left" : d.x > 0 ? "right" : d.y > 0 ? "up" : "down");
+			}
+		}
+	}
+
+	[Fact]
+	public void PuzzleTetrisPiecesMovedHomeWinThroughOk()
+	{
+		StartTetris(true);
+		SolveTetris(b => { Tap(Find("button-" + b)); Engine.RunSeconds(0.2f); });
+		Assert.False(puzzle.activeSelf);
+		Tap(Find("button-ok"));
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-tetris-1"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	static void Key(string button)
+	{
+		KeyCode key = button == "left" ? KeyCode.LeftArrow : button == "right" ? KeyCode.RightArrow : button == "up" ? KeyCode.UpArrow : button == "down" ? KeyCode.DownArrow : KeyCode.Return;
+		Input.SetKey(key, true);
+		Engine.Frame();
+		Input.SetKey(key, false);
+		Engine.RunSeconds(0.2f);
+	}
+
+	[Fact]
+	public void PuzzleTetrisByKeysStopsAtTheGridEdgeAndWinsWithStarsByTime()
+	{
+		StartTetris(false);
+		Engine.RunSeconds(50);
+		GamePuzzleTetris_Item p = Piece();
+		for (int n = 0; n < 3; n++) Key("left");
+		Assert.Equal(0, p.transform.position.x);
+		SolveTetris(Key);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(2, ACCOUNT.GetStars("scene-tetris-1"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void PuzzleTetrisFailsOnTimeout()
+	{
+		StartTetris(false);
+		Engine.RunSeconds(240);
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-tetris-1"));
+		Assert.Empty(Engine.exceptions);
+	}
 }
