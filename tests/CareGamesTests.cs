@@ -1,0 +1,94 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The care games: GameCheckUley, GameKopatych, GameHeating, GameCleaner, GamePeeling, GameCutBranches.</summary>
+public class CareGamesTests : GameScene
+{
+	static AudioClip Sound() { return AudioClip.Create("sound", 4410, 1, 44100, false); }
+
+	static AnimationClip Clip(string name, float length) { return new AnimationClip { name = name, length = length }; }
+
+	static void TapAndWait(string button, float seconds)
+	{
+		Tap(Find(button));
+		Engine.RunSeconds(seconds);
+	}
+
+	// ---- GameCheckUley: three hives at x -200, 0, 200 on a segment; the walker climbs with button-up
+
+	GameObject walker;
+
+	void StartUley(float beeDelay, int rounds)
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject seg = Child(scene, "SEG");
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject hive = Child(seg, "hive-" + i);
+			hive.tag = "ITEM";
+			hive.transform.localPosition = new Vector3(i * 200 - 200, 0, 0);
+			Child(hive, "open");
+			Child(hive, "closed");
+		}
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		foreach (string b in new[] { "left", "right", "up" }) Button(scene, "button-" + b, b.Length * 100 - 600, -300);
+		walker = Child(scene, "PLAYER");
+		walker.transform.localPosition = new Vector3(0, -100, 0);
+		ObjectAnimationPlayer anim = walker.AddComponent<ObjectAnimationPlayer>();
+		anim.clips = new[] { Clip("idle", 1), Clip("walk", 1), Clip("climb", 1) };
+		anim.messagesToStart = new string[0];
+		StartLevel<GameCheckUley>("scene-8", scene, g =>
+		{
+			g.playerObj = walker;
+			g.segProto = seg;
+			g.beesProto = Engine.NewPrefab("BEE");
+			g.beeMoveTime = 0.1f;
+			g.beeDelayMin = g.beeDelayMax = beeDelay;
+			g.maxRoundCount = rounds;
+			g.onCorrectAudio = g.onWrongAudio = Sound();
+		});
+	}
+
+	/// <summary>Walks to hive i (0 at the left) and climbs it.</summary>
+	void Climb(int i)
+	{
+		for (int n = 0; n < 3 && walker.transform.position.x != i * 200 - 200; n++)
+			TapAndWait(walker.transform.position.x < i * 200 - 200 ? "button-right" : "button-left", 0.4f);
+		TapAndWait("button-up", 1.1f);
+	}
+
+	[Fact]
+	public void CheckUleyEveryHiveOpenedOnEveryRoundWins()
+	{
+		StartUley(1000, 2);
+		for (int round = 0; round < 2; round++)
+		{
+			for (int i = 0; i < 3; i++) Climb(i);
+			Engine.RunSeconds(1.2f);
+		}
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-8"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void CheckUleyClimbingAHiveWithABeeIsAMistakeAndTheThirdFails()
+	{
+		StartUley(3, 10);
+		ObjectPatrol bee = Find("BEE(Clone)").GetComponent<ObjectPatrol>();
+		for (int m = 0; m < 3; m++)
+		{
+			RunUntil(() => bee.GetCurrentPlaceIndex() < 0);
+			RunUntil(() => bee.GetCurrentPlaceIndex() >= 0);
+			int i = bee.GetCurrentPlaceIndex();
+			Climb(i);
+			GameObject hive = ObjBase.GetChilds(Find("SEG(Clone)")).First(h => h.transform.position.x == i * 200 - 200);
+			Assert.False(ObjBase.findWithNameDeep(hive, "open").activeSelf);
+		}
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-8"));
+		Assert.Empty(Engine.exceptions);
+	}
+}
