@@ -91,4 +91,59 @@ public class CareGamesTests : GameScene
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-8"));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GameKopatych: four hills two units high (the indicator's two children), flattened by four buttons
+
+	static readonly string[] hillButtons = { "button-left-down", "button-left-up", "button-right-up", "button-right-down" };
+	ProgressBar[] hills = new ProgressBar[4];
+
+	void StartKopatych(float budget)
+	{
+		GameObject scene = new GameObject("GAME");
+		Child(scene, "KOP");
+		GameObject hillsRoot = Child(scene, "HILLS"), indicators = Child(scene, "INDICATORS");
+		for (int i = 0; i < 4; i++)
+		{
+			hills[i] = Bar<ProgressBar>(hillsRoot, "hill-" + i);
+			Bar<ProgressBar>(indicators, "indicator-" + i);
+			Button(scene, hillButtons[i], i * 100 - 200, -300);
+		}
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		StartLevel<GameKopatych>("scene-4", scene, g =>
+		{
+			g.clipUp = Clip("up", 0.2f);
+			g.clipDown = Clip("down", 0.2f);
+			g.maxTotalValue = budget;
+		});
+	}
+
+	[Fact]
+	public void KopatychHillsFlattenedAfterTheGrowthIsSpentWin()
+	{
+		StartKopatych(2);
+		Engine.RunSeconds(6);
+		Assert.All(hills, h => Assert.InRange(h.GetCount(), 0.1f, 1.9f));
+		for (int n = 0; n < 20 && Find("MENU-WIN") == null; n++)
+		{
+			int i = System.Array.FindIndex(hills, h => h.GetCount() > 0);
+			TapAndWait(hillButtons[i < 0 ? 0 : i], 0.3f);
+		}
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-4"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Theory]
+	[InlineData(0, 3)]
+	[InlineData(1, 4)]
+	public void KopatychFailsWhenFullHillsReachALimitThatGrowsWithFailsInARow(int failsBefore, int fullHills)
+	{
+		for (int i = 0; i < failsBefore; i++) ACCOUNT.AddResults("scene-4", 0);
+		StartKopatych(100);
+		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 40));
+		Assert.Equal(fullHills, hills.Count(h => h.GetCount() >= 2));
+		Assert.Equal(failsBefore + 1, ACCOUNT.GetFailsInRow("scene-4"));
+		Assert.Empty(Engine.exceptions);
+	}
 }
