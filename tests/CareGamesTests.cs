@@ -108,7 +108,7 @@ public class CareGamesTests : GameScene
 			Bar<ProgressBar>(indicators, "indicator-" + i);
 			Button(scene, hillButtons[i], i * 100 - 200, -300);
 		}
-		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBarScale>(scene, "PROGRESS");
 		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
 		StartLevel<GameKopatych>("scene-4", scene, g =>
 		{
@@ -144,6 +144,70 @@ public class CareGamesTests : GameScene
 		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 40));
 		Assert.Equal(fullHills, hills.Count(h => h.GetCount() >= 2));
 		Assert.Equal(failsBefore + 1, ACCOUNT.GetFailsInRow("scene-4"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	// ---- GameHeating: two switchers, heaters and needle devices on scene-3 (gold 60 s: the bar fills in 50 s)
+
+	ProgressBar heat;
+
+	GameHeatingDevice[] StartHeating()
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject heaters = Child(scene, "HEATERS"), switchers = Child(scene, "SWITCHERS"), devices = Child(scene, "DEVICES");
+		for (int i = 0; i < 2; i++)
+		{
+			Child(Child(heaters, "heater-" + i), "fire");
+			GameObject switcher = Child(switchers, "switch-" + i);
+			switcher.transform.localPosition = new Vector3(i * 100, -300, 0);
+			switcher.AddComponent<BoxCollider>().size = new Vector3(40, 40, 1);
+			switcher.AddComponent<SpriteTextureMap2D>();
+			switcher.AddComponent<ObjectButtonSprite>();
+			Child(Child(devices, "device-" + i), "arrow");
+		}
+		heat = Bar<ProgressBarScale>(scene, "PROGRESS");
+		StartLevel<GameHeating>("scene-3", scene);
+		return ObjBase.GetChilds(devices).Select(d => d.GetComponent<GameHeatingDevice>()).ToArray();
+	}
+
+	static void Switch(int i) { Tap(Find("switch-" + i)); }
+
+	[Fact]
+	public void HeatingDevicesKeptInRangeFillTheHeatAndWin()
+	{
+		GameHeatingDevice[] devices = StartHeating();
+		for (int n = 0; n < 400 && Find("MENU-WIN") == null; n++)
+		{
+			for (int i = 0; i < 2; i++) if (devices[i].IsOn() ? devices[i].IsOverheat() : devices[i].IsCold()) Switch(i);
+			Engine.RunSeconds(0.2f);
+		}
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-3"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Theory]
+	[InlineData(0, 2.5f, 4.2f)]
+	[InlineData(2, 4.2f, 6.5f)]
+	public void HeatingFillsByTheShareInRangeWarmsSlowerAfterFailsAndTimesOutCold(int failsBefore, float minWarmUp, float maxWarmUp)
+	{
+		for (int i = 0; i < failsBefore; i++) ACCOUNT.AddResults("scene-3", 0);
+		GameHeatingDevice[] devices = StartHeating();
+		Switch(0);
+		float on = Time.time;
+		RunUntil(() => devices[0].IsHeating());
+		Assert.InRange(Time.time - on, minWarmUp, maxWarmUp);
+		float before = heat.GetCount();
+		Engine.Frame();
+		Assert.Equal(0.02f * 0.5f * 1000 / 50, heat.GetCount() - before, 3);
+		Switch(1);
+		RunUntil(() => devices[1].IsHeating());
+		before = heat.GetCount();
+		Engine.Frame();
+		Assert.Equal(0.02f * 1000 / 50, heat.GetCount() - before, 3);
+		Switch(0);
+		Switch(1);
+		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 120));
 		Assert.Empty(Engine.exceptions);
 	}
 }
