@@ -210,4 +210,72 @@ public class CareGamesTests : GameScene
 		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 120));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GameCleaner: two 100 x 100 spots to wipe
+
+	GameObject[] StartCleaner(float releaseHeight)
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject items = Child(scene, "DIRT");
+		Texture2D texture = new Texture2D(100, 100);
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject spot = Child(items, "spot-" + i);
+			spot.transform.localPosition = new Vector3(i * 400 - 200, 0, 0);
+			SpriteRenderer sprite = spot.AddComponent<SpriteRenderer>();
+			sprite.sprite = Sprite.Create(texture, new Rect(0, 0, 100, 100), Vector2.one / 2, 1);
+			sprite.sharedMaterial = new Material();
+			Child(spot, "leaf");
+		}
+		Bar<ProgressBar>(scene, "PROGRESS");
+		StartLevel<GameCleaner>("scene-7", scene, g =>
+		{
+			g.itemsContainerName = "DIRT";
+			g.onCleanSounds = new[] { Sound() };
+			g.releaseChildrenHeight = releaseHeight;
+		});
+		return ObjBase.GetChilds(items);
+	}
+
+	/// <summary>Holds the mouse on the object and rubs it 20 pixels a frame over the given distance.</summary>
+	static void Wipe(GameObject obj, float distance)
+	{
+		Vector3 at = Camera.main.WorldToScreenPoint(obj.transform.position);
+		Input.mousePosition = at;
+		Input.SetMouseButton(0, true);
+		Engine.Frames(2);
+		for (int n = 0; n < distance / 20; n++)
+		{
+			Input.mousePosition = at + Vector3.right * (n % 2 == 0 ? 10 : -10);
+			Engine.Frame();
+		}
+		Input.SetMouseButton(0, false);
+		Engine.Frames(3);
+	}
+
+	[Fact]
+	public void CleanerEverySpotWipedWins()
+	{
+		foreach (GameObject spot in StartCleaner(0)) Wipe(spot, 120);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-7"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void CleanerSpotFadesWithTheWipedDistanceAndWhenCleanReleasesItsChildren()
+	{
+		GameObject[] spots = StartCleaner(50);
+		ProgressBar progress = Find("PROGRESS").GetComponent<ProgressBar>();
+		Wipe(spots[0], 40);
+		Assert.InRange(ObjBase.GetAlpha(spots[0]), 0.6f, 0.8f);
+		Assert.Equal(0, progress.GetCount());
+		Wipe(spots[0], 100);
+		Engine.RunSeconds(0.6f);
+		Assert.Equal(0, ObjBase.GetAlpha(spots[0]));
+		Assert.Equal(50, spots[0].transform.GetChild(0).position.y, 2);
+		Assert.Equal(1, progress.GetCount());
+		Assert.Null(Find("MENU-WIN"));
+		Assert.Empty(Engine.exceptions);
+	}
 }

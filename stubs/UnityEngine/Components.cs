@@ -91,12 +91,14 @@ namespace UnityEngine
 	{
 		public Rect rect { get; private set; }
 		public Texture2D texture { get; private set; }
+		internal float pixelsPerUnit;
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
 			Sprite s = new Sprite();
 			s.texture = texture;
 			s.rect = rect;
+			s.pixelsPerUnit = pixelsPerUnit;
 			return s;
 		}
 	}
@@ -202,6 +204,13 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
+
+		/// <summary>As in Unity, a box added to a sprite takes the sprite's size (and Unity's depth of 0.2).</summary>
+		internal void FitSprite()
+		{
+			SpriteRenderer r = gameObject.GetComponent<SpriteRenderer>();
+			if (r != null && r.sprite != null) size = new Vector3(r.sprite.rect.width / r.sprite.pixelsPerUnit, r.sprite.rect.height / r.sprite.pixelsPerUnit, 0.2f);
+		}
 
 		/// <summary>Tests the ray against the world bounds of the box.</summary>
 		internal override bool Intersect(Ray ray, float inflate, out float distance)

@@ -71,6 +71,7 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.owner = this;
 			components.Add(c);
+			if (c is BoxCollider) ((BoxCollider)c).FitSprite();
 			if (activeInHierarchy) Engine.Awaken(c);
 			return c;
 		}
