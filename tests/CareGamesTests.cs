@@ -263,7 +263,7 @@ public class CareGamesTests : GameScene
 	}
 
 	[Fact]
-	public void CleanerSpotFadesWithTheWipedDistanceAndWhenCleanReleasesItsChildren()
+	public void CleanerSpotFadesByTheWipedDistanceReleasesItsChildrenWhenCleanAndTimeoutFails()
 	{
 		GameObject[] spots = StartCleaner(50);
 		ProgressBar progress = Find("PROGRESS").GetComponent<ProgressBar>();
@@ -275,7 +275,94 @@ public class CareGamesTests : GameScene
 		Assert.Equal(0, ObjBase.GetAlpha(spots[0]));
 		Assert.Equal(50, spots[0].transform.GetChild(0).position.y, 2);
 		Assert.Equal(1, progress.GetCount());
-		Assert.Null(Find("MENU-WIN"));
+		Engine.RunSeconds(120);
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	// ---- GamePeeling: two boxes that slide in, each with two peels taken off by rightward swipes
+
+	GameObject[] StartPeeling()
+	{
+		GameObject scene = new GameObject("GAME");
+		Texture2D texture = new Texture2D(80, 80);
+		for (int b = 0; b < 2; b++)
+		{
+			GameObject box = Child(scene, "BOX-" + b);
+			box.transform.localPosition = new Vector3(1500, 0, 0);
+			GameObject items = Child(box, "ITEMS");
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject peel = Child(items, "peel-" + i);
+				peel.transform.localPosition = new Vector3(i * 200 - 100, 0, 0);
+				SpriteRenderer sprite = peel.AddComponent<SpriteRenderer>();
+				sprite.sprite = Sprite.Create(texture, new Rect(0, 0, 80, 80), Vector2.one / 2, 1);
+				sprite.sharedMaterial = new Material();
+			}
+			GameObject chank = Child(scene, "CHANK-" + b);
+			chank.AddComponent<SpriteTextureMap2D>();
+			chank.AddComponent<AnimatedSprite>().lastCader = 3;
+		}
+		Bar<ProgressBar>(scene, "SLIDER");
+		Bar<ProgressBar>(scene, "PROGRESS");
+		StartLevel<GamePeeling>("scene-9", scene, g =>
+		{
+			g.containersNames = new[] { "BOX-0", "BOX-1" };
+			g.chanksNames = new[] { "CHANK-0", "CHANK-1" };
+			g.dragAngleMin = -45;
+			g.dragAngleMax = 45;
+			g.onPeelSound = g.onOkSound = new[] { Sound() };
+		});
+		Engine.RunSeconds(1.1f);
+		return new[] { Find("BOX-0"), Find("BOX-1") };
+	}
+
+	/// <summary>Presses on the object and drags by the given screen offset in five steps.</summary>
+	static void Swipe(GameObject obj, Vector3 by)
+	{
+		Vector3 at = Camera.main.WorldToScreenPoint(obj.transform.position);
+		Input.mousePosition = at;
+		Input.SetMouseButton(0, true);
+		Engine.Frames(2);
+		for (int n = 1; n <= 5; n++)
+		{
+			Input.mousePosition = at + by * n / 5;
+			Engine.Frame();
+		}
+		Input.SetMouseButton(0, false);
+		Engine.Frames(3);
+	}
+
+	[Fact]
+	public void PeelingEveryBoxPeeledWins()
+	{
+		foreach (GameObject box in StartPeeling())
+		{
+			Assert.Equal(0, box.transform.position.x, 2);
+			foreach (GameObject peel in ObjBase.GetChilds(box, "ITEMS")) Swipe(peel, Vector3.right * 60);
+			Assert.Empty(ObjBase.GetChilds(box, "ITEMS") ?? new GameObject[0]);
+			Engine.RunSeconds(1.1f);
+		}
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-9"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void PeelingFadesBySwipesWithinTheAnglesGoesOnFromAPartSwipeAndTimeoutFails()
+	{
+		GameObject peel = ObjBase.GetChilds(StartPeeling()[0], "ITEMS")[0];
+		Swipe(peel, Vector3.left * 60);
+		Swipe(peel, Vector3.up * 60);
+		Assert.Equal(1, ObjBase.GetAlpha(peel));
+		Swipe(peel, Vector3.right * 20);
+		Assert.Equal(0.6f, ObjBase.GetAlpha(peel), 2);
+		Swipe(peel, Vector3.right * 15);
+		Assert.Equal(0.3f, ObjBase.GetAlpha(peel), 2);
+		Swipe(peel, Vector3.right * 6);
+		Assert.True(peel == null);
+		Engine.RunSeconds(120);
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
 		Assert.Empty(Engine.exceptions);
 	}
 }
