@@ -365,4 +365,80 @@ public class CareGamesTests : GameScene
 		Assert.NotNull(OpenedMenu("MENU-FAIL"));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GameCutBranches: segments of two branch slots scroll right at a steady speed past the walker
+	// at x -200; four segments to go, whose branches (1 + 1 + 2) make the gold count of 4
+
+	GameObject cutScene;
+
+	void StartCutBranches()
+	{
+		cutScene = new GameObject("GAME");
+		GameObject seg = Child(cutScene, "SEG");
+		seg.transform.localPosition = new Vector3(-300, 0, 0);
+		Material wood = new Material { name = "tree" };
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject branch = Child(seg, "branch-" + i);
+			branch.transform.localPosition = new Vector3(-150 * i, 100 - 200 * i, 0);
+			branch.AddComponent<MeshRenderer>().sharedMaterial = wood;
+			branch.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+		}
+		string frames = string.Concat(new[] { 1, 2, 3 }.Select(n => "<key>piece" + n + ".png</key><dict><key>frame</key><string>{{0,0},{10,10}}</string></dict>"));
+		Resources.Register("tree", new TextAsset("<plist><dict><key>frames</key><dict>" + frames + "</dict></dict></plist>"));
+		GameObject walker = Child(cutScene, "walker");
+		walker.transform.localPosition = new Vector3(-200, 0, 0);
+		walker.AddComponent<Animation>().clip = Clip("walk", 1);
+		Child(cutScene, "cutter").AddComponent<Animation>().clip = Clip("cut", 0.5f);
+		Bar<ProgressBarScale>(cutScene, "PROGRESS-LEN");
+		StartLevel<GameCutBranches>("scene-6", cutScene, g =>
+		{
+			g.treeSegName = "SEG";
+			g.treeSegDist = new Vector3(-300, 0, 0);
+			g.treeSegCountMax = 4;
+			g.speedMin = g.speedMax = new Vector2(300, 0);
+			g.targetProto = Engine.NewPrefab("TARGET");
+			g.onCutAudios = new[] { Sound() };
+		});
+	}
+
+	/// <summary>Taps up to count branches as each comes within 300 of the walker, until the run ends.</summary>
+	void CutBranches(int count)
+	{
+		System.Func<GameObject, float> x = b => b.transform.parent.localPosition.x + b.transform.localPosition.x;
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 60)
+		{
+			GameObject branch = ObjBase.GetChilds(cutScene).Where(g => g.name == "SEG(Clone)").SelectMany(g => ObjBase.GetChilds(g) ?? new GameObject[0])
+				.FirstOrDefault(b => b.activeInHierarchy && b.transform.childCount == 0 && x(b) <= -200 && x(b) > -500);
+			if (branch != null && count-- > 0)
+			{
+				Tap(branch);
+				Engine.Frame();
+			}
+			else Engine.Frame();
+		}
+	}
+
+	[Fact]
+	public void CutBranchesEveryBranchCutWins()
+	{
+		StartCutBranches();
+		CutBranches(4);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-6"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Theory]
+	[InlineData(3, 1)]
+	[InlineData(2, 0)]
+	public void CutBranchesStarsNeedThreeQuartersCutOrTheRunFails(int cuts, int stars)
+	{
+		StartCutBranches();
+		CutBranches(cuts);
+		Assert.NotNull(OpenedMenu(stars > 0 ? "MENU-WIN" : "MENU-FAIL"));
+		Assert.Equal(stars, ACCOUNT.GetStars("scene-6"));
+		Assert.Equal(stars > 0 ? 0 : 1, ACCOUNT.GetFailsInRow("scene-6"));
+		Assert.Empty(Engine.exceptions);
+	}
 }
