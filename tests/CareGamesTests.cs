@@ -410,12 +410,8 @@ public class CareGamesTests : GameScene
 		{
 			GameObject branch = ObjBase.GetChilds(cutScene).Where(g => g.name == "SEG(Clone)").SelectMany(g => ObjBase.GetChilds(g) ?? new GameObject[0])
 				.FirstOrDefault(b => b.activeInHierarchy && b.transform.childCount == 0 && x(b) <= -200 && x(b) > -500);
-			if (branch != null && count-- > 0)
-			{
-				Tap(branch);
-				Engine.Frame();
-			}
-			else Engine.Frame();
+			if (branch != null && count-- > 0) Tap(branch);
+			Engine.Frame();
 		}
 	}
 
