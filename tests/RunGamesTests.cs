@@ -1,0 +1,126 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Plays the physics engine's part for a body a game pushes: moves it by its velocity every frame.</summary>
+public class BodyMover : MonoBehaviour
+{
+	void Update()
+	{
+		Rigidbody body = GetComponent<Rigidbody>();
+		if (body != null) transform.position += body.velocity * Time.deltaTime;
+	}
+}
+
+/// <summary>The lane runners: the six GameRun* games and GameRace.</summary>
+public class RunGamesTests : GameScene
+{
+	static readonly Vector3[] Ways = { new Vector3(0, -100, 0), new Vector3(0, 0, 0), new Vector3(0, 100, 0) };
+
+	internal static AnimationClip Clip(string name, float length) { return new AnimationClip { name = name, length = length }; }
+
+	/// <summary>A child tagged tag at the local position (x, y).</summary>
+	internal static GameObject Tagged(GameObject parent, string tag, float x, float y, string name = null)
+	{
+		GameObject go = Child(parent, name ?? tag);
+		go.tag = tag;
+		go.transform.localPosition = new Vector3(x, y, 0);
+		return go;
+	}
+
+	/// <summary>
+	/// A lane runner's scene: WALKER in the middle lane, the bars, the lane buttons and SEGMENTS with one
+	/// prototype holding (tag, x, y) triples.
+	/// </summary>
+	GameObject LaneScene(out GameObject walker, params object[] segItems)
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		Button(scene, "button-up", 450, 250);
+		Button(scene, "button-down", 450, -250);
+		walker = Child(scene, "WALKER");
+		walker.AddComponent<BodyMover>();
+		ObjectAnimationPlayer player = walker.AddComponent<ObjectAnimationPlayer>();
+		player.clips = new AnimationClip[] { Clip("run", 1), Clip("hit", 0.5f) };
+		player.messagesToStart = new string[0];
+		GameObject seg = Child(Child(scene, "SEGMENTS"), "seg");
+		for (int i = 0; i < segItems.Length; i += 3) Tagged(seg, (string)segItems[i], (int)segItems[i + 1], (int)segItems[i + 2]);
+		return scene;
+	}
+
+	static void SetRun(GameRun g, float runTime, int failCountMax)
+	{
+		g.ways = Ways;
+		g.runTime = runTime;
+		g.failCountMax = failCountMax;
+		g.walkerMoveImpulse = 300;
+		g.onItemAudios = new AudioClip[1];
+		g.onObstacleAudios = new AudioClip[1];
+	}
+
+	static float BarCount(string name) { return Find(name).GetComponent<ProgressBar>().GetCount(); }
+
+	// ---- GameRun -------------------------------------------------------------------------------------
+
+	[Fact]
+	public void RunDodgesTheObstacleToAWin()
+	{
+		GameObject walker;
+		GameObject scene = LaneScene(out walker, "OBSTACLE", 300, 0);
+		StartLevel<GameRun>("scene-4", scene, g => SetRun(g, 5, 3));
+		Tap(Find("button-up"));
+		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 10));
+		Assert.Equal(100, walker.transform.position.y, 1);
+		Assert.Equal(3, ACCOUNT.GetStars("scene-4"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void RunObstaclesAddFailsABonusTakesOneBackAndTheLimitFails()
+	{
+		GameObject walker;
+		GameObject scene = LaneScene(out walker, "OBSTACLE", 300, 0, "BONUS", 500, 0, "OBSTACLE", 700, 0, "OBSTACLE", 900, 0);
+		StartLevel<GameRun>("scene-4", scene, g => SetRun(g, 30, 2));
+		float start = Time.time;
+		float[] expected = { 2, 1, 2, 1 };
+		for (int i = 0; i < expected.Length; i++)
+		{
+			Engine.RunSeconds(start + 2 * i + 2 - Time.time);
+			Assert.Equal(expected[i], BarCount("PROGRESS-FAIL"));
+		}
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-4"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void RunFailsInARowShortenTheRunAndAllowMoreFails()
+	{
+		ACCOUNT.AddResults("scene-4", 0);
+		ACCOUNT.AddResults("scene-4", 0);
+		GameObject walker;
+		GameObject scene = LaneScene(out walker, "OBSTACLE", 300, 0);
+		StartLevel<GameRun>("scene-4", scene, g => SetRun(g, 8, 2));
+		float start = Time.time;
+		Assert.Equal(4, BarCount("PROGRESS-FAIL"));
+		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 10));
+		Assert.InRange(Time.time - start, 7, 8);
+		Assert.Equal(2, ACCOUNT.GetStars("scene-4"));
+	}
+
+	[Fact]
+	public void RunAutoPilotChangesLanesWithoutInputUntilTheEnd()
+	{
+		GameObject walker;
+		GameObject scene = LaneScene(out walker);
+		GameRun_AutoPilot pilot = scene.AddComponent<GameRun_AutoPilot>();
+		pilot.pushDelayMin = 0.2f;
+		pilot.pushDelayMax = 0.4f;
+		StartLevel<GameRun>("scene-4", scene, g => SetRun(g, 3, 3));
+		Engine.RunSeconds(1);
+		Assert.NotEqual(0, walker.transform.position.y);
+		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 5));
+		Assert.Equal(Vector3.zero, walker.GetComponent<Rigidbody>().velocity);
+	}
+}
