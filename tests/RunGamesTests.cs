@@ -29,10 +29,10 @@ public class RunGamesTests : GameScene
 	}
 
 	/// <summary>
-	/// A lane runner's scene: WALKER in the middle lane, the bars, the lane buttons and SEGMENTS with one
-	/// prototype holding (tag, x, y) triples.
+	/// A lane runner's scene: WALKER in the middle lane, the bars, the lane buttons and SEGMENTS with a
+	/// prototype holding (tag, x, y) triples, after an empty start segment when startSeg.
 	/// </summary>
-	GameObject LaneScene(out GameObject walker, params object[] segItems)
+	GameObject LaneScene(out GameObject walker, bool startSeg, params object[] segItems)
 	{
 		GameObject scene = new GameObject("GAME");
 		Bar<ProgressBar>(scene, "PROGRESS");
@@ -44,7 +44,9 @@ public class RunGamesTests : GameScene
 		ObjectAnimationPlayer player = walker.AddComponent<ObjectAnimationPlayer>();
 		player.clips = new AnimationClip[] { Clip("run", 1), Clip("hit", 0.5f) };
 		player.messagesToStart = new string[0];
-		GameObject seg = Child(Child(scene, "SEGMENTS"), "seg");
+		GameObject segs = Child(scene, "SEGMENTS");
+		if (startSeg) Child(segs, "start");
+		GameObject seg = Child(segs, "seg");
 		for (int i = 0; i < segItems.Length; i += 3) Tagged(seg, (string)segItems[i], (int)segItems[i + 1], (int)segItems[i + 2]);
 		return scene;
 	}
@@ -67,7 +69,7 @@ public class RunGamesTests : GameScene
 	public void RunDodgesTheObstacleToAWin()
 	{
 		GameObject walker;
-		GameObject scene = LaneScene(out walker, "OBSTACLE", 300, 0);
+		GameObject scene = LaneScene(out walker, false, "OBSTACLE", 300, 0);
 		StartLevel<GameRun>("scene-4", scene, g => SetRun(g, 5, 3));
 		Tap(Find("button-up"));
 		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 10));
@@ -80,7 +82,7 @@ public class RunGamesTests : GameScene
 	public void RunObstaclesAddFailsABonusTakesOneBackAndTheLimitFails()
 	{
 		GameObject walker;
-		GameObject scene = LaneScene(out walker, "OBSTACLE", 300, 0, "BONUS", 500, 0, "OBSTACLE", 700, 0, "OBSTACLE", 900, 0);
+		GameObject scene = LaneScene(out walker, false, "OBSTACLE", 300, 0, "BONUS", 500, 0, "OBSTACLE", 700, 0, "OBSTACLE", 900, 0);
 		StartLevel<GameRun>("scene-4", scene, g => SetRun(g, 30, 2));
 		float start = Time.time;
 		float[] expected = { 2, 1, 2, 1 };
@@ -100,7 +102,7 @@ public class RunGamesTests : GameScene
 		ACCOUNT.AddResults("scene-4", 0);
 		ACCOUNT.AddResults("scene-4", 0);
 		GameObject walker;
-		GameObject scene = LaneScene(out walker, "OBSTACLE", 300, 0);
+		GameObject scene = LaneScene(out walker, false, "OBSTACLE", 300, 0);
 		StartLevel<GameRun>("scene-4", scene, g => SetRun(g, 8, 2));
 		float start = Time.time;
 		Assert.Equal(4, BarCount("PROGRESS-FAIL"));
@@ -113,7 +115,7 @@ public class RunGamesTests : GameScene
 	public void RunAutoPilotChangesLanesWithoutInputUntilTheEnd()
 	{
 		GameObject walker;
-		GameObject scene = LaneScene(out walker);
+		GameObject scene = LaneScene(out walker, false);
 		GameRun_AutoPilot pilot = scene.AddComponent<GameRun_AutoPilot>();
 		pilot.pushDelayMin = 0.2f;
 		pilot.pushDelayMax = 0.4f;
@@ -122,5 +124,41 @@ public class RunGamesTests : GameScene
 		Assert.NotEqual(0, walker.transform.position.y);
 		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 5));
 		Assert.Equal(Vector3.zero, walker.GetComponent<Rigidbody>().velocity);
+	}
+
+	// ---- GameRunHarvest ------------------------------------------------------------------------------
+
+	static void SetHarvest(GameRunHarvest g, int failCountMax)
+	{
+		g.ways = Ways;
+		g.itemsCountMax = 2;
+		g.failCountMax = failCountMax;
+		g.onItemAudios = new AudioClip[1];
+		g.onObstacleAudios = new AudioClip[1];
+	}
+
+	[Fact]
+	public void HarvestStepsUpALaneAndCollectsTheItemsToAWin()
+	{
+		GameObject walker;
+		GameObject scene = LaneScene(out walker, false, "ITEM", 300, 100, "ITEM", 600, 100, "OBSTACLE", 800, 0);
+		StartLevel<GameRunHarvest>("scene-6", scene, g => SetHarvest(g, 3));
+		Tap(Find("button-up"));
+		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 10));
+		Assert.Equal(100, walker.transform.localPosition.y, 1);
+		Assert.Equal(3, ACCOUNT.GetStars("scene-6"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void HarvestMissedItemsReachTheFailLimitThatANewPlayerGetsOneMoreOf()
+	{
+		GameObject walker;
+		GameObject scene = LaneScene(out walker, true, "ITEM", 300, -100, "ITEM", 600, -100);
+		StartLevel<GameRunHarvest>("scene-6", scene, g => { SetHarvest(g, 1); g.countMissedItems = true; });
+		Assert.Equal(2, BarCount("PROGRESS-FAIL"));
+		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 30));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-6"));
+		Assert.Empty(Engine.exceptions);
 	}
 }
