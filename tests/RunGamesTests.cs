@@ -35,7 +35,7 @@ public class RunGamesTests : GameScene
 	GameObject LaneScene(out GameObject walker, bool startSeg, params object[] segItems)
 	{
 		GameObject scene = new GameObject("GAME");
-		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBarSliderLine>(scene, "PROGRESS");
 		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
 		Button(scene, "button-up", 450, 250);
 		Button(scene, "button-down", 450, -250);
@@ -160,5 +160,50 @@ public class RunGamesTests : GameScene
 		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 30));
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-6"));
 		Assert.Empty(Engine.exceptions);
+	}
+
+	// ---- GameRunTime ---------------------------------------------------------------------------------
+
+	/// <summary>Scene-2A (gold 35 s, copper 90 s) with GameRunTime, started after the app has run a while (START, the menus).</summary>
+	GameObject RunTimeLevel(params object[] segItems)
+	{
+		Engine.RunSeconds(20);
+		GameObject walker;
+		GameObject scene = LaneScene(out walker, false, segItems);
+		StartLevel<GameRunTime>("scene-2A", scene, g =>
+		{
+			g.ways = Ways;
+			g.onObstacleAudios = new AudioClip[1];
+			g.bonusMessageProto = Engine.NewPrefab("bonus-message");
+			g.obstacleMessageProto = Engine.NewPrefab("obstacle-message");
+		});
+		return walker;
+	}
+
+	[Fact]
+	public void RunTimeDodgesTheObstaclesAndReachesTopSpeedToAWin()
+	{
+		RunTimeLevel("OBSTACLE", 300, 0);
+		Tap(Find("button-down"));
+		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 40));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-2A"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	/// <summary>Top speed comes by itself after 95 % of the gold time (33 s), or sooner or later.</summary>
+	[Theory]
+	[InlineData("BONUS", 2, 3)]
+	[InlineData("OBSTACLE", 1, 2)]
+	[InlineData("OBSTACLE", 5, 0)]
+	public void RunTimeBonusesSpeedUpObstaclesSlowDownToFewerStarsOrTheTimeout(string tag, int perSegment, int stars)
+	{
+		object[] items = new object[perSegment * 3];
+		for (int i = 0; i < perSegment; i++) { items[3 * i] = tag; items[3 * i + 1] = 100 + 150 * i; items[3 * i + 2] = 0; }
+		RunTimeLevel(items);
+		float start = Time.time;
+		Assert.True(RunUntil(() => Find(stars > 0 ? "MENU-WIN" : "MENU-FAIL") != null, 95));
+		Assert.Equal(stars, ACCOUNT.GetStars("scene-2A"));
+		if (tag == "BONUS") Assert.InRange(Time.time - start, 0, 30);
+		else Assert.InRange(Time.time - start, 36, 95);
 	}
 }
