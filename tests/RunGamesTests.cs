@@ -206,4 +206,83 @@ public class RunGamesTests : GameScene
 		if (tag == "BONUS") Assert.InRange(Time.time - start, 0, 30);
 		else Assert.InRange(Time.time - start, 36, 95);
 	}
+
+	// ---- GameRunCompetition --------------------------------------------------------------------------
+
+	/// <summary>The lane scene with the rival ENEMY in the top lane and PROGRESS as a ProgressFishki with a marker for each.</summary>
+	GameObject CompetitionScene(out GameObject walker, params object[] segItems)
+	{
+		GameObject scene = LaneScene(out walker, false, segItems);
+		ObjBase.Delete(Find("PROGRESS"));
+		GameObject bar = Child(scene, "PROGRESS");
+		for (int i = 1; i <= 2; i++) Child(bar, "fishka-" + i).transform.localPosition = new Vector3(-100, 0, 0);
+		bar.AddComponent<ProgressFishki>();
+		Child(scene, "ENEMY").transform.localPosition = new Vector3(0, 100, 0);
+		return scene;
+	}
+
+	static void SetCompetition(GameRunCompetition g, float runTime)
+	{
+		g.ways = Ways;
+		g.runTime = runTime;
+		g.enemieNames = new string[] { "ENEMY" };
+		g.walkerMoveImpulse = 300;
+		g.onItemAudios = new AudioClip[1];
+		g.onObstacleAudios = new AudioClip[1];
+	}
+
+	static float Lead(GameObject walker) { return walker.transform.position.x - Find("ENEMY").transform.position.x; }
+
+	[Fact]
+	public void CompetitionBumpsTheRivalBackOnceAheadToAWin()
+	{
+		GameObject walker;
+		GameObject scene = CompetitionScene(out walker);
+		StartLevel<GameRunCompetition>("scene-8", scene, g => SetCompetition(g, 10));
+		Assert.True(RunUntil(() => Lead(walker) > 0, 10));
+		Tap(Find("button-up"));
+		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 10));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-8"));
+		Assert.Equal(Vector3.one, Find("fishka-1").transform.localScale);
+		Assert.Equal(Vector3.one * 0.5f, Find("fishka-2").transform.localScale);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	/// <summary>The rival, 300 ahead at first, draws level with the walker by itself; an obstacle hit sends it ahead, a bonus back.</summary>
+	[Theory]
+	[InlineData("OBSTACLE", -300, -150)]
+	[InlineData("BONUS", 5, 50)]
+	public void CompetitionObstacleSpeedsTheRivalUpABonusSlowsItDown(string tag, float leadMin, float leadMax)
+	{
+		GameObject walker;
+		GameObject scene = CompetitionScene(out walker, tag, 500, 0);
+		StartLevel<GameRunCompetition>("scene-8", scene, g => SetCompetition(g, 10));
+		GameObject item = Array.Find(GameObject.FindGameObjectsWithTag(tag), o => o.transform.position.x == 500);
+		RunUntil(() => item.transform.position.x < 100);
+		Engine.RunSeconds(0.75f);
+		Assert.InRange(Lead(walker), leadMin, leadMax);
+	}
+
+	[Fact]
+	public void CompetitionEndsBehindTheRivalAfterALateObstacleAsAFail()
+	{
+		GameObject walker;
+		GameObject scene = CompetitionScene(out walker, "OBSTACLE", 800, 0);
+		StartLevel<GameRunCompetition>("scene-8", scene, g => SetCompetition(g, 10));
+		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 12));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-8"));
+	}
+
+	[Fact]
+	public void CompetitionInCatchModeWinsOnTouchingTheRival()
+	{
+		GameObject walker;
+		GameObject scene = CompetitionScene(out walker);
+		StartLevel<GameRunCompetition>("scene-8", scene, g => { SetCompetition(g, 10); g.catchRadius = 60; });
+		Engine.RunSeconds(8);
+		Assert.Null(Find("MENU-WIN"));
+		Tap(Find("button-up"));
+		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 5));
+		Assert.Equal(1, ACCOUNT.GetStars("scene-8"));
+	}
 }
