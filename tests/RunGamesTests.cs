@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +11,28 @@ public class BodyMover : MonoBehaviour
 	{
 		Rigidbody body = GetComponent<Rigidbody>();
 		if (body != null) transform.position += body.velocity * Time.deltaTime;
+	}
+}
+
+/// <summary>
+/// Plays the physics engine's part for an obstacle or bonus that a clip carries past a runner: when it is halfway
+/// through its clip, it touches the runner unless the runner then plays dodgeClip.
+/// </summary>
+public class PassingThing : MonoBehaviour
+{
+	public GameObject runner;
+	public AnimationClip dodgeClip;
+	float shown;
+	bool passed;
+
+	void OnEnable() { shown = Time.time; passed = false; }
+
+	void Update()
+	{
+		Animation a = GetComponent<Animation>();
+		if (passed || Time.time - shown < a.clip.length / a[a.clip.name].speed / 2) return;
+		passed = true;
+		if (runner.GetComponent<Animation>().clip != dodgeClip) runner.SendMessage("OnCollisionEnter", new Collision(GetComponent<Collider>(), null));
 	}
 }
 
@@ -284,5 +308,79 @@ public class RunGamesTests : GameScene
 		Tap(Find("button-up"));
 		Assert.True(RunUntil(() => Find("MENU-WIN") != null, 5));
 		Assert.Equal(1, ACCOUNT.GetStars("scene-8"));
+	}
+
+	// ---- GameRunNJump --------------------------------------------------------------------------------
+
+	static readonly AnimationClip RunClip = Clip("run", 1), JumpClip = Clip("jump", 1), DownClip = Clip("down", 1);
+
+	/// <summary>A thing that a 4 s clip carries past the runner, dodged by dodgeClip.</summary>
+	static void Passing(GameObject parent, string name, string tag, GameObject runner, AnimationClip dodgeClip)
+	{
+		GameObject go = Tagged(parent, tag, 0, 0, name);
+		go.AddComponent<BoxCollider>();
+		Animation anim = go.AddComponent<Animation>();
+		anim.AddClip(Clip("pass-" + name, 4), "pass-" + name);
+		anim.clip = anim.GetClip("pass-" + name);
+		PassingThing thing = go.AddComponent<PassingThing>();
+		thing.runner = runner;
+		thing.dodgeClip = dodgeClip;
+	}
+
+	GameObject NJumpLevel(float runTime, bool bonus)
+	{
+		RunClip.wrapMode = WrapMode.Loop;
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBarSliderLine>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		Button(scene, "button-jump", 450, 250);
+		Button(scene, "button-down", 450, -250);
+		GameObject runner = Child(scene, "RUNNER");
+		Passing(scene, "low", "OBSTACLE", runner, JumpClip);
+		Passing(scene, "high", "OBSTACLE", runner, DownClip);
+		if (bonus) Passing(scene, "fish", "BONUS", runner, null);
+		StartLevel<GameRunNJump>("scene-9A", scene, g =>
+		{
+			g.runTime = runTime;
+			g.clipRun = RunClip;
+			g.clipJump = JumpClip;
+			g.clipDown = DownClip;
+		});
+		return runner;
+	}
+
+	[Fact]
+	public void NJumpJumpsOverLowAndDucksUnderHighObstaclesToAWin()
+	{
+		GameObject runner = NJumpLevel(15, false);
+		GameObject obstacle = null;
+		while (RunUntil(() => Find("MENU-WIN") != null || (obstacle = Find("low") ?? Find("high")) != null, 20) && obstacle != null)
+		{
+			Animation a = obstacle.GetComponent<Animation>();
+			Engine.RunSeconds(a.clip.length / a[a.clip.name].speed / 2 - 0.5f);
+			Tap(Find(obstacle.name == "low" ? "button-jump" : "button-down"));
+			RunUntil(() => !obstacle.activeSelf);
+			obstacle = null;
+		}
+		Assert.NotNull(Find("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-9A"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void NJumpHitsCostLivesABonusGivesOneBackAndNoLivesFail()
+	{
+		NJumpLevel(100, true);
+		ProgressBar lives = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		List<float> seen = new List<float> { lives.GetCount() };
+		Assert.True(RunUntil(() =>
+		{
+			if (lives.GetCount() != seen[seen.Count - 1]) seen.Add(lives.GetCount());
+			return Find("MENU-FAIL") != null;
+		}, 90));
+		Assert.Equal(0, seen[seen.Count - 1]);
+		Assert.True(seen.Where((n, i) => i > 0 && n > seen[i - 1]).Any());
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-9A"));
+		Assert.Empty(Engine.exceptions);
 	}
 }
