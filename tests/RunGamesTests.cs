@@ -383,4 +383,68 @@ public class RunGamesTests : GameScene
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-9A"));
 		Assert.Empty(Engine.exceptions);
 	}
+
+	// ---- GameRunTeam ---------------------------------------------------------------------------------
+
+	GameObject[] TeamLevel(float raceTime)
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		GameObject[] runners = new GameObject[2];
+		for (int i = 0; i < 2; i++)
+		{
+			Button(scene, "button-" + (i + 1), -300 + 600 * i, -300);
+			runners[i] = Child(scene, "RUNNER-" + (i + 1));
+			runners[i].transform.localPosition = new Vector3(-300 + 600 * i, 0, 0);
+			ObjectAnimationPlayer player = runners[i].AddComponent<ObjectAnimationPlayer>();
+			player.clips = new AnimationClip[] { Clip("run", 1), Clip("jump", 1), Clip("bump", 1) };
+			player.messagesToStart = new string[0];
+		}
+		GameObject log = Engine.NewPrefab("log");
+		log.tag = "OBSTACLE";
+		log.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+		StartLevel<GameRunTeam>("scene-10", scene, g =>
+		{
+			g.runnerNames = new string[] { "RUNNER-1", "RUNNER-2" };
+			g.obstacleProtos = new GameObject[] { log };
+			g.raceTime = raceTime;
+		});
+		return runners;
+	}
+
+	/// <summary>Each runner jumps, by its button or its arrow key, when an obstacle is about to reach it.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TeamJumpsBothRunnersOverTheObstaclesToAWin(bool keys)
+	{
+		GameObject[] runners = TeamLevel(10);
+		KeyCode[] arrows = { KeyCode.LeftArrow, KeyCode.RightArrow };
+		while (Find("MENU-WIN") == null && Time.time < 30)
+		{
+			List<Touch> touches = new List<Touch>();
+			for (int i = 0; i < 2; i++)
+			{
+				bool near = GameObject.FindGameObjectsWithTag("OBSTACLE").Any(o => o.transform.position.x - runners[i].transform.position.x is > 0 and < 120);
+				if (keys) Input.SetKey(arrows[i], near);
+				else if (near) touches.Add(new Touch { position = Camera.main.WorldToScreenPoint(Find("button-" + (i + 1)).transform.position), phase = TouchPhase.Began });
+			}
+			Input.touches = touches.ToArray();
+			Engine.Frame();
+		}
+		Assert.NotNull(Find("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-10"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void TeamRunnersHitByObstaclesUseUpTheFailsAndFail()
+	{
+		TeamLevel(90);
+		ProgressBar fails = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		Assert.True(RunUntil(() => fails.GetCount() == 3, 10));
+		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 20));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-10"));
+	}
 }
