@@ -447,4 +447,79 @@ public class RunGamesTests : GameScene
 		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 20));
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-10"));
 	}
+
+	// ---- GameRace ------------------------------------------------------------------------------------
+
+	static GameObject RaceItem(string name, string tag)
+	{
+		GameObject item = Engine.NewPrefab(name);
+		item.tag = tag;
+		item.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+		return item;
+	}
+
+	/// <summary>Scene-11 with GameRace: items start at (0, 300) and come down past RACER at y -250.</summary>
+	GameObject RaceLevel(float shift, int lives, float raceTime)
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		Bar<ProgressBarSliderLine>(scene, "PROGRES");
+		GameObject racer = Child(scene, "RACER");
+		racer.transform.localPosition = new Vector3(0, -250, 0);
+		racer.AddComponent<SphereCollider>().radius = 30;
+		StartLevel<GameRace>("scene-11", scene, g =>
+		{
+			g.racerName = "RACER";
+			g.obstaclesProtos = new GameObject[] { RaceItem("stone", "OBSTACLE") };
+			g.bonusesProto = new GameObject[] { RaceItem("star", "BONUS") };
+			g.obstacleStartPos = new Vector3(0, 300, 0);
+			g.obstacleStartShift = shift;
+			g.lifeCountMax = lives;
+			g.raceTime = raceTime;
+			g.crashAudio = AudioClip.Create("crash", 4410, 1, 44100, false);
+		});
+		return racer;
+	}
+
+	[Fact]
+	public void RaceSteersAsideFromTheComingStonesToAWin()
+	{
+		GameObject racer = RaceLevel(10, 5, 30);
+		while (Find("MENU-WIN") == null && Time.time < 40)
+		{
+			Vector3 at = racer.transform.position;
+			GameObject stone = GameObject.FindGameObjectsWithTag("OBSTACLE").FirstOrDefault(o => o.transform.position.y - at.y is > 0 and < 150 && Math.Abs(o.transform.position.x - at.x) < 100);
+			if (stone != null) racer.transform.position = new Vector3(stone.transform.position.x + (stone.transform.position.x > at.x ? -200 : 200), at.y, at.z);
+			Engine.Frame();
+		}
+		Assert.NotNull(Find("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-11"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void RaceCrashesCostLivesABonusGivesOneBackAndNoLivesFail()
+	{
+		RaceLevel(0, 8, 60);
+		ProgressBar lives = Find("PROGRESS-FAIL").GetComponent<ProgressBar>();
+		List<float> seen = new List<float> { lives.GetCount() };
+		Assert.True(RunUntil(() =>
+		{
+			if (lives.GetCount() != seen[seen.Count - 1]) seen.Add(lives.GetCount());
+			return Find("MENU-FAIL") != null;
+		}, 60));
+		Assert.True(seen.Where((n, i) => i > 0 && n > seen[i - 1]).Any());
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-11"));
+	}
+
+	[Theory]
+	[InlineData(0, 5, 30)]
+	[InlineData(2, 7, 25)]
+	public void RaceFailsInARowGiveMoreLivesAndAShorterRace(int fails, int lives, int seconds)
+	{
+		for (int i = 0; i < fails; i++) ACCOUNT.AddResults("scene-11", 0);
+		RaceLevel(100, 5, 30);
+		Assert.Equal(lives, Find("PROGRESS-FAIL").GetComponent<ProgressBar>().GetCount());
+		Assert.Equal(seconds, Find("PROGRES").GetComponent<ProgressBar>().maxCount);
+	}
 }
