@@ -104,6 +104,9 @@ public class GameBobsley : Game
         runner.Sleep();
         runner.useGravity = false;
         runnerStartPos = runner.transform.position;
+        GameBobsley_Runner runnerEvents = runner.gameObject.AddComponent<GameBobsley_Runner>();
+        runnerEvents.onCollisionEnter = onRunnerCollisionEnter;
+        runnerEvents.onCollisionExit = onRunnerCollisionExit;
         lastRunnerRotation = runner.transform.localRotation;
         baseRunnerRotation = lastRunnerRotation;
 

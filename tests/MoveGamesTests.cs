@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Plays the physics engine's part for a sled on a slope: it slides along x by its velocity while the
+/// ground sets its vertical speed to -fall (0 on the flat).
+/// </summary>
+public class Slope : MonoBehaviour
+{
+	public float fall;
+
+	void Update()
+	{
+		Rigidbody body = GetComponent<Rigidbody>();
+		body.velocity = new Vector3(body.velocity.x, -fall, 0);
+		transform.position += new Vector3(body.velocity.x * Time.deltaTime, 0, 0);
+	}
+}
+
+/// <summary>The movers: GameBobsley, GameGlide, GameBallance, GameSandWalk, GameStepJump, GameSwampJump, GameRopeJump, GameIslands.</summary>
+public class MoveGamesTests : GameScene
+{
+	static float Count(string bar) { return Find(bar).GetComponent<ProgressBar>().GetCount(); }
+
+	static void Hit(GameObject body, GameObject other)
+	{
+		body.SendMessage("OnCollisionEnter", new Collision(other.GetComponent<Collider>(), null));
+	}
+
+	static GameObject Thing(GameObject parent, string name, string tag)
+	{
+		GameObject go = RunGamesTests.Tagged(parent, tag, 0, -300, name);
+		go.AddComponent<BoxCollider>();
+		return go;
+	}
+
+	// ---- GameBobsley ---------------------------------------------------------------------------------
+
+	/// <summary>Scene-12 with GameBobsley: a light sled RUNNER (its Rigidbody and explosion) on one hill prototype.</summary>
+	Slope SledLevel(string level, int maxFailCount, int maxDist)
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBarSliderLine>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		Button(scene, "button-up", 450, -250);
+		Button(scene, "button-down", -450, -250);
+		Child(Child(scene, "HILLS"), "hill-1");
+		GameObject runner = Child(scene, "RUNNER");
+		Child(runner, "explosion");
+		runner.AddComponent<Rigidbody>().mass = 0.01f;
+		Slope slope = runner.AddComponent<Slope>();
+		StartLevel<GameBobsley>(level, scene, g =>
+		{
+			g.maxFailCount = maxFailCount;
+			g.maxDist = maxDist;
+			g.failSpeed = 1;
+		});
+		return slope;
+	}
+
+	[Fact]
+	public void BobsleyPushesAlongTheHillsToTheEndToAWin()
+	{
+		SledLevel("scene-12", 5, 3000);
+		while (Find("MENU-WIN") == null && Time.time < 20) Tap(Find("button-down"));
+		Assert.NotNull(Find("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-12"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void BobsleyObstacleInjuresOnceABonusHealsAndASteepFallWhilePushingFails()
+	{
+		GameObject runner = SledLevel("scene-12", 2, 100000).gameObject;
+		GameObject stone = Thing(Find("GAME"), "stone", "OBSTACLE"), star = Thing(Find("GAME"), "star", "BONUS");
+		Hit(runner, stone);
+		Engine.Frame();
+		Assert.Equal(1, Count("PROGRESS-FAIL"));
+		Engine.RunSeconds(1);
+		Hit(runner, stone);
+		Engine.Frame();
+		Assert.Equal(1, Count("PROGRESS-FAIL"));
+		Hit(runner, star);
+		Engine.Frame();
+		Assert.Equal(2, Count("PROGRESS-FAIL"));
+		Assert.False(star.activeSelf);
+		Tap(Find("button-down"));
+		runner.GetComponent<Slope>().fall = 500;
+		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 5));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-12"));
+	}
+}
