@@ -39,8 +39,8 @@ public class MoveGamesTests : GameScene
 
 	// ---- GameBobsley ---------------------------------------------------------------------------------
 
-	/// <summary>Scene-12 with GameBobsley: a light sled RUNNER (its Rigidbody and explosion) on one hill prototype.</summary>
-	Slope SledLevel(string level, int maxFailCount, int maxDist)
+	/// <summary>A scene with a light sled RUNNER (its Rigidbody, explosion and anime) on one hill prototype.</summary>
+	static GameObject SledScene()
 	{
 		GameObject scene = new GameObject("GAME");
 		Bar<ProgressBarSliderLine>(scene, "PROGRESS");
@@ -51,14 +51,20 @@ public class MoveGamesTests : GameScene
 		GameObject runner = Child(scene, "RUNNER");
 		Child(runner, "explosion");
 		runner.AddComponent<Rigidbody>().mass = 0.01f;
-		Slope slope = runner.AddComponent<Slope>();
-		StartLevel<GameBobsley>(level, scene, g =>
+		Child(runner, "anime");
+		runner.AddComponent<Slope>();
+		return scene;
+	}
+
+	static GameObject SledLevel(string level, int maxFailCount, int maxDist)
+	{
+		StartLevel<GameBobsley>(level, SledScene(), g =>
 		{
 			g.maxFailCount = maxFailCount;
 			g.maxDist = maxDist;
 			g.failSpeed = 1;
 		});
-		return slope;
+		return Find("RUNNER");
 	}
 
 	[Fact]
@@ -74,7 +80,7 @@ public class MoveGamesTests : GameScene
 	[Fact]
 	public void BobsleyObstacleInjuresOnceABonusHealsAndASteepFallWhilePushingFails()
 	{
-		GameObject runner = SledLevel("scene-12", 2, 100000).gameObject;
+		GameObject runner = SledLevel("scene-12", 2, 100000);
 		GameObject stone = Thing(Find("GAME"), "stone", "OBSTACLE"), star = Thing(Find("GAME"), "star", "BONUS");
 		Hit(runner, stone);
 		Engine.Frame();
@@ -91,5 +97,64 @@ public class MoveGamesTests : GameScene
 		runner.GetComponent<Slope>().fall = 500;
 		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 5));
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-12"));
+	}
+
+	// ---- GameGlide -----------------------------------------------------------------------------------
+
+	static GameObject GlideLevel(int maxDist)
+	{
+		StartLevel<GameGlide>("scene-7A", SledScene(), g =>
+		{
+			g.maxFailCount = 2;
+			g.maxDist = maxDist;
+		});
+		return Find("RUNNER");
+	}
+
+	[Fact]
+	public void GlideJumpsAlongTheHillsToTheEndToAWin()
+	{
+		GlideLevel(3000);
+		while (Find("MENU-WIN") == null && Time.time < 20) Tap(Find("button-up"));
+		Assert.NotNull(Find("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-7A"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void GlideJumpsOnlyFromTheGround()
+	{
+		GameObject runner = GlideLevel(100000);
+		GameObject ground = Thing(Find("GAME"), "ground", "Untagged");
+		Rigidbody body = runner.GetComponent<Rigidbody>();
+		runner.SendMessage("OnCollisionExit", new Collision(ground.GetComponent<Collider>(), null));
+		Tap(Find("button-up"));
+		Assert.Equal(0, body.velocity.x);
+		Hit(runner, ground);
+		Tap(Find("button-up"));
+		Assert.True(body.velocity.x < 0);
+	}
+
+	[Fact]
+	public void GlideObstacleIsAMistakeOnceABonusTakesItBackAndTheLimitFails()
+	{
+		GameObject runner = GlideLevel(100000);
+		GameObject stone = Thing(Find("GAME"), "stone", "OBSTACLE"), rock = Thing(Find("GAME"), "rock", "OBSTACLE"), star = Thing(Find("GAME"), "star", "BONUS");
+		Engine.RunSeconds(1);
+		Hit(runner, stone);
+		Engine.Frame();
+		Hit(runner, stone);
+		Engine.Frame();
+		Assert.Equal(1, Count("PROGRESS-FAIL"));
+		Hit(runner, star);
+		Engine.Frame();
+		Assert.Equal(2, Count("PROGRESS-FAIL"));
+		Assert.False(star.activeSelf);
+		Engine.RunSeconds(2.5f);
+		Hit(runner, stone);
+		Engine.RunSeconds(1);
+		Hit(runner, rock);
+		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 3));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-7A"));
 	}
 }
