@@ -157,4 +157,55 @@ public class MoveGamesTests : GameScene
 		Assert.True(RunUntil(() => Find("MENU-FAIL") != null, 3));
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-7A"));
 	}
+
+	// ---- GameBallance --------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Scene-6 with GameBallance (its own times 5, 8 and 10 s): PLATFORM tilts and BALL slides 300 at the
+	/// 45 degree limit. The player holds the mouse against the tilt until letGo, then tips the device.
+	/// </summary>
+	static void Balance(float letGo)
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBarSliderLine>(scene, "PROGRESS");
+		GameObject ball = Child(Child(scene, "PLATFORM"), "BALL");
+		StartLevel<GameBallance>("scene-6", scene, g =>
+		{
+			g.shakeNames = new string[] { "PLATFORM" };
+			g.moveNames = new string[] { "BALL" };
+			g.forceMax = 60;
+			g.timeCooper = 5;
+			g.timeSilver = 8;
+			g.timeGold = 10;
+		});
+		float start = Time.time;
+		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < start + 15)
+		{
+			float angle = ball.transform.localPosition.x * 45 / 300;
+			Input.mousePosition = new Vector3(512 + 512 * Math.Clamp(-angle / 5, -1f, 1f), 384, 0);
+			if (Time.time - start > letGo) Input.acceleration = new Vector3(3, 0, 0);
+			Engine.Frame();
+		}
+	}
+
+	[Fact]
+	public void BallanceKeptLevelAgainstThePushesUntilTheGoldTimeWins()
+	{
+		Balance(100);
+		Assert.NotNull(Find("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-6"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	/// <summary>Tipping over before the copper time fails; after it, it wins the stars of the time kept.</summary>
+	[Theory]
+	[InlineData(2, 0)]
+	[InlineData(6, 1)]
+	[InlineData(8.5f, 2)]
+	public void BallanceTippedOverEndsWithTheStarsOfTheTimeKept(float letGo, int stars)
+	{
+		Balance(letGo);
+		Assert.NotNull(Find(stars > 0 ? "MENU-WIN" : "MENU-FAIL"));
+		Assert.Equal(stars, ACCOUNT.GetStars("scene-6"));
+	}
 }
