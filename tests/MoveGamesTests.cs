@@ -208,4 +208,91 @@ public class MoveGamesTests : GameScene
 		Assert.NotNull(Find(stars > 0 ? "MENU-WIN" : "MENU-FAIL"));
 		Assert.Equal(stars, ACCOUNT.GetStars("scene-6"));
 	}
+
+	// ---- GameSandWalk --------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Scene-5 with GameSandWalk on a road of 1000: the walker (an Animator in ROAD at y 300) runs 100 a
+	/// second and its health of 100 drains 30 a second, so it reaches about 333.
+	/// </summary>
+	static GameObject SandLevel()
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject road = Child(scene, "ROAD");
+		road.transform.localPosition = new Vector3(0, 300, 0);
+		GameObject walker = Child(road, "WALKER");
+		GameObject[] segs = new GameObject[3];
+		string[] names = { "seg", "seg-first", "seg-last" };
+		for (int i = 0; i < 3; i++)
+		{
+			segs[i] = Child(scene, names[i]);
+			segs[i].AddComponent<BoxCollider>().size = new Vector3(1024, 700, 1);
+		}
+		GameObject shadow = Child(scene, "shadow");
+		StartLevel<GameSandWalk>("scene-5", scene, g =>
+		{
+			g.progress = Bar<ProgressBarSliderLine>(scene, "PROGRESS");
+			g.progressFail = Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+			g.walkerProgress = Bar<ProgressBarSliderLine>(scene, "HEALTH");
+			g.walker = walker.AddComponent<Animator>();
+			g.roadContainer = road.transform;
+			g.segProto = segs[0];
+			g.segFirstProto = segs[1];
+			g.segLastProto = segs[2];
+			g.shadowProtos = new List<GameObject> { shadow };
+			g.walkerWalkAudio = new List<AudioClip> { null };
+			g.walkerStopAudio = new List<AudioClip> { null };
+			g.roadLength = 1000;
+			g.walkerSpeed = 100;
+		});
+		return walker;
+	}
+
+	/// <summary>The shadows named prefix, from the top of the road down.</summary>
+	static List<GameObject> Shadows(string prefix)
+	{
+		return ObjBase.GetChilds(Find("ROAD")).Where(o => o.name.StartsWith(prefix)).OrderByDescending(o => o.transform.localPosition.y).ToList();
+	}
+
+	static void RunTo(GameObject shadow)
+	{
+		Tap(shadow);
+		RunUntil(() => Find("WALKER").transform.position == shadow.transform.position || Find("MENU-FAIL") != null, 20);
+	}
+
+	[Fact]
+	public void SandWalkRunsFromShadowToShadowToTheEndOfTheRoadToAWin()
+	{
+		SandLevel();
+		foreach (GameObject shadow in Shadows("correct-")) RunTo(shadow);
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-5"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void SandWalkAWrongShadowCostsHealthOnceAndAFarRunTheRestToTheFail()
+	{
+		SandLevel();
+		RunTo(Shadows("wrong-")[0]);
+		Assert.Equal(2, Count("PROGRESS-FAIL"));
+		RunTo(Shadows("correct-").Last());
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-5"));
+	}
+
+	/// <summary>Each correct shadow lies 75-90 % of the reach from the last one; after three fails in a row, 60-80 %.</summary>
+	[Theory]
+	[InlineData(0, 0.75f, 0.9f)]
+	[InlineData(3, 0.6f, 0.8f)]
+	public void SandWalkShadowsComeCloserAfterFailsInARow(int fails, float min, float max)
+	{
+		for (int i = 0; i < fails; i++) ACCOUNT.AddResults("scene-5", 0);
+		Vector3 from = SandLevel().transform.localPosition;
+		foreach (GameObject shadow in Shadows("correct-"))
+		{
+			Assert.InRange((shadow.transform.localPosition - from).magnitude, min * 333.3f, max * 333.4f);
+			from = shadow.transform.localPosition;
+		}
+	}
 }
