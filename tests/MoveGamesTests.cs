@@ -295,4 +295,100 @@ public class MoveGamesTests : GameScene
 			from = shadow.transform.localPosition;
 		}
 	}
+
+	// ---- GameStepJump --------------------------------------------------------------------------------
+
+	static GameObject StepProto(string name, int stepCount, bool fish)
+	{
+		GameObject proto = Engine.NewPrefab(name);
+		if (fish)
+		{
+			Child(proto, "fish");
+			Child(proto, "waves");
+			proto.AddComponent<GameStepJump_Fish>().moving = true;
+		}
+		else
+		{
+			Child(proto, "place");
+			proto.AddComponent<GameStepJump_Step>().stepCount = stepCount;
+		}
+		return proto;
+	}
+
+	/// <summary>Scene-9A with GameStepJump on steps of 200 from the given prototypes, 10 steps to go.</summary>
+	static void StepLevel(params GameObject[] protos)
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		Button(scene, "button-step", 300, -300);
+		Button(scene, "button-jump", 450, -300);
+		Child(scene, "WALKER");
+		StartLevel<GameStepJump>("scene-9A", scene, g =>
+		{
+			g.stepProtos = protos;
+			g.maxCount = 10;
+			g.clipIdle = RunGamesTests.Clip("idle", 1);
+			g.clipStep = RunGamesTests.Clip("step", 0.3f);
+			g.clipJump = RunGamesTests.Clip("jump", 0.3f);
+			g.onFailAudio = AudioClip.Create("fail", 4410, 1, 44100, false);
+		});
+	}
+
+	/// <summary>The platform k steps ahead of the walker, if any.</summary>
+	static GameStepJump_Step Ahead(int k)
+	{
+		float x = Find("WALKER").transform.position.x - 200 * k;
+		return ObjBase.GetChilds(Find("STEPS")).Select(o => o.GetComponent<GameStepJump_Step>()).FirstOrDefault(s => Math.Abs(s.GetPlace().x - x) < 50);
+	}
+
+	/// <summary>A platform fit to land on: there, surfaced and not diving.</summary>
+	static bool Safe(GameStepJump_Step step)
+	{
+		GameObject fish = ObjBase.findWithNameDeep(step.gameObject, "fish");
+		return step.IsAvailable() && (fish == null || fish.transform.localPosition.y >= 0);
+	}
+
+	/// <summary>Steps when the next platform is fit to land on, else jumps when the one after is, else waits.</summary>
+	static void StepOrJump()
+	{
+		GameStepJump_Step one = Ahead(1), two = Ahead(2);
+		if (one != null && Safe(one)) Tap(Find("button-step"));
+		else if (two != null && Safe(two)) Tap(Find("button-jump"));
+		Engine.RunSeconds(0.4f);
+	}
+
+	[Fact]
+	public void StepJumpStepsAndJumpsOverGapsAndDivedFishToAWin()
+	{
+		StepLevel(StepProto("stone", 1, false), StepProto("rock", 2, false), StepProto("fish", 1, true));
+		while (Find("MENU-WIN") == null && Time.time < 30) StepOrJump();
+		Assert.Equal(3, ACCOUNT.GetStars("scene-9A"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void StepJumpAJumpCountsTwoAStepIntoAGapIsAMistakeAndTheThirdFails()
+	{
+		StepLevel(StepProto("rock", 2, false));
+		Tap(Find("button-jump"));
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(2, Count("PROGRESS"));
+		for (int i = 1; i <= 3; i++)
+		{
+			Tap(Find("button-step"));
+			Engine.RunSeconds(0.8f);
+			Assert.Equal(3 - i, Count("PROGRESS-FAIL"));
+		}
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+		Assert.Equal(2, Count("PROGRESS"));
+	}
+
+	[Fact]
+	public void StepJumpStandingOnAFishThatDivesIsAMistake()
+	{
+		StepLevel(StepProto("stone", 1, false), StepProto("fish", 1, true));
+		while (Find("WALKER").transform.parent.GetComponent<GameStepJump_Fish>() == null) StepOrJump();
+		Assert.True(RunUntil(() => Count("PROGRESS-FAIL") == 2, 5));
+	}
 }
