@@ -71,6 +71,8 @@ public class GameSwampJump : Game
 
 	protected override void Init()
 	{
+		correctParams();
+
 		if (audioJump != null) {
 			rndAudioJump = new Randomizer(audioJump.Length);
 		}

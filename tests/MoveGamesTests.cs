@@ -391,4 +391,99 @@ public class MoveGamesTests : GameScene
 		while (Find("WALKER").transform.parent.GetComponent<GameStepJump_Fish>() == null) StepOrJump();
 		Assert.True(RunUntil(() => Count("PROGRESS-FAIL") == 2, 5));
 	}
+
+	// ---- GameSwampJump -------------------------------------------------------------------------------
+
+	/// <summary>An ITEM prototype: a plain lily, or a volcano (its fire) or a bridge (its plank, child "item") that switch each second.</summary>
+	static GameObject SwampProto(string kind)
+	{
+		GameObject proto = Engine.NewPrefab(kind);
+		proto.tag = "ITEM";
+		if (kind == "volcano") { Child(proto, "fire"); proto.AddComponent<GameSwampJump_Volcano>(); }
+		if (kind == "bridge") { Child(proto, "item"); proto.AddComponent<GameSwampJump_Bridge>(); }
+		return proto;
+	}
+
+	/// <summary>Scene-8 with GameSwampJump: a grid 5 wide and 7 high of two ways of the given items, 10 rows to go.</summary>
+	static GameObject SwampLevel(string kind)
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBar>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		Button(scene, "button-left", -450, -300);
+		Button(scene, "button-right", 450, -300);
+		GameObject jumper = Child(scene, "JUMPER");
+		jumper.transform.localPosition = new Vector3(0, -200, 0);
+		StartLevel<GameSwampJump>("scene-8", scene, g =>
+		{
+			g.itemsProtos = new GameObject[] { SwampProto(kind) };
+			g.itemsProperties = new Vector3[] { new Vector3(0, 1, -1) };
+			g.gameStepsMax = 10;
+			g.NX = 5;
+			g.NY = 7;
+			g.clipIdle = RunGamesTests.Clip("idle", 1);
+			g.clipJump = RunGamesTests.Clip("jump", 0.5f);
+		});
+		return jumper;
+	}
+
+	/// <summary>The item of that kind on the row above the jumper, dn columns to the side, if any.</summary>
+	static GameObject Cell(string kind, int dn)
+	{
+		Vector3 at = Find("JUMPER").transform.position + new Vector3(150 * dn, 150, 0);
+		return ObjBase.GetChilds(Find("GAME")).FirstOrDefault(o => o.name.StartsWith(kind + "-") && Math.Abs(o.transform.position.x - at.x) < 10 && Math.Abs(o.transform.position.y - at.y) < 10);
+	}
+
+	static void Jump(int dn)
+	{
+		Tap(Find(dn < 0 ? "button-left" : "button-right"));
+		Engine.RunSeconds(0.6f);
+	}
+
+	[Fact]
+	public void SwampJumpJumpsFromLilyToLilyUpTheGridToAWin()
+	{
+		SwampLevel("lily");
+		while (Find("MENU-WIN") == null && Time.time < 20) Jump(Cell("lily", -1) != null ? -1 : 1);
+		Assert.Equal(3, ACCOUNT.GetStars("scene-8"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	/// <summary>
+	/// A miss: a jump into a gap beside the lilies, a stay on a volcano whose fire lights, or a landing on a
+	/// bridge just after its plank has gone. The jumper is carried on to a safe item.
+	/// </summary>
+	[Theory]
+	[InlineData("lily", null)]
+	[InlineData("volcano", "ITEM")]
+	[InlineData("bridge", "Untagged")]
+	public void SwampJumpAnUnsafeLandingIsAMistake(string kind, string landOn)
+	{
+		SwampLevel(kind);
+		while (landOn == null && Cell(kind, -1) != null && Cell(kind, 1) != null) Jump(-1);
+		int dn = Cell(kind, -1) == null ? -1 : 1;
+		if (landOn != null)
+		{
+			GameObject target = Cell(kind, dn);
+			RunUntil(() => target.tag != landOn);
+			RunUntil(() => target.tag == landOn);
+		}
+		Jump(dn);
+		Engine.RunSeconds(1);
+		Assert.Equal(2, Count("PROGRESS-FAIL"));
+	}
+
+	/// <summary>Three misses fail; after two fails in a row, five do, on a path a quarter shorter.</summary>
+	[Theory]
+	[InlineData(0, 3, 10)]
+	[InlineData(2, 5, 8)]
+	public void SwampJumpMissesFailAndFailsInARowGiveTwoMoreOnAShorterPath(int fails, int misses, int rows)
+	{
+		for (int i = 0; i < fails; i++) ACCOUNT.AddResults("scene-8", 0);
+		SwampLevel("lily");
+		Assert.Equal(misses, Count("PROGRESS-FAIL"));
+		Assert.Equal(rows, Find("PROGRESS").GetComponent<ProgressBar>().maxCount);
+		while (Find("MENU-FAIL") == null && Time.time < 30) Jump(Cell("lily", -1) == null ? -1 : 1);
+		Assert.Equal(fails + 1, ACCOUNT.GetFailsInRow("scene-8"));
+	}
 }
