@@ -486,4 +486,73 @@ public class MoveGamesTests : GameScene
 		while (Find("MENU-FAIL") == null && Time.time < 30) Jump(Cell("lily", -1) == null ? -1 : 1);
 		Assert.Equal(fails + 1, ACCOUNT.GetFailsInRow("scene-8"));
 	}
+
+	// ---- GameRopeJump --------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Scene-4 with GameRopeJump: in LOCATION/TARGETS the start point holding JUMPER, a rope at x 300 hanging
+	/// from y 200 with its segments at y 100 and 0, a point at (600, 100) and FINISH at (900, 100).
+	/// </summary>
+	static void RopeLevel()
+	{
+		GameObject scene = new GameObject("GAME");
+		Bar<ProgressBarSliderLine>(scene, "PROGRESS");
+		Bar<ProgressBar>(scene, "PROGRESS-FAIL");
+		string[] buttons = { "button-up", "button-down", "button-jump" };
+		for (int i = 0; i < 3; i++) Button(scene, buttons[i], 150 * i, -320);
+		GameObject targets = Child(Child(scene, "LOCATION"), "TARGETS");
+		Child(RunGamesTests.Tagged(targets, "POINT", 0, 0, "start"), "JUMPER").transform.localPosition = new Vector3(0, 0, -1);
+		Child(Find("JUMPER"), "body");
+		GameObject rope = Child(targets, "rope");
+		rope.transform.localPosition = new Vector3(300, 200, 0);
+		Child(Child(rope, "seg-1"), "seg-2");
+		Find("seg-1").transform.localPosition = Find("seg-2").transform.localPosition = new Vector3(0, -100, 0);
+		RunGamesTests.Tagged(targets, "POINT", 600, 100, "point");
+		RunGamesTests.Tagged(targets, "POINT", 900, 100, "FINISH");
+		StartLevel<GameRopeJump>("scene-4", scene, g =>
+		{
+			g.clipIdlePoint = RunGamesTests.Clip("idle-point", 1);
+			g.clipIdleRope = RunGamesTests.Clip("idle-rope", 1);
+			g.clipJump = RunGamesTests.Clip("jump", 0.5f);
+			g.clipClimpUp = RunGamesTests.Clip("climb", 0.3f);
+			g.clipFail = RunGamesTests.Clip("fall", 0.3f);
+		});
+	}
+
+	static void Press(string button)
+	{
+		Tap(Find(button));
+		Engine.RunSeconds(1.5f);
+	}
+
+	[Fact]
+	public void RopeJumpCatchesTheRopeClimbsUpAndJumpsOnToTheFinishToAWin()
+	{
+		RopeLevel();
+		Press("button-jump");
+		Assert.Equal("seg-2", Find("JUMPER").transform.parent.name);
+		Assert.Equal(300, Find("PROGRESS").GetComponent<ProgressBar>().GetCount(), 1);
+		Press("button-up");
+		Press("button-jump");
+		Press("button-jump");
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(3, ACCOUNT.GetStars("scene-4"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void RopeJumpAMissedGrabIsAFallBackToTheRopeAndTheFifthFails()
+	{
+		RopeLevel();
+		Press("button-jump");
+		Press("button-up");
+		Press("button-down");
+		for (int i = 1; i <= 5; i++)
+		{
+			Press("button-jump");
+			Assert.Equal(5 - i, Count("PROGRESS-FAIL"));
+			if (i < 5) Assert.Equal("seg-2", Find("JUMPER").transform.parent.name);
+		}
+		Assert.NotNull(OpenedMenu("MENU-FAIL"));
+	}
 }
