@@ -555,4 +555,98 @@ public class MoveGamesTests : GameScene
 		}
 		Assert.NotNull(OpenedMenu("MENU-FAIL"));
 	}
+
+	// ---- GameIslands ---------------------------------------------------------------------------------
+
+	/// <summary>Scene-1 with GameIslands: BOAT, the wave, islands of the given tag and rocks, 10 moves of half a second.</summary>
+	static void IslandsLevel(string islandTag, int waterMax)
+	{
+		GameObject scene = new GameObject("GAME");
+		GameObject sea = Child(scene, "SEA");
+		GameObject island = RunGamesTests.Tagged(sea, islandTag, 0, 0, "island"), rock = RunGamesTests.Tagged(sea, "OBSTACLE", 0, 0, "rock");
+		GameObject boat = Child(scene, "BOAT");
+		GameObject dot = Engine.NewPrefab("dot");
+		dot.AddComponent<SpriteRenderer>();
+		Animation wave = Child(scene, "WAVE").AddComponent<Animation>();
+		wave.AddClip(RunGamesTests.Clip("wave", 1), "wave");
+		wave.clip = wave.GetClip("wave");
+		StartLevel<GameIslands>("scene-1", scene, g =>
+		{
+			g.itemsProtos = new List<GameObject> { island };
+			g.obstaclesProtos = new List<GameObject> { rock };
+			g.boat = boat;
+			boat.AddComponent<Animator>();
+			g.traceDot = dot;
+			g.waveMove = wave;
+			g.progress = Bar<ProgressBar>(scene, "PROGRESS");
+			g.actionAudios = new AudioClip[1];
+			g.moveTime = 0.5f;
+			g.totalSteps = 10;
+			g.progressWaterMax = waterMax;
+		});
+	}
+
+	static float Water() { return Find("PROGRESS-CIRCLE").GetComponent<ProgressBar>().GetCount(); }
+
+	/// <summary>The column (0-4) of a position in row j (0-3) as GameIslands lays them out in its range 1000 wide.</summary>
+	static int Column(float x, int j) { return (int)Math.Round(4 * (x / (1000 * Math.Pow(j / 3.0, 1.2)) + 0.5)); }
+
+	/// <summary>
+	/// What the move toward dir meets: the rocks and islands of the next row that the boat's new column will
+	/// pass within one column of (rocks) or land on (islands). The boat keeps to the columns of the coming row.
+	/// </summary>
+	static void Ahead(int dir, out int rocks, out int islands)
+	{
+		bool odd = Count("PROGRESS") % 2 > 0;
+		int to = Math.Clamp(Column(Find("BOAT").transform.localPosition.x, 2) + dir, odd ? 0 : 1, odd ? 4 : 3);
+		GameObject[] next = ObjBase.GetChilds(Find("SEA")).Where(o => o.activeSelf && Math.Abs(o.transform.localPosition.y - 186.7f) < 1).ToArray();
+		rocks = next.Count(o => o.tag == "OBSTACLE" && Math.Abs(Column(o.transform.localPosition.x, 1) - to) <= 1);
+		islands = next.Count(o => o.tag != "OBSTACLE" && Column(o.transform.localPosition.x, 1) == to);
+	}
+
+	/// <summary>Steers by the arrow key: the boat takes its move and the sea comes one row on.</summary>
+	static void Steer(int dir)
+	{
+		KeyCode key = dir < 0 ? KeyCode.LeftArrow : KeyCode.RightArrow;
+		Input.SetKey(key, true);
+		Engine.Frame();
+		Input.SetKey(key, false);
+		Engine.RunSeconds(0.7f);
+	}
+
+	[Fact]
+	public void IslandsSteersPastTheRocksAndTakesWaterFromTheIslandsToAWin()
+	{
+		IslandsLevel("BONUS", 10);
+		for (int i = 0; i < 10; i++)
+		{
+			int leftRocks, leftIslands, rightRocks, rightIslands;
+			Ahead(-1, out leftRocks, out leftIslands);
+			Ahead(1, out rightRocks, out rightIslands);
+			Steer(leftRocks < rightRocks || (leftRocks == rightRocks && leftIslands >= rightIslands) ? -1 : 1);
+		}
+		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		Assert.Equal(Water() > 8 ? 3 : Water() > 5 ? 2 : 1, ACCOUNT.GetStars("scene-1"));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	/// <summary>With islands that are no bonus, every move costs one water and each rock passed two more, to the fail.</summary>
+	[Fact]
+	public void IslandsEachMoveCostsWaterARockTwoMoreAndNoWaterFails()
+	{
+		IslandsLevel("Untagged", 10);
+		int hits = 0;
+		while (Find("MENU-FAIL") == null && Time.time < 20)
+		{
+			float before = Water();
+			int rocks, islands, dir = 1;
+			Ahead(dir, out rocks, out islands);
+			if (rocks == 0) { dir = -1; Ahead(dir, out rocks, out islands); }
+			Steer(dir);
+			Assert.Equal(Math.Max(0, before - 1 - 2 * rocks), Water());
+			hits += rocks;
+		}
+		Assert.True(hits > 0);
+		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-1"));
+	}
 }
