@@ -186,8 +186,11 @@ public class ACCOUNT : XMLStoreClass
 		Save();
 	}
 
+	/// <summary>
+	/// This app's store page; the app's id is the full version's product id without its last part.
+	/// </summary>
 	public static string GetStoreURL()
 	{
-		return "https://play.google.com/store/apps/details?id=mobi.fenvanex.summer";
+		return "https://play.google.com/store/apps/details?id=" + IAB.ID0.Substring(0, IAB.ID0.LastIndexOf('.'));
 	}
 }

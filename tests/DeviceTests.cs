@@ -150,7 +150,7 @@ public class DeviceTests : GameScene
 	{
 		RecordAppsData[] apps = RecordApps.appsLocal;
 		RecordApps.appsLocal = new[] {
-			new RecordAppsData() { app_id = "mobi.fenvanex.summer", app_name = "this", icon_url = "icon-this", googleplay = "https://this" },
+			new RecordAppsData() { app_id = IAB.ID0.Substring(0, IAB.ID0.LastIndexOf('.')), app_name = "this", icon_url = "icon-this", googleplay = "https://this" },
 			apps[0], new RecordAppsData() { app_id = "no-link", app_name = "no link", icon_url = "icon-none" }, apps[1], apps[2] };
 		try
 		{
