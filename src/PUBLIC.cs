@@ -184,21 +184,12 @@ public static class PUBLIC
 	}
 
 	/// <summary>
-	/// The size of the object's sprite: an atlas sprite, a Sprite2D or a Unity sprite; zero without
-	/// one.
+	/// The size of the object's atlas sprite; zero without one.
 	/// </summary>
 	public static Vector2 getSpriteSize(GameObject obj)
 	{
 		SpriteTextureMap2D tm = obj.GetComponent<SpriteTextureMap2D>();
-		if (tm != null)
-			return tm.getSize();
-		Sprite2D sp = obj.GetComponent<Sprite2D>();
-		if (sp != null)
-			return sp.getSize();
-		SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
-		if (sr != null && sr.sprite != null)
-			return new Vector2(sr.sprite.rect.width, sr.sprite.rect.height);
-		return Vector2.zero;
+		return tm != null ? tm.getSize() : Vector2.zero;
 	}
 
 	public static void SendMessageDown(string message)

@@ -5,14 +5,11 @@ using UnityEngine;
 
 /// <summary>
 /// One frame of a plist atlas: where it lies in the texture, its size and its offset. Reads the
-/// TexturePacker keys textureRect, textureRotated, spriteSize and spriteOffset, or the older frame,
-/// rotated and offset.
+/// TexturePacker keys textureRect, spriteSize and spriteOffset, or the older frame and offset.
 /// </summary>
 public class TextureMapItem
 {
-	public string name;
 	public Rect textureRect;
-	public bool textureRotated;
 	public Vector2 spriteSize;
 	public Vector2 spriteOffset;
 
@@ -20,12 +17,9 @@ public class TextureMapItem
 
 	public void init(string frameName, Hashtable frameData)
 	{
-		name = frameName;
 		float[] rect = parseNumbers(frameData["textureRect"] ?? frameData["frame"]);
 		if (rect.Length == 4)
 			textureRect = new Rect(rect[0], rect[1], rect[2], rect[3]);
-		object rotated = frameData["textureRotated"] ?? frameData["rotated"];
-		textureRotated = rotated is bool && (bool)rotated;
 		float[] size = parseNumbers(frameData["spriteSize"]);
 		spriteSize = size.Length == 2 ? new Vector2(size[0], size[1]) : new Vector2(textureRect.width, textureRect.height);
 		float[] offset = parseNumbers(frameData["spriteOffset"] ?? frameData["offset"]);

@@ -34,8 +34,6 @@ namespace UnityEngine
 		static AsyncOperation pendingAsync;
 		static Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
 
-		public static int frame { get { return frameCount; } }
-
 		/// <summary>A new empty scene: every object goes without callbacks; time, input and registries start over.</summary>
 		public static void Reset()
 		{

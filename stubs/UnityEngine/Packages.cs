@@ -1,7 +1,6 @@
 // Stand-in for the Unity packages that the project imports: UI's Text, Events' UnityEvent, and the namespaces
 // SceneManagement and Advertisements, which are imported and not called. Not Unity's code.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
@@ -13,19 +12,11 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-
+	/// <summary>Its calls are wired in the inspector, which is not here, so an event has none to run.</summary>
 	[Serializable]
 	public class UnityEvent
 	{
-		[NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
-
-		public void AddListener(UnityAction call) { listeners.Add(call); }
-
-		public void Invoke()
-		{
-			foreach (UnityAction call in listeners.ToArray()) call();
-		}
+		public void Invoke() { }
 	}
 }
 
