@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 
 public class IndexTests : GameScene
@@ -125,6 +126,21 @@ public class IndexTests : GameScene
 		StartIndex(type, 5);
 		if (button == "back") Back();
 		else Tap(Find(button));
+		Assert.True(RunUntil(() => Application.loadedLevelName == scene, 5));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Theory]
+	[InlineData(7, "purchase-unlock")]
+	[InlineData(8, "index-tetris")]
+	public void TheTetrisButtonWiredInTheSceneOpensTetrisOnceEightMainLevelsHaveStars(int starred, string scene)
+	{
+		for (int i = 0; i < starred; i++) ACCOUNT.AddResults(LEVELS.GetLevel(GameType.MAIN, i).id, 1);
+		StartIndex(GameType.MAIN, 24);
+		TouchObject tetris = Button(null, "button-tetris", 0, -300).GetComponent<TouchObject>();
+		tetris.onTapEvent = new UnityEvent();
+		tetris.onTapEvent.AddListener(Find("INDEX").GetComponent<GameIndex>().OnTetris);
+		Tap(tetris.gameObject);
 		Assert.True(RunUntil(() => Application.loadedLevelName == scene, 5));
 		Assert.Empty(Engine.exceptions);
 	}

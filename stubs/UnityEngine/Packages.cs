@@ -1,6 +1,7 @@
 // Stand-in for the Unity packages that the project imports: UI's Text, Events' UnityEvent, and the namespaces
 // SceneManagement and Advertisements, which are imported and not called. Not Unity's code.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
@@ -12,11 +13,20 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
-	/// <summary>Its calls are wired in the inspector, which is not here, so an event has none to run.</summary>
+	public delegate void UnityAction();
+
+	/// <summary>Holds the calls a scene adds to it and runs them in order; added calls are not copied by Instantiate.</summary>
 	[Serializable]
 	public class UnityEvent
 	{
-		public void Invoke() { }
+		[NonSerialized] List<UnityAction> calls = new List<UnityAction>();
+
+		public void AddListener(UnityAction call) { calls.Add(call); }
+
+		public void Invoke()
+		{
+			foreach (UnityAction call in calls.ToArray()) call();
+		}
 	}
 }
 
