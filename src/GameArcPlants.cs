@@ -123,7 +123,7 @@ public class GameArcPlants : Game {
 	}
 	/// <summary>
 	/// Plays the catch reaction for the tapped obstacle; destruction waits attackTime so the attack
-	/// animation can play first.
+	/// animation can play first, and the tag goes at once so that MoveItems no longer counts it as missed.
 	/// </summary>
 	private void OnObstacleTap(int id) {
 		foreach (GameObject obsObj in items.Keys) {
@@ -141,6 +141,7 @@ public class GameArcPlants : Game {
 						Debug.Log (v);
 						SetTrigger (v);
 						Destroy (obstacle, attackTime); 
+						obstacle.tag = "Untagged";
 					}
 				}
 			}

@@ -84,10 +84,11 @@ public class Interface : ObjBase {
 	}
 
 	/// <summary>
-	/// Stars from mistakes on a circle of maxFailCount: gold holds with none, silver with one.
+	/// Stars from mistakes on a circle of maxFailCount: gold holds with none, silver with one. The
+	/// marks stand at maxFailCount, 2 and 1, as in the games that pass them with this rule.
 	/// </summary>
 	public void InitStars(int maxFailCount){
-		InitStars(maxFailCount, 1, 0);
+		InitStars(maxFailCount, 2, 1);
 	}
 
 	public void SetStars(int stars){

@@ -128,8 +128,9 @@ public class ObjectFade : TouchObject
 			} else {
 				
 				// The end value is sampled exactly, so the equality checks below can match
-				// alphaMax or alphaMin.
-				alpha_ = alphaMin + f(Mathf.PI*dT()/(fadeTime*2))*(alphaMax-alphaMin);
+				// alphaMax or alphaMin: sin(PI/2) is 1 in float, but sin(PI) is -8.7e-8, so a round
+				// trip is sampled at 0, where it began.
+				alpha_ = alphaMin + f(oneWay ? Mathf.PI/2 : 0)*(alphaMax-alphaMin);
 				
 				if (alpha_ == alphaMax) {
 					SendMessage(messageRiseFinish);

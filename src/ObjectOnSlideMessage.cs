@@ -32,7 +32,7 @@ public class ObjectOnSlideMessage : TouchObject
 					float ddir = Mathf.Abs( slideDirection - dirSlide );
 					if ( ddir > 180 )
 					{
-						ddir -= 180;
+						ddir = 360 - ddir;
 					}
 					if ( ddir < 45 )
 					{

@@ -38,14 +38,14 @@ public class ObjectRigidBody : ObjBase
 	void OnCollisionExit( Collision info )
 	{
 		Vector3 newVel = getRigidBody().velocity;
-		float angle =  Mathf.Atan2( newVel.y, newVel.x );
+		float angle =  Mathf.Atan2( Mathf.Abs( newVel.y ), Mathf.Abs( newVel.x ) );
 		float maxAngle = angleMax * Mathf.PI / 180;
 		if ( Mathf.Abs( angle ) > maxAngle )
 		{
-			newVel.x = Mathf.Sign( newVel.x ) * Mathf.Tan( maxAngle ) * newVel.y;
+			newVel.x = Mathf.Sign( newVel.x ) * Mathf.Tan( maxAngle ) * Mathf.Abs( newVel.y );
 		}
 		newVel = newVel.normalized * velocity.magnitude;
-		getRigidBody().AddForce( newVel, ForceMode.VelocityChange );
+		getRigidBody().velocity = newVel;
 		if ( onCollide != null )
 		{
 			onCollide( gameObject.GetInstanceID() );

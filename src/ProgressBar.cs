@@ -29,6 +29,7 @@ public class ProgressBar : ObjBase
 	protected bool ready = false;
 
 	protected float addCountSumm;
+	protected float addCountEnd;
 	protected float stopCountTime = -1;
 	protected float lastCountTime = -1;
 
@@ -320,6 +321,7 @@ public class ProgressBar : ObjBase
 		lastCountTime = Time.time;
 		stopCountTime = lastCountTime + dtime;
 		addCountSumm = countSumm;
+		addCountEnd = currCount + countSumm;
 	}
 
 	void Update()
@@ -329,12 +331,13 @@ public class ProgressBar : ObjBase
 			float dtime = Time.time - lastCountTime;
 
 			// Each frame takes its share of the remaining time and of the remaining amount; the
-			// last step takes everything left (k = 1).
+			// last step (k = 1) ends at exactly the sum, whatever the shares rounded to.
 			float k = Mathf.Min(1.0f, dtime / (stopCountTime - lastCountTime));
 			float add = addCountSumm * k;
 
 			currCount += add;
 			addCountSumm -= add;
+			if (k >= 1) currCount = addCountEnd;
 
 			lastCountTime = Time.time;
 			Redraw();

@@ -33,6 +33,7 @@ public class RecordLocalization : XMLStoreClass
 		new StringLocalized(){key="missed", en="missed", ru="пропущено"},
 		new StringLocalized(){key="injuries", en="injuries", ru="ушибы"},
 		new StringLocalized(){key="overtake", en="overtake", ru="отрыв"},
+		new StringLocalized(){key="water", en="water", ru="вода"},
 		new StringLocalized(){key="min", en="min", ru="мин"},
 		new StringLocalized(){key="sec", en="sec", ru="сек"},
 		new StringLocalized(){key="no", en="no", ru="нет"},

@@ -521,18 +521,20 @@ public class CatchGamesTests : GameScene
 		});
 	}
 
-	/// <summary>Lets the first weeds grow past their catch time, and taps each later one once it is half grown.</summary>
+	/// <summary>Lets the first weeds grow past their catch time, and taps each later one 2.7 s after it came, just in time.</summary>
 	void PlayArcPlants(int misses)
 	{
 		List<GameObject> seen = new List<GameObject>();
+		List<float> seenAt = new List<float>();
 		while (Find("MENU-WIN") == null && Find("MENU-FAIL") == null && Time.time < 100)
 		{
 			Engine.Frame();
 			foreach (GameObject weed in GameObject.FindGameObjectsWithTag("OBSTACLE"))
 			{
-				if (seen.Contains(weed) || weed.GetComponent<TouchObject>() == null || weed.transform.localScale.x < 0.5f) continue;
-				seen.Add(weed);
-				if (seen.Count > misses) Tap(weed);
+				if (weed.GetComponent<TouchObject>() == null) continue;
+				int i = seen.IndexOf(weed);
+				if (i < 0) { seen.Add(weed); seenAt.Add(Time.time); }
+				else if (i >= misses && Time.time - seenAt[i] >= 2.7f) Tap(weed);
 			}
 		}
 	}
@@ -543,7 +545,7 @@ public class CatchGamesTests : GameScene
 		ArcPlants();
 		PlayArcPlants(0);
 		AssertResult(3, "MENU-WIN");
-		Assert.Contains("up-left", Find("person").GetComponent<Animator>().triggers);
+		Assert.Contains("up-right", Find("person").GetComponent<Animator>().triggers);
 	}
 
 	/// <summary>A weed left past obstacleCatchTime is a mistake; the fifth fails before the game time ends.</summary>
@@ -693,6 +695,9 @@ public class CatchGamesTests : GameScene
 	public void HarvestHoneyWinsWhenAllHoneyIsTakenDodgingTheBees()
 	{
 		HarvestHoney();
+		Vector3 silver = Find("star-dot-2").transform.localPosition, gold = Find("star-dot-3").transform.localPosition;
+		Assert.Equal(-54, Mathf.Atan2(silver.y, silver.x) * 180 / Mathf.PI, 1);
+		Assert.Equal(18, Mathf.Atan2(gold.y, gold.x) * 180 / Mathf.PI, 1);
 		PlayHarvestHoney(0);
 		AssertResult(3, "MENU-WIN");
 		Assert.Contains(ObjBase.GetChilds(scene, "BEES"), bee => bee.GetComponent<ObjectJump2D>() != null);

@@ -178,7 +178,8 @@ public class DeviceTests : GameScene
 		scene.SetActive(false);
 		scene.AddComponent<GameVideoPlay>().interfaceOn = false;
 		scene.SetActive(true);
-		Assert.True(RunUntil(() => Engine.log.Exists(l => l.StartsWith("PlayFullScreenMovie: ")), 2));
+		Engine.RunSeconds(2);
+		Assert.Matches(@"^PlayFullScreenMovie: [a-z]+-1\.mp4$", Assert.Single(Engine.log, l => l.StartsWith("PlayFullScreenMovie")));
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -237,12 +237,13 @@ public class EffectsTests : ObjectsScene
 	public void FadeSwitchesTheColliderAtItsThresholdAndATapRestartsItOnceStopped()
 	{
 		GameObject go = Box(Obj("stone"));
-		Add<ObjectFade>(go, f => { f.fadeTime = 0.5f; f.minColliderAplpha = 0.5f; });
+		Add<ObjectFade>(go, f => { f.fadeTime = 0.5f; f.minColliderAplpha = 0.5f; f.messageRiseFinish = "SOLID"; });
 		Tap(go);
 		Engine.RunSeconds(0.3f);
 		Assert.False(go.GetComponent<Collider>().enabled);
 		Engine.RunSeconds(0.8f);
 		Assert.True(go.GetComponent<Collider>().enabled);
+		Assert.Single(Sent, "SOLID");
 		Tap(go);
 		Engine.RunSeconds(0.3f);
 		Assert.False(go.GetComponent<Collider>().enabled);

@@ -138,6 +138,10 @@ public class LifecycleTests : ObjectsScene
 		Drag(curtain, new Vector3(150, 0, 0));
 		Drag(curtain, new Vector3(150, 0, 0));
 		Assert.Single(Sent, "CURTAIN");
+		Add<ObjectOnSlideMessage>(Obj("blind"), s => { s.onSlideMessage = "BLIND"; s.slideDirection = 180; s.activateOnce = false; });
+		Drag(curtain, new Vector3(-150, 5, 0));
+		Drag(curtain, new Vector3(-150, -5, 0));
+		Assert.Equal(2, Sent.Count(m => m == "BLIND"));
 	}
 
 	[Fact]

@@ -289,6 +289,7 @@ public class MoveGamesTests : GameScene
 	{
 		for (int i = 0; i < fails; i++) ACCOUNT.AddResults("scene-5", 0);
 		Vector3 from = SandLevel().transform.localPosition;
+		Assert.NotEmpty(Shadows("correct-"));
 		foreach (GameObject shadow in Shadows("correct-"))
 		{
 			Assert.InRange((shadow.transform.localPosition - from).magnitude, min * 333.3f, max * 333.4f);
@@ -625,7 +626,8 @@ public class MoveGamesTests : GameScene
 			Ahead(1, out rightRocks, out rightIslands);
 			Steer(leftRocks < rightRocks || (leftRocks == rightRocks && leftIslands >= rightIslands) ? -1 : 1);
 		}
-		Assert.NotNull(OpenedMenu("MENU-WIN"));
+		GameObject menu = OpenedMenu("MENU-WIN");
+		Assert.Equal("вода: " + Water(), ObjBase.findWithNameDeep(menu, "txt-result").GetComponent<ObjectText>().TextRus);
 		Assert.Equal(Water() > 8 ? 3 : Water() > 5 ? 2 : 1, ACCOUNT.GetStars("scene-1"));
 		Assert.Empty(Engine.exceptions);
 	}

@@ -64,7 +64,12 @@ public class ProgressBarTests : ObjectsScene
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(1, bar.GetCount(), 1);
 		Engine.RunSeconds(0.6f);
-		Assert.Equal(2, bar.GetCount(), 3);
+		Assert.Equal(2f, bar.GetCount());
+		Assert.Equal(new[] { true, false, true, true }, Lit(bar));
+		bar.SetCount(4);
+		bar.AddCount(-2, 0.3f);
+		Engine.RunSeconds(0.4f);
+		Assert.Equal(2f, bar.GetCount());
 		Assert.Equal(new[] { true, false, true, true }, Lit(bar));
 		Assert.Same(crossed, bar.transform.GetChild(2).gameObject);
 		Assert.Equal(1, crossed.transform.childCount);

@@ -406,6 +406,8 @@ public class PuzzleGamesTests : GameScene
 		StartTetris(false);
 		Engine.RunSeconds(50);
 		GamePuzzleTetris_Item p = Piece();
+		Key("right");
+		Assert.Equal(100, p.transform.position.x);
 		for (int n = 0; n < 3; n++) Key("left");
 		Assert.Equal(0, p.transform.position.x);
 		SolveTetris(Key);
