@@ -58,14 +58,14 @@ public class AnimationCaders : MonoBehaviour
 		{
 			int tempInt = (int)currFloat; //tempInt equals our currFloat int value 
 
-			// Integer division drops any partial frame at the right edge; padding is not counted
-			// here, so with padding the row may hold fewer frames than this value.
-			int cadersPerRow = (int)(texSize.x/spr.Size.x); //our caders per row "read" by the texture size and then tile sizes.
+			// Integer division drops any partial frame at the right edge; padding sits between
+			// frames, so a row of n frames spans n*width + (n-1)*padding.
+			int cadersPerRow = (int)((texSize.x+cadersPadding)/(spr.Size.x+cadersPadding)); //our caders per row "read" by the texture size and then tile sizes.
 
 			int curRow = (int)Mathf.Floor((float)(tempInt/cadersPerRow)); //The current row number. if 2 rows, then this will be 1.
 
 			// Column index within the row, i.e. tempInt modulo cadersPerRow. Example: 512-wide
-			// texture, 128-wide frames gives 4 per row; frame 6 is row 1, column 2.
+			// texture, 126-wide frames and padding 2 give 4 per row; frame 6 is row 1, column 2.
 			int currentTile = tempInt-cadersPerRow*curRow; //eliminating the effect of the y coords of the tiles.
 			 
 			float xCord = firstTexCoords.x + currentTile*(spr.Size.x+cadersPadding);

@@ -168,7 +168,8 @@ public class TextSpriteTests : SceneTest
 			Engine.Frame();
 			shown.Add(new Vector2(sprite.TextureCoords.x, sprite.TextureCoords.y));
 		}
-		Assert.Equal(new[] { new Vector2(0, 0), new Vector2(66, 0), new Vector2(132, 0), new Vector2(198, 0), new Vector2(0, 66), new Vector2(66, 66), new Vector2(0, 0) }, shown);
+		// Three 64-wide frames and their 2-wide gaps fit in 256; a fourth would end at 262.
+		Assert.Equal(new[] { new Vector2(0, 0), new Vector2(66, 0), new Vector2(132, 0), new Vector2(0, 66), new Vector2(66, 66), new Vector2(132, 66), new Vector2(0, 0) }, shown);
 		Assert.Equal(new Vector2(64, 64), sprite.Size);
 	}
 
