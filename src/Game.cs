@@ -163,7 +163,7 @@ public class Game : ObjBase
 
         PUBLIC.downDarkness(Go);
 
-        if (interfaceOn)
+        if (interfaceOn && currLevel != null)
         {
             outMenuIntro();
         }
@@ -439,6 +439,7 @@ public class Game : ObjBase
                         {
                             outTime(0);
                             this.started = false;
+                            finished = true;
                             GameFail();
                         }
                     }
@@ -568,9 +569,9 @@ public class Game : ObjBase
 
             if (needCam != Game.mainCam && Game.mainCam.transform.childCount > 0)
             {
-                for (int i = 0; i < Game.mainCam.transform.childCount; i++)
+                while (Game.mainCam.transform.childCount > 0)
                 {
-                    GameObject child = Game.mainCam.transform.GetChild(i).gameObject;
+                    GameObject child = Game.mainCam.transform.GetChild(0).gameObject;
 
                     child.transform.SetParent(needCam.transform);
                 }

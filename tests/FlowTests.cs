@@ -28,7 +28,7 @@ public class FlowTests : GameScene
 		Engine.Frame();
 		List<string> loaded = new List<string>();
 		Engine.SceneLoaded += loaded.Add;
-		StartLevel<Game>(null, new GameObject("GAME"));
+		StartLevel<Game>(null, new GameObject("GAME"), g => g.messageToWin = "DONE");
 		Assert.Equal("scene-0A", Game.GetCurrLevel().id);
 
 		Engine.RunSeconds(30.5f);
@@ -36,6 +36,9 @@ public class FlowTests : GameScene
 		Engine.RunSeconds(28.5f);
 		Assert.Null(Find("MENU-FAIL"));
 		GameObject fail = OpenedMenu("MENU-FAIL");
+		ObjBase.SendMessageUp("DONE"); // the win message after the time ran out is not a win
+		Engine.RunSeconds(1.5f);
+		Assert.Null(Find("MENU-WIN"));
 		Assert.Equal(0, ACCOUNT.GetStars("scene-0A"));
 		Assert.Equal(1, ACCOUNT.GetFailsInRow("scene-0A"));
 		Assert.True(In(fail, "button-replay").activeSelf);
