@@ -110,6 +110,11 @@ public class GameActions : Game
         int index = GetIndex(id);
         GameActionsButton button = this.buttons[index];
 
+        if (index < this.curr_n)
+        {
+            return;
+        }
+
         if (index == curr_n)
         {
             this.playAudio(button.audioSuccess);

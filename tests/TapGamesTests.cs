@@ -100,7 +100,12 @@ public class TapGamesTests : MiniGameScene
 	public void ActionsTappedInListOrderWin()
 	{
 		List<GameActionsButton> buttons = StartActions();
-		foreach (GameActionsButton b in buttons) Tap(b.gameObject);
+		foreach (GameActionsButton b in buttons)
+		{
+			Tap(b.gameObject);
+			Engine.RunSeconds(0.6f);
+			Tap(b.gameObject); // again while it shrinks: not a mistake
+		}
 		AssertResult(3);
 		Assert.All(buttons, b => Assert.Equal(new[] { "act" }, b.animator.triggers));
 	}
