@@ -76,7 +76,7 @@ public class GameBall : Game {
 
 		if (!finished) {
 			Vector3 pos = ball.transform.position;
-			if (pos.x < screenWidth || pos.x > screenWidth || pos.y < TouchObject.screenToWorldY (-Screen.height / 2f) ) {
+			if (pos.x < -screenWidth || pos.x > screenWidth || pos.y < TouchObject.screenToWorldY (-Screen.height / 2f) ) {
 				failCount++;
 				progressFail.SetCount (failCountMax - failCount);
 				interFace.SetProgressCircle (failCountMax - failCount);

@@ -49,6 +49,9 @@ public class CatchGamesTests : GameScene
 	public void BallWinsAfterCountMaxBounces()
 	{
 		GameObject ball = Ball();
+		ball.transform.position = new Vector3(0, 2000, 0); // over the top it falls back: no ball is lost
+		Engine.Frame();
+		ball.transform.position = Vector3.zero;
 		for (int i = 0; i < 3; i++) Bounce(ball);
 		AssertResult(3, "MENU-WIN");
 	}
