@@ -369,7 +369,7 @@ public class GameBallanceLoad : Game
             onReleaseCorrect(target, index);
         else
         {
-            playAudio(onNoAudios[randomNoAudio.GetRandom()]);
+            onReleaseWrong();
         }
     }
 
