@@ -254,7 +254,10 @@ public class GameCatchSishki : Game
                     showCross(items[currItemIndex].gameObject);
 		        }
 
-		        arrow.SetActive(false);
+		        if (arrow != null)
+		        {
+		            arrow.SetActive(false);
+		        }
 
 			return items[currItemIndex];
 		 }
