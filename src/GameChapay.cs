@@ -223,6 +223,12 @@ public class GameChapay : Game
             {
                 throwItemIndex = -1;
             }
+            if (i == currItemIndex)
+            {
+                currItemIndex = -1;
+                startTouchPos = TouchObject.NULL_VECTOR2;
+                trace.SetActive(false);
+            }
             itemsMy = clearItem(itemsMy, id, onMyOutAudio);
         }
         else
