@@ -420,6 +420,7 @@ public class GameCheckUley : Game {
 				interFace.SetProgressCircle(maxFailCount - failCount);
 				ac = onWrongAudio;
 			}
+			bool opened = addCount > 0;
 			addFail = 0;
 			addCount = 0;
 			this.playAudio(ac);
@@ -428,7 +429,7 @@ public class GameCheckUley : Game {
 			} else {
 				// The round ends only when every hive on the segment is open; the win waits for
 				// the cue sound to finish.
-				if(this.getOpenItemsCount() >= items.Count) {
+				if(opened && this.getOpenItemsCount() >= items.Count) {
 					if(roundCount >= maxRoundCount) {
 						StartCoroutine(GameWin(ac.length));
 					} else {
