@@ -240,10 +240,10 @@ public class GameCollectionQueue : Game {
 				GameObject targ = this.getTarget(result.transform.position);
 				ObjectInfo info = result.gameObject.GetComponent<ObjectInfo>();
 				int targetIndex = this.getTargetIndex(result.name);
-				// A drop counts only near some target, with a target named like the item still
-				// unfilled, and with the type expected next in the queue; the filled slot is
+				// A drop counts only near the unfilled target named like the item, and with the
+				// type expected next in the queue; the filled slot is
 				// nulled so it cannot be reused.
-				if(targ != null && targetIndex >= 0 && info.type == queue[count].type) {
+				if(targ != null && targetIndex >= 0 && ((Vector2)targets[targetIndex].transform.position - (Vector2)result.transform.position).magnitude <= this.targetRadius && info.type == queue[count].type) {
 					result.SetActive(false);
 					targets[targetIndex].SetActive(true);
 					targets[targetIndex] = null;
