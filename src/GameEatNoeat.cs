@@ -182,7 +182,9 @@ public class GameEatNoeat : Game
     {
         int index = GetItemIndex(id);
         Debug.Log(index);
-        // A tap after the game ends still falls into the else branch and counts as a mistake.
+        // Taps before the start or after the end are ignored.
+        if (!started || finished)
+            return;
         if (index == eat_index && started && !finished)
         {
             // The count rises at once, but the win check waits until IEStartRound calls

@@ -160,6 +160,7 @@ public class TapGamesTests : MiniGameScene
 			Tap(Shown(items, true));
 			Engine.RunSeconds(3);
 		}
+		for (int i = 0; i < 3; i++) Tap(Shown(items, false)); // after the win: no mistakes, no fail
 		AssertResult(3);
 		Assert.Equal(new[] { "eat", "eat" }, person.triggers.ToArray());
 		Assert.Contains(person.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite, eat);
