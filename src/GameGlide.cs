@@ -282,7 +282,7 @@ public class GameGlide : Game
 					interFace.SetProgressCircle(maxFailCount-failCount);
 					if (failCount >= maxFailCount) {
 						GameFail();
-						finished = false;
+						finished = true;
 					}
 				}
 			}
