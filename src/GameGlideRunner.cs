@@ -30,7 +30,7 @@ public class GameGlideRunner : ObjBase {
 		if (currClip != clip) {
 			PlayAnimation(anime,clip);
 			currClip = clip;
-			if (clip == clipFly && onFlyAudios != null) {
+			if (clip == clipFly && onFlyAudios != null && onFlyAudios.Length > 0) {
 				playAudio(onFlyAudios[rndFlyAudio.GetRandom()]);
 			}
 		}
