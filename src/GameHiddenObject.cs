@@ -123,7 +123,7 @@ public class GameHiddenObject : Game
 			if (Time.time > lastFoundTime + getHelpDelay ()) {
 				helpOn = true;
 				foreach (GameObject go in items) {
-					if(go.GetComponent<Collider>().enabled){
+					if(go.GetComponent<Collider>().enabled && go.tag != "OBSTACLE"){
 						// Only the first item that is still active gets the pulsing hint.
 						ObjectScale t = go.AddComponent<ObjectScale> ();
 						t.scaleTime = 0.5f;
