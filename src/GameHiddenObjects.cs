@@ -149,7 +149,7 @@ public class GameHiddenObjects : Game
 			// Items without their own take animation fly to the middle of the screen's height
 			// while fading out.
 			toPos.y = TouchObject.screenToWorldY (Screen.height / 2);
-			float dt = 0.5f * Mathf.Abs (transform.position.y - toPos.y) / toPos.y;
+			float dt = 0.5f * Mathf.Abs (items [index].transform.position.y - toPos.y) / toPos.y;
 			iTween.MoveTo (items [index], iTween.Hash (
 				"position", toPos,
 				"time", dt, "easetype", "linear",
