@@ -26,6 +26,8 @@ public class GameIceFigures : Game
 
     bool isMoving = false;
 
+    bool roundPending = false;
+
     int currItemIndex = -1;
 
     Randomizer rndItems;
@@ -105,6 +107,7 @@ public class GameIceFigures : Game
 
     void StartRound()
     {
+        roundPending = false;
         if (currItemIndex >= 0)
             items[currItemIndex].SetActive(false);
 
@@ -172,7 +175,7 @@ public class GameIceFigures : Game
 
     void onOk()
     {
-        if (finished)
+        if (finished || roundPending)
             return;
         bool correct=false;
         for (int i = 0; i < targets[currIndex].transform.childCount;i++ )
@@ -194,6 +197,7 @@ public class GameIceFigures : Game
 
         if (correct)
         {
+            roundPending = true;
             currCount++;
             progress.SetCount(currCount);
 

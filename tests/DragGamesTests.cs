@@ -318,7 +318,10 @@ public class DragGamesTests : MiniGameScene
 			int figure = Figure();
 			Place(figure);
 			Assert.True(Find("place-" + figure).transform.GetChild(0).gameObject.activeSelf);
-			Engine.RunSeconds(2.1f);
+			Engine.RunSeconds(0.6f);
+			Tap(Find("button-ok")); // again before the next round: the figure counts once
+			Assert.Equal(round + 1, Find("PROGRESS").GetComponent<ProgressBar>().GetCount());
+			Engine.RunSeconds(1.5f);
 		}
 		AssertResult(3);
 	}
