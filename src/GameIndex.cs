@@ -263,6 +263,7 @@ public class GameIndex : Game
             }
 
             moveTo (startPos + p * Vector3.right);
+            tapedID = null;
 		}
 		else{
             if (tapedID != null)
