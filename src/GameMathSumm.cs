@@ -49,8 +49,8 @@ public class GameMathSumm:Game{
 
 	protected override void StartGame(){
 		base.StartGame ();
+		roundStarted = false;
 		nextRound ();
-		roundStarted = true;
 	}
 
 	/// <summary>

@@ -253,10 +253,13 @@ public class TapGamesTests : MiniGameScene
 	}
 
 	[Fact]
-	public void MathSummLaterRoundsOpenOnTheStartRoundMessage()
+	public void MathSummRoundsOpenOnTheStartRoundMessage()
 	{
 		StartMathSumm("ROUND-GO");
 		ProgressBar progress = Find("PROGRESS").GetComponent<ProgressBar>();
+		Answer(true);
+		Assert.Equal(0, progress.GetCount());
+		ObjBase.SendMessageUp("ROUND-GO");
 		Answer(true);
 		Answer(true);
 		Assert.Equal(1, progress.GetCount());
