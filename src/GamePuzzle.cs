@@ -173,7 +173,9 @@ public class GamePuzzle : Game{
 
 		if (finish) {
 			iTween.FadeTo(findWithNameDeep(itemsContainer), 1f, fadeTime);
-			iTween.FadeTo(pic, 0f, fadeTime);
+			if (pic != null) {
+				iTween.FadeTo(pic, 0f, fadeTime);
+			}
 			finish = false;
 		}
 
