@@ -138,6 +138,7 @@ public class GamePuzzleFind : Game{
 		// Reveal phase: each card that finishes opening calls onItemOpen with roundStarted false,
 		// which counts the opens and closes all cards after showTime.
 		roundStarted = false;
+		itemsOpenCount = 0;
 		foreach(GamePuzzleFind_Item item in items){
 			if(item != null){
 				item.GetComponent<Collider>().enabled = false;
