@@ -51,7 +51,7 @@ public class GameRace_Item : ObjBase {
 		Vector3 scl = new Vector3 (scaleTo.x * scaleStart.x, scaleTo.y * scaleStart.y, scaleTo.z * scaleStart.z);
 		transform.localScale = scl;
 
-		transform.position = posFrom;
+		transform.localPosition = posFrom;
 		float tFadeIn = goTime * alphaRiseRate;
 		iTween.FadeTo (gameObject, iTween.Hash ("alpha", 1f, "islocal", true, "easetype", "linear", "time", tFadeIn));
 		
