@@ -113,7 +113,7 @@ public class GameRopeJump : Game
 	}
 
 	void onJump(){
-		if (!jumping && !climbing){
+		if (!jumping && !climbing && !finished){
 			player.transform.parent = location.transform;
 			player.transform.rotation = playerBaseRotation;
 			// The point being left is dropped from the candidates, so the jump cannot land
