@@ -733,6 +733,8 @@ public class GameRunCompetition : Game
 	{
 		float d = getOvertake ();
 		float delay = getEnemyCorrectionDelay ();
+		bool bumpDue = Time.time >= nextEnemyBumpTime;
+		bool correctionDue = Time.time > nextEnemyCorrectionTime;
 		
 		foreach (GameRunCompetition_Enemy enemy in enemies)
 		{
@@ -742,7 +744,7 @@ public class GameRunCompetition : Game
 				enemyD.z = 0;
 				if (enemyD.magnitude <= getItemRadius () * 2)
 				{
-					if (Time.time >= nextEnemyBumpTime)
+					if (bumpDue)
 					{
 						Debug.Log ("---- push enemy!! " + Time.time);
 						enemy.SetLoseSpeed (loseSpeed * bonusSpeedRate);
@@ -750,7 +752,7 @@ public class GameRunCompetition : Game
 						nextEnemyCorrectionTime = Time.time + delay;
 					}
 				}
-				else if (Time.time > nextEnemyCorrectionTime)
+				else if (correctionDue)
 				{
 					float loseSpeed = d / delay;
 					Debug.Log ("turbo enemy!! " + Time.time);
@@ -758,7 +760,7 @@ public class GameRunCompetition : Game
 					nextEnemyCorrectionTime = Time.time + delay;
 				}
 			}
-			else if (Time.time > nextEnemyCorrectionTime && Mathf.Abs (d) > enemyFora)
+			else if (correctionDue && Mathf.Abs (d) > enemyFora)
 			{
 				enemy.SetLoseSpeed (loseSpeed * UnityEngine.Random.Range (1f, 1.5f));
 				nextEnemyCorrectionTime = Time.time + delay;
