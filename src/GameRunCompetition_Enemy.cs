@@ -116,7 +116,7 @@ public class GameRunCompetition_Enemy : ObjBase
 			// Steps up unless that would pass wayMax. If the spot past the obstacle is also
 			// blocked, it tries the other side and takes the side whose blocker is farther off.
 			Vector3 shiftDir = next.transform.position.y + safeDist < wayMax.y ? Vector3.up : Vector3.down;
-			shift = safeDist * shiftDir;
+			shift = (next.transform.position.y + safeDist * shiftDir.y - transform.position.y) * Vector3.up;
 
 			Vector3 shiftPos = next.transform.position + safeDist * shiftDir;
 			GameObject second = getNextObstacle (objs, shiftPos, dir, safeDist, minDist);
@@ -135,11 +135,11 @@ public class GameRunCompetition_Enemy : ObjBase
 
 						if (Mathf.Abs (toSecondDiff.x) < Mathf.Abs (toThirdDiff.x))
 						{
-							shift = -shiftDir * safeDist;
+							shift = (shiftPos2.y - transform.position.y) * Vector3.up;
 						}
 						else
 						{
-							shift = shiftDir * safeDist;
+							shift = (shiftPos.y - transform.position.y) * Vector3.up;
 						}
 					}
 				}
