@@ -151,10 +151,10 @@ public class GameSandWalk : Game
 			
 			// Wrong shadow shares the correct one's height but lies 1.5 times the range away, on
 			// the other side, clamped to 75% of half the screen width.
-			Vector3 toWrong = shadow.transform.position;
+			Vector3 toWrong = shadow.transform.localPosition;
 			currDeltaVert = from.y - toWrong.y;
-			// This mixes world and local coordinates, so the spacing matches only when
-			// roadContainer sits at the origin.
+			// Both points are in roadContainer's local coordinates, so the spacing holds
+			// wherever roadContainer sits.
 			currDeltaHorz = Mathf.Sqrt(Mathf.Pow(maxDist*1.5f,2) - Mathf.Pow(currDeltaVert,2));
 			toWrong.x = from.x - currDeltaHorz*Mathf.Sign(toWrong.x - from.x);
 			
