@@ -198,15 +198,15 @@ public class GameStepJump : Game {
 			GameStepJump_Step step=obj.GetComponent<GameStepJump_Step>();
 			if(wayRate>=step.wayRateFrom && wayRate<=step.wayRateTo && step.stepCount<=maxSteps){
 				arr.Add(obj);
-				if(step.moving){
+				if(step.moving==moving){
 					isMovingGot=true;
 				}
 			}
 		}
 		int n=UnityEngine.Random.Range(0,arr.Count);
 		GameStepJump_Step stepResult=arr[n].GetComponent<GameStepJump_Step>();
-		// When the allowed protos include a moving one, picks are retried until the moving flag
-		// matches the request; the result is a fresh active copy with a numbered name.
+		// When the allowed protos include one whose moving flag matches the request, picks are
+		// retried until the moving flag matches; the result is a fresh active copy with a numbered name.
 		if(isMovingGot && (stepResult.moving!=moving)){
 			return GetStep(moving,maxSteps);
 		}else{
