@@ -225,7 +225,7 @@ public class GameThrow : Game
 
 	private void ThrowItem()
 	{
-		if (throwItem != null) {
+		if (throwItem != null && throwItem.GetComponent<ObjectBallistic>() == null) {
 			updateAnimation(0f);
 			throwItem.transform.parent = this.transform;
 			throwItem.transform.position = catapult.transform.position;
