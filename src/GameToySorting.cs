@@ -367,7 +367,7 @@ public class GameToySorting : Game
 	
 	void onTake()
 	{
-		if (!roundComplete)
+		if (!roundComplete && walkerState != StateType.TAKE)
 		{
 			SetWalkerState(StateType.TAKE);
 			AnimationClip clip = walker.GetPlayingClip();
