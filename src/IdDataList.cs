@@ -78,6 +78,9 @@ public class IdDataList {
 	}
 
 	public void RemoveAtTime(float time){
+		if (list == null) {
+			return;
+		}
 		ArrayList vec = new ArrayList ();
 		foreach (IdData idd in list) {
 			if (idd.time >= time) {
