@@ -6,7 +6,7 @@ public class Index {
 	public Index(){
 	}
 	
-	public string ToString(){
+	public override string ToString(){
 		return "{i=" + i + ", j="  + j + "}";
 	}
 }
