@@ -82,17 +82,21 @@ public class Menu : MenuClass {
             
     }
 
+	bool pauseHeld=false;
 	/// <summary>
-	/// Every open menu holds one pause count; the floor at zero guards against the extra decrement
-	/// Kill makes before deleting.
+	/// Every open menu holds one pause count, released only once even when Kill releases it
+	/// before deleting.
 	/// </summary>
 	void OnEnable()
 	{
 		Game.pauseCount++;
+		pauseHeld = true;
 	}
 	void OnDisable()
 	{
-		Game.pauseCount  = Mathf.Max(0, Game.pauseCount-1);
+		if (pauseHeld)
+			Game.pauseCount  = Mathf.Max(0, Game.pauseCount-1);
+		pauseHeld = false;
 	}
 
 	public void SetOnKillAction(Action onKillAction)
@@ -213,7 +217,7 @@ public class Menu : MenuClass {
 			gameObject.SetActive (false);
 		else {
 			// Delete is called directly, so the pause count is released here first; the OnDisable
-			// that follows is clamped at zero.
+			// that follows does not release it again.
 			OnDisable ();
 			Delete ();
 		}
