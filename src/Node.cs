@@ -430,8 +430,7 @@ public class Node {
 				Debug.Log("OVERFLOW!");
 				return null;
 			}
-			// A node with no links that is not the target returns a path of just itself, not null.
-			// Callers should check that the last element is nodeTo.
+			// A node with no links that is not the target is a dead end and returns null.
 			if (nodeFrom.nodes != null) {
 				tmp ++;
 				System.Collections.Generic.List<Node> subnodes = null;
@@ -449,6 +448,8 @@ public class Node {
 					return null;
 				}
 				nodes.AddRange(subnodes);
+			} else {
+				return null;
 			}
 		}
 
