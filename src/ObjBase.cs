@@ -571,7 +571,7 @@ public class ObjBase : MonoBehaviour {
     /// along with the object.
     /// </summary>
     private static void deleteObj(GameObject gameObj) {
-        for (int i = 0; i < gameObj.transform.childCount; i++) {
+        for (int i = gameObj.transform.childCount - 1; i >= 0; i--) {
             GameObject child = gameObj.transform.GetChild(i).gameObject;
             deleteObj(child);
         }
