@@ -181,6 +181,7 @@ public class ObjectAccelerated : TouchObject {
 
     private void UpdateScale(int dir) {
         Vector3 currentScale = transform.localScale;
+        currentScale.x = Mathf.Abs(currentScale.x);
         // When yFrom equals yTo the scale is not recomputed, avoiding division by zero.
         if (yFrom != yTo) {
             float yDiff = transform.localPosition.y - yFrom;
