@@ -12,6 +12,8 @@ public class ObjectAnimationPlayer : TouchObject {
 	public string[] messagesToStart;
 
 	private int n = 0;
+
+	private int nextTap = 0;
 	
 	private Animation anime = null;
 
@@ -123,10 +125,10 @@ public class ObjectAnimationPlayer : TouchObject {
     /// Each tap plays the next clip, wrapping to the first after the last.
     /// </summary>
     protected override void onTapAction() {
-        this.Play(n);
-        n++;
-        if (n >= clips.Length) {
-            n = 0;
+        this.Play(nextTap);
+        nextTap++;
+        if (nextTap >= clips.Length) {
+            nextTap = 0;
         }
     }
 
