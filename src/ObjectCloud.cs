@@ -36,9 +36,8 @@ public class ObjectCloud : TouchObject
 			cloudDust.transform.localScale = Vector3.one * scl;
 			cloudDust.transform.parent = transform;
 			cloudDust.transform.localPosition = generatePosition ();
-			// Transform.Rotate takes degrees, so this converts the configured degrees to a much
-			// smaller angle.
-			cloudDust.transform.Rotate (new Vector3(0,0,1), Random.Range(particleMinRotation*Mathf.PI/180.0f, particleMaxRotation*Mathf.PI/180.0f));
+			// Transform.Rotate takes degrees, so the configured degrees are passed as they are.
+			cloudDust.transform.Rotate (new Vector3(0,0,1), Random.Range(particleMinRotation, particleMaxRotation));
 			particles.Add (cloudDust);
 			// The base position must be stored before generateTarget, which reads particlesBase at
 			// this index.
