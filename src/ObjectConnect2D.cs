@@ -37,9 +37,12 @@ public class ObjectConnect2D : ObjBase {
 	void Connect () {
 		
 		float angle = Vector2.Angle (axis, (Vector2)objTarget.transform.position - (Vector2)transform.position);
+		if (axis.x * (objTarget.transform.position.y - transform.position.y) - axis.y * (objTarget.transform.position.x - transform.position.x) > 0) {
+			angle = -angle;
+		}
 		
-		// Vector2.Angle is unsigned (0..180), so targets below and above the axis give the same
-		// rotation.
+		// Vector2.Angle is unsigned (0..180), so the sign is taken from the side of the axis the
+		// target lies on.
 		transform.rotation = Quaternion.AngleAxis (angle, Vector3.back);
 		
 		float dist = ((Vector2)(objTarget.transform.position - transform.position)).magnitude;
