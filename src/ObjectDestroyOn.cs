@@ -63,9 +63,9 @@ public class ObjectDestroyOn : TouchObject {
 					}
 
 				} else {
-					// With anyPlace a tap counts only if the touch lasted more than 0.5 seconds
+					// With anyPlace a tap counts only if the touch lasted less than 0.5 seconds
 					// before release.
-					if (destroyOnTap && lastTouchTime >= 0.0f && (Time.time-lastTouchTime) > 0.5f) {
+					if (destroyOnTap && lastTouchTime >= 0.0f && (Time.time-lastTouchTime) < 0.5f) {
 						toKill = true;
 					}
 					// Reset on release so the next touch starts a fresh measurement.
