@@ -11,7 +11,7 @@ public class ObjectDestroyOnOS : ObjBase
 	// Use this for initialization
 	void Start ()
 	{
-		if (onAndroid) {
+		if (onAndroid && Application.platform == RuntimePlatform.Android) {
 			Delete ();
 		}
 	}

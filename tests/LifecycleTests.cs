@@ -59,10 +59,12 @@ public class LifecycleTests : ObjectsScene
 	}
 
 	[Theory]
-	[InlineData(true, false, true)]
-	[InlineData(false, true, false)]
-	public void DestroyOnOSGoesAtStartWhenMarkedForAndroid(bool onAndroid, bool oniOS, bool gone)
+	[InlineData(true, false, RuntimePlatform.Android, true)]
+	[InlineData(true, false, RuntimePlatform.IPhonePlayer, false)]
+	[InlineData(false, true, RuntimePlatform.Android, false)]
+	public void DestroyOnOSGoesAtStartWhenMarkedForAndroid(bool onAndroid, bool oniOS, RuntimePlatform platform, bool gone)
 	{
+		Application.platform = platform;
 		GameObject go = Obj("rate-button");
 		Add<ObjectDestroyOnOS>(go, d => { d.onAndroid = onAndroid; d.oniOS = oniOS; });
 		Engine.Frame();
