@@ -25,7 +25,7 @@ public class ObjectDragAxis : TouchObject
 	void Start ()
 	{
 		basePos = transform.localPosition;
-		if (dragToSet == null) {
+		if (dragToSet == null || dragToSet.Length == 0) {
 			// With no axis set the single dragTo axis is used.
 			dragToSet = new Vector3[1] {dragTo}; 
 		}
