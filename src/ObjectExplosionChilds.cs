@@ -81,10 +81,10 @@ public class ObjectExplosionChilds : ObjectExplosion
 
 	protected override void explode(Vector3 pos) 
 	{
-		// Reset before the delay check, so a tap inside the delay still zeroes the count of
+		// Reset only when a new explosion starts, so a tap inside the delay keeps the count of
 		// finished pieces.
-		pieceKilledCount = 0;
 		if (Time.time-tapTime >= delay) {
+			pieceKilledCount = 0;
 			tapTime = Time.time;
 			createCrashSprite(transform.position);
 			generatePieces(pos);
@@ -104,7 +104,7 @@ public class ObjectExplosionChilds : ObjectExplosion
 		}
 	}
 	
-	protected virtual void onExplodeComplete() {
+	protected override void onExplodeComplete() {
 		base.onExplodeComplete();
 		if (!killOnExplode) {
 			if (pieces!=null) {
