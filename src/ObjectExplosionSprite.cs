@@ -41,7 +41,7 @@ public class ObjectExplosionSprite : ObjectExplosion
 		// A vertex number out of range is replaced by a random one between pieceNFrom and
 		// pieceNTo.
 		if (texNumber < 0 || texNumber>pieceNTo) {
-			texNumber = (int)Mathf.Round(Random.Range(pieceNFrom , pieceNTo));
+			texNumber = (int)Mathf.Round(Random.Range(pieceNFrom , pieceNTo + 1));
 		}
 
 		string numstr = string.Empty;

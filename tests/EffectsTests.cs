@@ -548,7 +548,7 @@ public class EffectsTests : ObjectsScene
 	public void ExplosionSpriteBreaksIntoPiecesOfItsPictureOnItsMessageThenReportsAndGoes()
 	{
 		GameObject branch = Box(Obj("branch"));
-		branch.GetComponent<Renderer>().sharedMaterial = Atlas("pieces", ("chip1.png", 12, 8));
+		branch.GetComponent<Renderer>().sharedMaterial = Atlas("pieces", ("chip1.png", 12, 8), ("chip2.png", 6, 4));
 		Add<ObjectExplosionSprite>(branch, e => { e.pieceName = "chip"; e.pieceNumber = 4; e.startMessage = "CUT"; e.onExplodeMessage = "FELL"; });
 		Engine.Frame();
 		Send("CUT");
@@ -557,7 +557,8 @@ public class EffectsTests : ObjectsScene
 		Assert.True(branch == null);
 		ObjectFallSimple[] pieces = (ObjectFallSimple[])UnityEngine.Object.FindObjectsOfType(typeof(ObjectFallSimple));
 		Assert.Equal(4, pieces.Length);
-		Assert.All(pieces, p => Assert.Equal(new Vector2(12, 8), p.GetComponent<SpriteTextureMap2D>().getSize()));
+		// Mixed pieces take pictures pieceNFrom to pieceNTo, both ends included.
+		Assert.Equal(new[] { new Vector2(6, 4), new Vector2(12, 8) }, pieces.Select(p => p.GetComponent<SpriteTextureMap2D>().getSize()).Distinct().OrderBy(v => v.x));
 	}
 
 	[Fact]
