@@ -31,6 +31,7 @@ public class ObjectFadeITween : TouchObject
 	public int fadeCountMax = 1;
 	private int fadeCount;
 	private float currAlpha=-1;
+	private bool firstStep;
 	// роверяет - было ли событие в прошлом кадре
 	private float lastCompleteTime=-1;
 
@@ -76,6 +77,7 @@ public class ObjectFadeITween : TouchObject
 	public void StartFade() {
 		fadeCount = 0;
 		isBack = false;
+		firstStep = true;
 		startFade();
 	}
 	
@@ -90,10 +92,11 @@ public class ObjectFadeITween : TouchObject
 			alphaMin = currAlpha;
 		}
 		
-		if (fadeUpFirst && currAlpha>alphaMin) {
+		if (fadeUpFirst && firstStep && currAlpha>alphaMin) {
 			SetAlpha(alphaMin);
 			currAlpha = alphaMin;
 		}
+		firstStep = false;
 
 		// The tween heads for whichever bound is farther from the current alpha.
 		if (Mathf.Abs(currAlpha-alphaMax)<Mathf.Abs(currAlpha-alphaMin)) {
