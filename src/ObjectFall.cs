@@ -56,7 +56,9 @@ public class ObjectFall : TouchObject {
 					GetComponent<Rigidbody>().WakeUp();
 					startTime = Time.time;
 				}
-				DragFinger();
+				if (dragOn) {
+					DragFinger();
+				}
 			} else {
 				if (useAccelerometer) {
 					DragAccelerometer();
@@ -66,8 +68,8 @@ public class ObjectFall : TouchObject {
 			
 			if (killOutside) {
 				Vector2 pos = Camera.main.WorldToScreenPoint(transform.position) - new Vector3(Screen.width/2, Screen.height/2, 0);
-				// Removal needs both coordinates past half the screen size.
-				if (Mathf.Abs(pos.x) > Screen.width/2 && Mathf.Abs(pos.y) > Screen.height/2) {
+				// Removal once the body is past any edge of the screen.
+				if (Mathf.Abs(pos.x) > Screen.width/2 || Mathf.Abs(pos.y) > Screen.height/2) {
 					Delete();
 				}
 			} else {

@@ -599,7 +599,7 @@ public class MotionTests : MotionScene
 		Add<ObjectFall>(go, f => f.killOutside = true);
 		Engine.Frames(3);
 		Assert.True(go != null);
-		go.transform.position = new Vector3(600, -500, 0);
+		go.transform.position = new Vector3(0, -500, 0); // out past the bottom edge alone
 		Engine.Frame();
 		Assert.True(go == null);
 	}
