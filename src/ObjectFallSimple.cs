@@ -82,7 +82,8 @@ public class ObjectFallSimple : TouchObject
             move();
 
             checkOutside();
-            checkLifeTime();
+            if (startTime >= 0)
+                checkLifeTime();
         }
     }
     
