@@ -50,7 +50,7 @@ public class ObjectHideUnhide : TouchObject
         //плавно меняем прозрачность и передвигаем вдоль вектора
         iTween.FadeTo(gameObject, iTween.Hash("alpha", alphaMax, "time", dt, "easetype", "linear", "oncomplete", "makeVisibleComplete"));
         // Showing moves back by -hideVector, undoing the offset that hiding added.
-        iTween.MoveTo(gameObject, iTween.Hash("position", transform.localPosition - hideVector, "time", dt, "easetype", "linear"));
+        iTween.MoveTo(gameObject, iTween.Hash("position", transform.localPosition - hideVector, "islocal", true, "time", dt, "easetype", "linear"));
     }
 
 
@@ -77,7 +77,7 @@ public class ObjectHideUnhide : TouchObject
         if (dt > 0)
         {
             iTween.FadeTo(gameObject, iTween.Hash("alpha", 0, "time", dt, "easetype", "linear", "oncomplete", "makeInvisibleComplete"));
-            iTween.MoveTo(gameObject, iTween.Hash("position", transform.localPosition + hideVector, "time", dt, "easetype", "linear"));
+            iTween.MoveTo(gameObject, iTween.Hash("position", transform.localPosition + hideVector, "islocal", true, "time", dt, "easetype", "linear"));
         }
         else
         {
