@@ -74,7 +74,7 @@ public class ObjectHorovod : TouchObject
             float r2 = Mathf.Sqrt(Mathf.Pow(d.x - x0,2)+Mathf.Pow(d.y-y0,2)); // расстояние до центра
             // Rate is the square root of the child's distance divided by the ellipse radius at
             // that angle. It is 1 for a child on the ellipse.
-            rate[i] = Mathf.Sqrt(r2/r1);
+            rate[i] = r1 > 0f ? Mathf.Sqrt(r2/r1) : 0f;
          }
     }
 
