@@ -13,6 +13,7 @@ public class ObjectJet : ObjBase
 
     private Vector3 startPos;
     private bool started;
+    private bool flying;
 
 
     void Start()
@@ -26,6 +27,7 @@ public class ObjectJet : ObjBase
     {
         startPos = transform.localPosition;
         started = true;
+        flying = true;
         
         // куда летим 
         float a = Random.Range(angleFrom, angleTo) * 3.14159f / 180f;
@@ -46,6 +48,7 @@ public class ObjectJet : ObjBase
     {
         // After each flight the object is reset to its start and to full alpha. The jet repeats
         // until messageToStop clears started.
+        flying = false;
         transform.localPosition = startPos;
         this.SetAlpha(1f);
         if (started)
@@ -56,7 +59,12 @@ public class ObjectJet : ObjBase
     protected override void CatchMessage(string message)
     {
         if (message == messageToStart)
-            StartJet();
+        {
+            if (flying)
+                started = true;
+            else
+                StartJet();
+        }
 
         if (message == messageToStop)
         {
