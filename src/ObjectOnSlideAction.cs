@@ -28,6 +28,7 @@ public class ObjectOnSlideAction : ObjBase
 				Vector2 dPos = newPos - startPos;
 				if ( ( slideSize.x != 0 && Mathf.Abs( dPos.x ) >= Mathf.Abs( slideSize.x ) ) || ( slideSize.y != 0 && Mathf.Abs( dPos.y ) >= Mathf.Abs( slideSize.y )  ) )
 				{
+					startPos = newPos;
 					SendMessage( onSlideMessage );
 					if ( onSlideAction != null )
 					{
