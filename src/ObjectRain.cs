@@ -82,7 +82,7 @@ public class ObjectRain : TouchObject
 		{
 			if ( dtime <= rainTime )
 			{
-				float alpha2 = Mathf.Min( 1, 2 * Mathf.Sin( Mathf.PI * 2 * dtime/ rainTime ));
+				float alpha2 = Mathf.Min( 1, 2 * Mathf.Sin( Mathf.PI * dtime/ rainTime ));
 				setAllAlpha( alpha2 );
 			}
 			else
