@@ -34,8 +34,11 @@ public class ObjectScale : TouchObject {
 	/// Stops scaling immediately. Sets to starting values. 
 	/// </summary>	
 	public void Stop() {
+		if (onScale) {
+			transform.localScale = startScale; 
+			onTapMessageOn = true;
+		}
 		onScale = false;
-		transform.localScale = startScale; 
 	}
 	
 	protected override void Update_This () {
