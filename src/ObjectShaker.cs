@@ -106,9 +106,9 @@ public class ObjectShaker : TouchObject {
 	}
 	
 	void stopShake() {
+		if (isON) transform.localRotation = startRotation;
 		isON = false;
 		startTime = 0;
-		transform.localRotation = startRotation;
 	}
 	
 	protected override void CatchMessage(string message) {
