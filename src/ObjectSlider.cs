@@ -124,6 +124,7 @@ public class ObjectSlider : TouchObject {
 		// At the last slide the direction turns back, so slides after 1 to n run back down toward
 		// 1.
 		if (slideNum>=slideCount) if (dir>0) dir = -1;
+		if (slideNum<=1) if (dir<0) dir = 1;
 		// Without loop, playback stops on reaching slide 1 again.
 		if (slideNum<=1&&!loop) isPlay = false;
 		
