@@ -128,6 +128,8 @@ public class ObjectSliderSprite : TouchObject {
 		if (slideNum>=slideCount) if (dir>0) dir = -1;
 		// Without loop, playback stops at slide 1.
 		if (slideNum<=1&&!loop) isPlay = false;
+		// At the first slide the direction turns forward again.
+		if (slideNum<=1) if (dir<0) dir = 1;
 		
 		GameObject newSlide = getSlide(slideNum);
 		if (slide!=null) deleteSlide(slide);
@@ -149,6 +151,7 @@ public class ObjectSliderSprite : TouchObject {
 			newObj = Instantiate(go, transform.position, transform.rotation) as GameObject;
 			newObj.transform.parent = this.transform;
 		}
+		Destroy(go);
 		return newObj;
 	}
 	
