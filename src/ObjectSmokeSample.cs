@@ -18,8 +18,8 @@ public class ObjectSmokeSample : ObjBase {
     public float    rotationTime = -1;
     public float    scaleSpeed = -1;
 
-    private float startTime = Time.time;
-    private float dA = Random.Range(-0.1f, 0.1f);
+    private float startTime;
+    private float dA;
     private float mass = 0.01f;
     private float fadeRate = 0.3f;
     private float rotSpeed = 60;
@@ -33,6 +33,8 @@ public class ObjectSmokeSample : ObjBase {
     /// </summary>
     void Awake() {
         startPos = transform.localPosition;
+        startTime = Time.time;
+        dA = Random.Range(-0.1f, 0.1f);
     }
 
 	void Start () {
