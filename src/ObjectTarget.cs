@@ -36,6 +36,7 @@ public class ObjectTarget : TouchObject {
             if (!isTouched) {
                 isScaled = false;
             }
+            isTouched = false;
         }
 	}
 
