@@ -473,7 +473,7 @@ public partial class ObjectText : ObjBase {
     /// </summary>
     protected static void deleteInEdit(GameObject gameObj) {
 
-        for (int i = 0; i < gameObj.transform.childCount; i++) {
+        for (int i = gameObj.transform.childCount - 1; i >= 0; i--) {
             GameObject childObj = gameObj.transform.GetChild(i).gameObject;
             deleteInEdit(childObj);
         }
@@ -491,14 +491,14 @@ public partial class ObjectText : ObjBase {
     }
 
     protected static void deleteChildsInEdit(GameObject obj) {
-        for (int i = 0; i < obj.transform.childCount; i++) {
+        for (int i = obj.transform.childCount - 1; i >= 0; i--) {
             deleteInEdit(obj.transform.GetChild(i).gameObject);
         }
     }
 
     protected static void deleteChilds(GameObject obj) {
         // Delete is used, so whether children go at once depends on ObjBase.Delete.
-        for (int i = 0; i < obj.transform.childCount; i++) {
+        for (int i = obj.transform.childCount - 1; i >= 0; i--) {
             Delete(obj.transform.GetChild(i).gameObject);
         }
     }
