@@ -332,7 +332,8 @@ public class ProgressBar : ObjBase
 
 			// Each frame takes its share of the remaining time and of the remaining amount; the
 			// last step (k = 1) ends at exactly the sum, whatever the shares rounded to.
-			float k = Mathf.Min(1.0f, dtime / (stopCountTime - lastCountTime));
+			float span = stopCountTime - lastCountTime;
+			float k = span > 0 ? Mathf.Min(1.0f, dtime / span) : 1.0f;
 			float add = addCountSumm * k;
 
 			currCount += add;
