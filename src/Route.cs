@@ -51,7 +51,7 @@ public class Route : MonoBehaviour
 	/// <summary>
 	/// Maps each node's y linearly onto z and scale: the lowest y gets zNear and scaleNear, the
 	/// highest gets zFar and scaleFar. Example with the defaults: a node halfway between the two
-	/// gets z=50 and scale 0.75. If every node has the same y, the divisor is zero.
+	/// gets z=50 and scale 0.75. If every node has the same y, every node gets zNear and scaleNear.
 	/// </summary>
 	private void CorrectZnScale() {
 		float yNear = nodes.point.y;
@@ -62,8 +62,8 @@ public class Route : MonoBehaviour
 		}
 		Debug.Log( "yNear=" + yNear + " yFar=" + yFar + " nodes count="+nodes.getNodeList().Length );
 		
-		float gPartZ = (zFar - zNear) / (yFar - yNear);
-		float gPartScale = (scaleFar - scaleNear) / (yFar - yNear);
+		float gPartZ = yFar > yNear ? (zFar - zNear) / (yFar - yNear) : 0;
+		float gPartScale = yFar > yNear ? (scaleFar - scaleNear) / (yFar - yNear) : 0;
 		foreach (Node p in nodes.getNodeList()) {
 			float ty = p.point.y - yNear;
 			p.point.z = zNear + gPartZ * ty;
