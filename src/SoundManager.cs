@@ -60,6 +60,7 @@ public class SoundManager : ObjBase {
 					muteSounds = true;
 				}
 				newClip = null;
+				endSound = false;
 				// This runs even when onStartMessage is null.
 				SendMessage(onStartMessage);
 				onStartMessage = null;
