@@ -75,6 +75,7 @@ public class TouchObjectController : MonoBehaviour {
 			lastMouseTouch = TouchObject.NULL_VECTOR2;
 			//stop slide
 			globalTouch = false;
+			touchedPosList = null;
 			clearLastTouchPos();
 			break;
 		}
@@ -267,7 +268,11 @@ public class TouchObjectController : MonoBehaviour {
 		return pointScreen;
 	}
 	public Vector2 getTouchPoint(){
-		return Camera.main.ScreenToWorldPoint(getTouchPointScreen());
+		Vector2 pointScreen = getTouchPointScreen();
+		if(pointScreen == TouchObject.NULL_VECTOR2){
+			return TouchObject.NULL_VECTOR2;
+		}
+		return Camera.main.ScreenToWorldPoint(pointScreen);
 	}
 	public Vector2[] getTouchPointList()
 	{
