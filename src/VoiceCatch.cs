@@ -90,8 +90,8 @@ public class VoiceCatch : ObjBase
 		float[] samples = new float[clip.samples * clip.channels];
 		clip.GetData(samples, 0);
 		float[] part = new float[length];
-		float maxVol = samples[posFrom];
-		float minVol = samples[posFrom + length - 1];
+		float maxVol = 0f;
+		float minVol = float.MaxValue;
 		for (int i = 0; i < length; i++)
 		{
 			float sample = samples[posFrom + i];
