@@ -54,7 +54,7 @@ public class VoiceCatchData
 		}
 		// Average level of a 10 ms block must beat the clip average by this margin to count as
 		// speech.
-		float threshold = 0.3f * (maxVol - middle) / (float)samples.Length;
+		float threshold = 0.3f * (maxVol - middle);
 		bool inPause = true;
 		// Step is 10 ms of samples: a 1 second clip with 44100 samples gives a step of 441.
 		float stepPart = 0.01f / clip.length;
