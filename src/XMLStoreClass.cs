@@ -188,9 +188,10 @@ public class XMLStoreClass
 		try
 		{
 			XmlSerializer xmlSerializer = new XmlSerializer(type);
-			FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-			result = xmlSerializer.Deserialize(stream);
-			stream.Close();
+			using (FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+			{
+				result = xmlSerializer.Deserialize(stream);
+			}
 		}
 		catch (Exception ex)
 		{
