@@ -275,7 +275,7 @@ public class MatrixObjs
 	/// <summary>
 	/// Renders rows top to bottom, with "null" for empty cells.
 	/// </summary>
-	public  string ToString()
+	public override string ToString()
 	{
 		string str = "matrix[\n";
 		for (int j = 0; j < ny; j++)

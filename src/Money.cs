@@ -36,7 +36,7 @@ public class Money  {
         return false;
     }
 
-	public  string ToString()
+	public override string ToString()
 	{
 		return "Money[ ingame="+ingame
 			+" real="+real

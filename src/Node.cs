@@ -467,7 +467,7 @@ public class Node {
 		return Node.GetPath(nodeFrom, nodeTo, done);
 	}
 
-	public string ToString() {
+	public override string ToString() {
 		string _nodes = "none";
 		if (nodes != null) {
 			_nodes = "{";

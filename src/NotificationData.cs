@@ -21,7 +21,7 @@ public class NotificationData {
 		}
 	}
 
-	public string ToString() {
+	public override string ToString() {
 		return "{id="+id.ToString()+", priority="+priority.ToString()+", date="+date.ToString()+", title="+title+", message="+message+"}";
 	}
 }

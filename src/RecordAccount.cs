@@ -40,7 +40,7 @@ public class RecordAccount
     /// <summary>
     /// Like RecordResult.ToString, this does not override object.ToString.
     /// </summary>
-    public string ToString()
+    public override string ToString()
     {
         return "RecordAccount[version=" + version.ToString() + ", money=" + money + "]";
     }

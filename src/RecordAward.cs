@@ -14,7 +14,7 @@ public class RecordAward
 
 	public RecordAward(){}
 
-	public string ToString()
+	public override string ToString()
 	{
 		// This throws if money is null.
 		return "RecordAward[ money=" + money.ToString() + ", item_id=" + item_id + ", item_count=" + item_count + " ]";

@@ -25,7 +25,7 @@ public class RecordLevel
     public float timeSilver;
     public float timeCooper;
 
-    public string ToString()
+    public override string ToString()
     {
 		return "[id=" + id + ", visual=" + visual + "]";
     }

@@ -18,7 +18,7 @@ public class RecordResult
 	/// <summary>
 	/// Without override this hides object.ToString, so string concatenation does not call it.
 	/// </summary>
-	public string ToString()
+	public override string ToString()
 	{
 		return "RecordResult[ scene_id=" + scene_id + ", stars=" + stars + "]";
 	}

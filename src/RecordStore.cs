@@ -60,7 +60,7 @@ public class RecordRating {
 	/// This hides object.ToString instead of overriding it, so a call through an object reference
 	/// does not reach it. It also throws if name is null.
 	/// </summary>
-	public string ToString() {
+	public override string ToString() {
 		return "RecordRating[ visual=" + visual + ", name="+name.getString()+", scenes="+scenes+", stars="+stars+", scores="+score;
 	}
 }
