@@ -37,7 +37,7 @@ public class Node {
 	/// Shared call counter for the recursive searches. Each public entry point resets it, so
 	/// searches must not run at the same time or nest.
 	/// </summary>
-	static float zzz = 0;
+	static float callCount = 0;
 
 	/// <summary>
 	/// Checks by reference, not by position. Null is never reported as present.
@@ -102,7 +102,7 @@ public class Node {
 	}
 
 	public Node findNode(Vector3 point) {
-		zzz = 0;
+		callCount = 0;
 		return findNode(this, point);
 	}
 
@@ -112,8 +112,8 @@ public class Node {
 	/// cycles. After more than 1000 calls the search logs an error and returns null.
 	/// </summary>
 	static Node findNode(Node enterNode, Vector3 point, Node passedNodes) {
-		zzz++;
-		if (zzz>1000) {
+		callCount++;
+		if (callCount>1000) {
 			Debug.LogError("Node: overcycling!");
 			return null;
 		}
@@ -143,7 +143,7 @@ public class Node {
 	}
 
 	public static Node findNode(Node enterNode, Vector3 point) {
-		zzz = 0;
+		callCount = 0;
 		return findNode(enterNode, point, null);
 	}
 
@@ -201,7 +201,7 @@ public class Node {
 	/// counts.
 	/// </summary>
 	public Node[] findNodes(Vector3 point, float precision) {
-		zzz = 0;
+		callCount = 0;
 		return findNodes(this, point, null, precision);
 	}
 	
@@ -224,8 +224,8 @@ public class Node {
 	/// so matches found only through another match are missed.
 	/// </summary>
 	static Node[] findNodes(Node enterNode, Vector3 point, Node passedNodes, float precision) {
-		zzz++;
-		if (zzz>1000) {
+		callCount++;
+		if (callCount>1000) {
 			Debug.LogError("Node: overcycling!");
 			return null;
 		}
@@ -266,7 +266,7 @@ public class Node {
 	}
 
 	public static Node[] findNodes(Node enterNode, Vector3 point) {
-		zzz = 0;
+		callCount = 0;
 		return findNodes(enterNode, point, null);
 	}
 
@@ -275,7 +275,7 @@ public class Node {
 	}
 
 	public static Node[] GetNodeList(Node enterNode) {
-		zzz = 0;
+		callCount = 0;
 		return GetNodeList(enterNode, null);
 	}
 	
@@ -284,8 +284,8 @@ public class Node {
 	/// itself. The shared counter limits the list to about 1000 nodes.
 	/// </summary>
 	static Node[] GetNodeList(Node enterNode, Node passedNodes) {		
-		zzz++;
-		if (zzz>1000) {
+		callCount++;
+		if (callCount>1000) {
 			Debug.LogError("Node: overcycling!");
 			return null;
 		}
@@ -409,12 +409,12 @@ public class Node {
 		return nodes;
 	}
 
-	static int tmp = 0;
+	static int expansionCount = 0;
 
 	/// <summary>
 	/// Depth-first search that keeps the shortest path found through each branch. The done list is
 	/// copied per call, so each branch only avoids nodes already on its own path. This costs
-	/// exponential time on dense graphs. tmp caps the expansions at roughly 1000.
+	/// exponential time on dense graphs. expansionCount caps the expansions at roughly 1000.
 	/// </summary>
 	static System.Collections.Generic.List<Node> GetPath(Node nodeFrom, Node nodeTo, System.Collections.Generic.List<Node> doneList) {
 		System.Collections.Generic.List<Node> done = new System.Collections.Generic.List<Node>();
@@ -426,20 +426,20 @@ public class Node {
 
 		// When the target is reached, the path ends with the target itself.
 		if (nodeFrom != nodeTo) {
-			if (tmp > 1000) {
+			if (expansionCount > 1000) {
 				Debug.Log("OVERFLOW!");
 				return null;
 			}
 			// A node with no links that is not the target is a dead end and returns null.
 			if (nodeFrom.nodes != null) {
-				tmp ++;
+				expansionCount ++;
 				System.Collections.Generic.List<Node> subnodes = null;
 				foreach (Node node in nodeFrom.nodes) {
 					if (!HasNode(node, done)) {
-						System.Collections.Generic.List<Node> ppp = GetPath(node, nodeTo, done);
-						if (ppp != null) {
-							if (subnodes == null || subnodes.Count > ppp.Count) {
-								subnodes = ppp;
+						System.Collections.Generic.List<Node> path = GetPath(node, nodeTo, done);
+						if (path != null) {
+							if (subnodes == null || subnodes.Count > path.Count) {
+								subnodes = path;
 							}
 						}
 					}
@@ -463,7 +463,7 @@ public class Node {
 	public static System.Collections.Generic.List<Node> GetPath(Node nodeFrom, Node nodeTo) {
 		System.Collections.Generic.List<Node> done = new System.Collections.Generic.List<Node>();
 		done.Add(nodeFrom);
-		tmp = 0;
+		expansionCount = 0;
 		return Node.GetPath(nodeFrom, nodeTo, done);
 	}
 
