@@ -115,8 +115,9 @@ public class GamePuzzleFind : Game{
 				items[ix] = null;
 			}
 		}
-		// Needs at least itemsOpenNumber unused indices left; each draw removes its index, so a
-		// card is never picked twice.
+		// The last round shows only the unused cards that are left; each draw removes its index, so
+		// a card is never picked twice.
+		itemsOpenNumber = Mathf.Min(itemsOpenNumber, itemsIndexList.Count);
 		for (int ix=0; ix<itemsOpenNumber; ix++) {
 			int indIx = UnityEngine.Random.Range(0, itemsIndexList.Count);
 			

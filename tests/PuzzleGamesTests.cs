@@ -204,13 +204,13 @@ public class PuzzleGamesTests : GameScene
 		Assert.Empty(Engine.exceptions);
 	}
 
-	// ---- GamePuzzleFind: six cards, three to find a round
+	// ---- GamePuzzleFind: six cards (or seven, the last round short), three to find a round
 
-	static GameObject FindScene()
+	static GameObject FindScene(int cards)
 	{
 		GameObject scene = new GameObject("GAME");
 		GameObject puzzle = Child(scene, "PUZZLE");
-		for (int i = 0; i < 6; i++) Button(puzzle, "card-" + i, i * 100 - 250, 0, 80);
+		for (int i = 0; i < cards; i++) Button(puzzle, "card-" + i, i * 100 - 250, 0, 80);
 		return scene;
 	}
 
@@ -231,15 +231,17 @@ public class PuzzleGamesTests : GameScene
 		}
 	}
 
-	static void StartFind()
+	static void StartFind(int cards = 6)
 	{
-		StartLevel<GamePuzzleFind>("scene-memory-1", FindScene(), g => g.puzzleBack = Engine.NewPrefab("back"));
+		StartLevel<GamePuzzleFind>("scene-memory-1", FindScene(cards), g => g.puzzleBack = Engine.NewPrefab("back"));
 	}
 
-	[Fact]
-	public void PuzzleFindWinsWhenEveryShownCardIsFound()
+	[Theory]
+	[InlineData(6)]
+	[InlineData(7)]
+	public void PuzzleFindWinsWhenEveryShownCardIsFound(int cards)
 	{
-		StartFind();
+		StartFind(cards);
 		PlayFind(0);
 		Assert.NotNull(OpenedMenu("MENU-WIN"));
 		Assert.Equal(3, ACCOUNT.GetStars("scene-memory-1"));
