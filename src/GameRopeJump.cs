@@ -30,6 +30,7 @@ public class GameRopeJump : Game
 	int failCount;
 	bool jumping;
 	bool climbing;
+	bool falling;
 
 	ProgressBar progress;
 	ProgressBar progressFail;
@@ -196,6 +197,7 @@ public class GameRopeJump : Game
 	}
 
 	void onFail(){
+		falling = true;
 		ObjBase.PlayAnimation(player, clipFail);
 		var v = player.transform.localPosition;
 		// The drop is along local y. Once it finishes, onFailComplete puts the player back on
@@ -205,6 +207,7 @@ public class GameRopeJump : Game
 	}
 
 	void onFailComplete(){
+		falling = false;
 		failCount++;
 		progressFail.SetCount(failCountMax - failCount);
 		interFace.SetProgressCircle(failCountMax - failCount);
@@ -281,8 +284,8 @@ public class GameRopeJump : Game
 
 	void Update(){
 		// While jumping, every frame checks for a catch, so the player can grab a target in
-		// mid-flight before the tween ends.
-		if (started && jumping){
+		// mid-flight before the tween ends. A fall after a miss catches nothing.
+		if (started && jumping && !falling){
 			var t = getNearTarget();
 			if (t != null){
 				Debug.Log("target catched: " + t.name);

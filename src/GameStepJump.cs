@@ -124,20 +124,20 @@ public class GameStepJump : Game {
 			currStep=step;
 			step.Attach(walker.gameObject);
 			playAudio(onCorrectAudio);
-			// A landing is only scored when the platform moves or the walker ended within
-			// stepRadius of its base position; otherwise the container is slid back to line the
-			// walker up first.
+			// Every landing is scored. When the platform does not move and the walker ended more
+			// than stepRadius from its base position, the container is also slid back to line the
+			// walker up.
 			if(step.moving || (walker.transform.position-walkerBasePos).magnitude<=stepRadius){
 				isMoving=false;
-				count+=step.stepCount;
-				progress.SetCount(count);
-				if(count>=maxCount){
-					GameWin(currStars(),"mistakes",failCount);
-					// finished is also set here so no further input is taken after the win.
-					finished=true;
-				}
 			}else{
 				CorrectWalkerPlace();
+			}
+			count+=step.stepCount;
+			progress.SetCount(count);
+			if(count>=maxCount){
+				GameWin(currStars(),"mistakes",failCount);
+				// finished is also set here so no further input is taken after the win.
+				finished=true;
 			}
 		}else{
 			Debug.Log("step == null");

@@ -299,7 +299,7 @@ public class MoveGamesTests : GameScene
 
 	// ---- GameStepJump --------------------------------------------------------------------------------
 
-	static GameObject StepProto(string name, int stepCount, bool fish)
+	static GameObject StepProto(string name, int stepCount, bool fish, float placeY = 0)
 	{
 		GameObject proto = Engine.NewPrefab(name);
 		if (fish)
@@ -310,7 +310,7 @@ public class MoveGamesTests : GameScene
 		}
 		else
 		{
-			Child(proto, "place");
+			Child(proto, "place").transform.localPosition = new Vector3(0, placeY, 0);
 			proto.AddComponent<GameStepJump_Step>().stepCount = stepCount;
 		}
 		return proto;
@@ -369,9 +369,9 @@ public class MoveGamesTests : GameScene
 	}
 
 	[Fact]
-	public void StepJumpAJumpCountsTwoAStepIntoAGapIsAMistakeAndTheThirdFails()
+	public void StepJumpAJumpOntoARaisedRockCountsTwoAStepIntoAGapIsAMistakeAndTheThirdFails()
 	{
-		StepLevel(StepProto("rock", 2, false));
+		StepLevel(StepProto("rock", 2, false, 60));
 		Tap(Find("button-jump"));
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(2, Count("PROGRESS"));
@@ -492,7 +492,8 @@ public class MoveGamesTests : GameScene
 
 	/// <summary>
 	/// Scene-4 with GameRopeJump: in LOCATION/TARGETS the start point holding JUMPER, a rope at x 300 hanging
-	/// from y 200 with its segments at y 100 and 0, a point at (600, 100) and FINISH at (900, 100).
+	/// from y 200 with its segments at y 100 and 0, a point at (600, 100), FINISH at (900, 100) and a ledge at
+	/// (600, -400) that a fall from the rope passes.
 	/// </summary>
 	static void RopeLevel()
 	{
@@ -510,6 +511,7 @@ public class MoveGamesTests : GameScene
 		Find("seg-1").transform.localPosition = Find("seg-2").transform.localPosition = new Vector3(0, -100, 0);
 		RunGamesTests.Tagged(targets, "POINT", 600, 100, "point");
 		RunGamesTests.Tagged(targets, "POINT", 900, 100, "FINISH");
+		RunGamesTests.Tagged(targets, "POINT", 600, -400, "ledge");
 		StartLevel<GameRopeJump>("scene-4", scene, g =>
 		{
 			g.clipIdlePoint = RunGamesTests.Clip("idle-point", 1);
