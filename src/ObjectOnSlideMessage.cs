@@ -36,7 +36,7 @@ public class ObjectOnSlideMessage : TouchObject
 					}
 					if ( ddir < 45 )
 					{
-						dslide += delta.magnitude;
+						dslide = delta.magnitude;
 						
 						if ( dslide >= toActionLength )
 						{

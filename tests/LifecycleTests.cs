@@ -136,6 +136,7 @@ public class LifecycleTests : ObjectsScene
 		GameObject curtain = Obj("curtain");
 		Add<ObjectOnSlideMessage>(curtain, s => s.onSlideMessage = "CURTAIN");
 		Drag(curtain, new Vector3(-150, 0, 0));
+		Drag(curtain, new Vector3(30, 0, 0), 10);
 		Assert.DoesNotContain("CURTAIN", Sent);
 		Drag(curtain, new Vector3(150, 0, 0));
 		Drag(curtain, new Vector3(150, 0, 0));
