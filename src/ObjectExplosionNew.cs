@@ -131,6 +131,7 @@ public class ObjectExplosionNew : ObjectExplosion
 	private void restoreExplosion() 
 	{
 		activated = false;
+		isActivated = false;
 		completeCount = 0;
 		if (collider != null)  
 		{

@@ -528,11 +528,11 @@ public class EffectsTests : ObjectsScene
 	}
 
 	[Fact]
-	public void ExplosionNewMakesItsPiecesThrowsThemOnTapAndGathersThemAgain()
+	public void ExplosionNewMakesItsPiecesThrowsThemOnTapAndGathersThemAgainForItsStartMessage()
 	{
 		GameObject jar = Box(Obj("jar"));
 		Obj("shard", 0, 0, jar);
-		Add<ObjectExplosionNew>(jar, e => { e.pieceCount = 3; e.destroyOnExplode = false; e.pieceLifeTime = 0.5f; });
+		Add<ObjectExplosionNew>(jar, e => { e.pieceCount = 3; e.destroyOnExplode = false; e.pieceLifeTime = 0.5f; e.startMessage = "SHAKE"; });
 		Engine.Frame();
 		Assert.Equal(3, jar.transform.childCount);
 		Tap(jar);
@@ -542,6 +542,9 @@ public class EffectsTests : ObjectsScene
 		Assert.Equal(3, jar.transform.childCount);
 		Assert.All(ObjBase.GetChilds(jar), p => Assert.False(p.activeSelf));
 		Assert.True(jar.GetComponent<Collider>().enabled);
+		Engine.RunSeconds(1.5f);
+		Send("SHAKE");
+		Assert.Equal(0, jar.transform.childCount);
 	}
 
 	[Fact]
