@@ -133,7 +133,8 @@ public class ObjectExplosion : TouchObject
 	protected override void CatchMessage (string message)
 	{
 		Debug.Log (message + " vs " + startMessage+ " toKill="+toKill + " isActivated="+isActivated);
-		// isActivated makes the start message trigger only once until completion (or a restore) resets it.
+		// isActivated makes the start message trigger only once until completion (or a restore)
+		// resets it.
 		if (message == startMessage && !toKill && !isActivated) {
 			isActivated = true;
 			playAudioExt (audioExplode);
